@@ -1,0 +1,20 @@
+using GARRORIO.Common;
+using GARRORIO.Domain;
+using GARRORIO.Interfaces.DataAccess;
+using GARRORIO.Framework.SQLManagement;
+
+namespace GARRORIO.DataAccess.Common
+{
+	/// <summary>
+	/// Summary description for TransactionLogDAO.
+	/// </summary>
+	public class TransactionLogDAO
+	{
+		/// <summary>
+		/// No state and no members, so constructing it has no effect.
+		/// </summary>
+		public TransactionLogDAO()
+		{
+		}
+	}
+}

@@ -1,0 +1,23 @@
+namespace GARRORIO.Framework.Common
+{
+    /// <summary>
+    /// Values are implicit and sequential, so new members belong at the end if numbers are stored.
+    /// </summary>
+    public enum StateTypes
+    {
+        SQLServerInfo,
+        DataWarehouseInfo,
+        CreateDatabaseInfo,
+        ChoosenPluginInfos,
+        UsersInfo,
+        JobEDVScheduleInfo,
+        JobDMScheduleInfo,
+        ChosenAccountSourcesInfo,
+
+        SQLServerList,
+        RunResult,
+        WindowsUserList,
+        EDVPluginList,
+        ReportPlugins
+    }
+}

@@ -1,0 +1,174 @@
+using System;
+
+namespace GARRORIO.Common
+{
+    /// <summary>
+    /// Nothing is -1 so that it is distinct from every real task value.
+    /// </summary>
+    public enum AccessControlTask
+    {
+        Nothing = -1,
+        DeleteInvoice = 1,
+        CreateInvoice = 2,
+        UpdateInvoice = 3,
+        ViewInvoice = 4,
+    }
+    public enum BusinessFunction
+    {
+        Nothing = -1,
+        deleteInvoice = 1,
+        createInvoice = 2,
+    }
+    public enum Compatibilitylevel
+    {
+        _60 = 0,
+        _65 = 1,
+        _70 = 2,
+        _80 = 3,
+        _90 = 4,
+    }
+    public enum DBType
+    {
+        Undefined = 0,
+        SQLServer2000 = 1,
+    }
+    public enum DataWareHouseType
+    {
+        Undefined = 0,
+        DataMart = 1,
+        EDV = 2,
+    }
+    public enum DatabaseFileType
+    {
+        LogFile = 0,
+        DataFile = 1,
+    }
+    public enum DatawareHouseUserType
+    {
+        Windows = 0,
+        SQL = 1,
+        WindowsGroup = 2,
+    }
+    /// <summary>
+    /// Values 0 through 6 line up with WeekDays. Day, Weekday and WeekendDay are placed after those
+    /// so they do not collide.
+    /// </summary>
+    public enum DayInMonth
+    {
+        Monday = 0,
+        Tuesday = 1,
+        Wednesday = 2,
+        Thursday = 3,
+        Friday = 4,
+        Saturday = 5,
+        Sunday = 6,
+        Day = 7,
+        Weekday = 8,
+        WeekendDay = 9,
+    }
+    public enum DayInMonthIndex
+    {
+        First = 0,
+        Second = 1,
+        Third = 2,
+        Fourth = 3,
+        Last = 4,
+    }
+    public enum InfoType
+    {
+        Date = 0,
+        Version = 1,
+        Plugin = 2,
+        Module = 3,
+        Server = 4,
+        Database = 5,
+        Dataset = 6,
+    }
+    public enum JobScheduleDailyUpdateFrequency
+    {
+        Minute = 0,
+        Hour = 1,
+    }
+    /// <summary>
+    /// The values are spaced apart rather than sequential, so they can be compared by ordering. New
+    /// levels can be inserted between existing ones without renumbering.
+    /// </summary>
+    public enum JobScheduleLevel
+    {
+        DefaultLevel = 0,
+        Once = 10,
+        Monthly = 20,
+        Weekly = 30,
+        Daily = 50,
+        Hourly = 55,
+        ByTheMinute = 60,
+    }
+    public enum JobScheduleUpdateFrequency
+    {
+        Once = 0,
+        Daily = 1,
+        Weekly = 2,
+        Monthly = 3,
+    }
+    public enum KontoplanVersion
+    {
+        v1 = 0,
+        v2 = 1,
+    }
+    public enum LogSeverity
+    {
+        Unspecified = 0,
+        Information = 1,
+        Warning = 2,
+        Error = 3,
+    }
+    public enum PluginType
+    {
+        notdefined = 0,
+        InternalStart = 1,
+        ThirdParty = 2,
+        ThirdParty_SQL = 3,
+        TALRENIX = 4,
+        Function = 5,
+        InternalEnd = 6,
+    }
+    public enum Recoverymodel
+    {
+        BulkLogged = 0,
+        Full = 1,
+        Simple = 2,
+    }
+    public enum SQLDMORoleType
+    {
+        Server = 0,
+        Database = 1,
+        All = 2,
+    }
+    public enum TransactionAction
+    {
+        Begin = 0,
+        Commit = 1,
+        Rollback = 2,
+    }
+    public enum TransactionLogMessage
+    {
+        Undefined = 0,
+    }
+    public enum ValidateUserRoleTasks
+    {
+        ModifyDatabase = 0,
+        CreateDatabase = 1,
+        ReadDataFromAccountSource = 2,
+        ListAccountSources = 3,
+    }
+    public enum WeekDays
+    {
+        Monday = 0,
+        Tuesday = 1,
+        Wednesday = 2,
+        Thursday = 3,
+        Friday = 4,
+        Saturday = 5,
+        Sunday = 6,
+    }
+}
