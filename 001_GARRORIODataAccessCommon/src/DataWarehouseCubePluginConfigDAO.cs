@@ -3,7 +3,6 @@ using System.Collections;
 
 using GARRORIO.Common;
 using GARRORIO.Common.Exceptions;
-using GARRORIO.Common.Query;
 using GARRORIO.Framework.Interface;
 using GARRORIO.Interfaces.DataAccess;
 

@@ -1,7 +1,6 @@
 using GARRORIO.Common;
 using GARRORIO.Domain;
 using GARRORIO.Interfaces.DataAccess;
-using GARRORIO.Framework.SQLManagement;
 
 namespace GARRORIO.DataAccess.Common
 {

@@ -5,7 +5,6 @@ using System.DirectoryServices.ActiveDirectory;
 using System.Security.Principal;
 using System.Collections.Generic;
 using GARRORIO.Common;
-using GARRORIO.Framework.SQLManagement;
 using GARRORIO.Domain.InfoClasses;
 using GARRORIO.Framework.Interface;
 using Microsoft.SqlServer.Management.Smo;

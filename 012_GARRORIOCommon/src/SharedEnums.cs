@@ -18,6 +18,7 @@ namespace GARRORIO.Common
         Nothing = -1,
         deleteInvoice = 1,
         createInvoice = 2,
+        None = Nothing,
     }
     public enum Compatibilitylevel
     {
@@ -26,28 +27,50 @@ namespace GARRORIO.Common
         _70 = 2,
         _80 = 3,
         _90 = 4,
+        Level60 = _60,
+        Level65 = _65,
+        Level70 = _70,
+        Level80 = _80,
+        Level90 = _90,
+        Version80 = _80,
+        Sql80 = _80,
     }
     public enum DBType
     {
         Undefined = 0,
         SQLServer2000 = 1,
+        SQLServer = SQLServer2000,
+        SQL2000Database = SQLServer2000,
     }
     public enum DataWareHouseType
     {
         Undefined = 0,
         DataMart = 1,
         EDV = 2,
+        CentralDB = 3,
+        STADMOpsaetning = 4,
+        Datamart = DataMart,
+        DM = DataMart,
+        EDW = EDV,
+        DataVarehus = EDV,
+        DataHarmoniseringsLag = Undefined,
     }
     public enum DatabaseFileType
     {
         LogFile = 0,
         DataFile = 1,
+        Log = LogFile,
+        Data = DataFile,
     }
     public enum DatawareHouseUserType
     {
         Windows = 0,
         SQL = 1,
         WindowsGroup = 2,
+        WindowsUser = Windows,
+        SqlUser = SQL,
+        Database = SQL,
+        Group = WindowsGroup,
     }
     /// <summary>
     /// Values 0 through 6 line up with WeekDays. Day, Weekday and WeekendDay are placed after those
@@ -73,6 +96,7 @@ namespace GARRORIO.Common
         Third = 2,
         Fourth = 3,
         Last = 4,
+        Fifth = Last,
     }
     public enum InfoType
     {
@@ -102,6 +126,12 @@ namespace GARRORIO.Common
         Daily = 50,
         Hourly = 55,
         ByTheMinute = 60,
+        Global = DefaultLevel,
+        Montly = Monthly,
+        WeeklyDaysEvery = Weekly,
+        Week = Daily,
+        DayEvery = Hourly,
+        DayEveryHour = ByTheMinute,
     }
     public enum JobScheduleUpdateFrequency
     {
@@ -114,6 +144,10 @@ namespace GARRORIO.Common
     {
         v1 = 0,
         v2 = 1,
+        KontoplanVersion2007 = v1,
+        KontoplanVersion2008 = v2,
+        Version1 = v1,
+        Version2 = v2,
     }
     public enum LogSeverity
     {
@@ -137,6 +171,7 @@ namespace GARRORIO.Common
         BulkLogged = 0,
         Full = 1,
         Simple = 2,
+        BULK_LOGGED = BulkLogged,
     }
     public enum SQLDMORoleType
     {
@@ -160,6 +195,7 @@ namespace GARRORIO.Common
         CreateDatabase = 1,
         ReadDataFromAccountSource = 2,
         ListAccountSources = 3,
+        GetDatabaseInfo = 4,
     }
     public enum WeekDays
     {

@@ -140,7 +140,7 @@ namespace GARRORIO.Framework.Classes
                 string SQLScript;
                 SQLScript = Functions.ReadFileContent(SQLScriptFileInfo);
                 if (Message != null)
-                    Message(MessageType.DebugMessage, "[SQL:] (" + SQLScript + ")");
+                    Message((int)MessageType.DebugMessage, "[SQL:] (" + SQLScript + ")");
                 if (SQLScriptFileInfo.Extension.ToLower() == ".ldvsql")
                     SQLScript = Decode(SQLScript);
 
@@ -158,7 +158,7 @@ namespace GARRORIO.Framework.Classes
                 catch (Exception e)
                 {
                     if (Message != null)
-                        Message(MessageType.InfoMessage, "Kunne ikke køre SQL scriptet i filen '" + SQLScriptFileInfo.FullName + "'.");
+                        Message((int)MessageType.InfoMessage, "Kunne ikke køre SQL scriptet i filen '" + SQLScriptFileInfo.FullName + "'.");
                     throw new SQLException("Kunne ikke køre SQL scriptet i filen '" + SQLScriptFileInfo.FullName + "'.", e);
                 }
             }
@@ -170,7 +170,7 @@ namespace GARRORIO.Framework.Classes
         public void ExecutePluginConfigXMLFile(string xmlFileLocation, ExecutionMode executionMode, ISQLDatabase db)
         {
             if (Message != null)
-                Message(MessageType.InfoMessage, "XMLscript (" + executionMode.ToString() + " - " + db.DataWareHouseType.ToString() + "): " + xmlFileLocation);
+                Message((int)MessageType.InfoMessage, "XMLscript (" + executionMode.ToString() + " - " + db.DataWareHouseType.ToString() + "): " + xmlFileLocation);
             XmlDocument xmlDocument = new XmlDocument();
             try
             {
@@ -214,7 +214,7 @@ namespace GARRORIO.Framework.Classes
             {
                 string xmlFileName = sqlEnhed.SelectSingleNode("Sti").InnerText + "/" + sqlEnhed.SelectSingleNode("Fil").InnerText;
                 if (Message != null)
-                    Message(MessageType.ExtendedInfoMessage, "SQLscript: (" + xmlFileName + ")");
+                    Message((int)MessageType.ExtendedInfoMessage, "SQLscript: (" + xmlFileName + ")");
                 RunSQLScriptFile(db, xmlFileName);
             }
         }

@@ -8,6 +8,7 @@ namespace GARRORIO.Framework.Classes
 		#region Attributter
 		private Interface.ISQLServerInfo _sqlServer;
 		private string _databaseName;
+		private int _dataSetSourceID;
 		private string _dataSetSourceName;
 		private string _dataSetSourceVersion = "";
 		private Interface.IDataSourceSetDimensionInfo _DataSetSourceDimensionSet;
@@ -42,6 +43,11 @@ namespace GARRORIO.Framework.Classes
 		{
 			get {return _databaseName;}
 			set {_databaseName = value;}
+		}
+		public int DataSetSourceID
+		{
+			get {return _dataSetSourceID;}
+			set {_dataSetSourceID = value;}
 		}
 		public string DataSetSourceName
 		{

@@ -18,6 +18,10 @@ namespace GARRORIO.Framework.Common
         RunResult,
         WindowsUserList,
         EDVPluginList,
-        ReportPlugins
+        ReportPlugins,
+
+        ChosenPluginInfos = ChoosenPluginInfos,
+        ChosenDataSetSourcesInfos = ChosenAccountSourcesInfo,
+        GARRORIORunResult = RunResult
     }
 }

@@ -17,6 +17,7 @@ namespace GARRORIO.Framework.Interface
 		string SQLServerName { get; }
 		string DatabaseName { get; set; }
 
+		int DataSetSourceID { get; set; }
 		string DataSetSourceName { get; set; }
 		string DataSetSourceVersion { get; set; }
 

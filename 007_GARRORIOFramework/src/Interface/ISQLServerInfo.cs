@@ -12,5 +12,6 @@ namespace GARRORIO.Framework.Interface
         bool IntegratedSecurity { get; set; }
         string LoginName { get; set; }
         string LoginPassword { get; set; }
+        bool TrustServerCertificate { get; set; }
     }
 }

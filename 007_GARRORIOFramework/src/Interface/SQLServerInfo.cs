@@ -11,6 +11,7 @@ namespace GARRORIO.Framework.Interface
         private bool _blnIntegratedSecurity;
         private string _strLoginName;
         private string _strLoginPassword;
+        private bool _blnTrustServerCertificate;
         #endregion
 
         public SQLServerInfo()
@@ -55,6 +56,11 @@ namespace GARRORIO.Framework.Interface
         {
             get { return _strLoginPassword; }
             set { _strLoginPassword = value; }
+        }
+        public bool TrustServerCertificate
+        {
+            get { return _blnTrustServerCertificate; }
+            set { _blnTrustServerCertificate = value; }
         }
         #endregion
         public override string ToString()

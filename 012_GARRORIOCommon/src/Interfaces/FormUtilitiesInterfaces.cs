@@ -14,7 +14,7 @@ namespace GARRORIO.Common.Interfaces
     }
     public interface IMessageForm
     {
-        GARRORIO.Common.DialogManagerService.DialogMessage DialogMessage { get; }
+        GARRORIO.Common.DialogMessage DialogMessage { get; }
         Control MessagePanel { get; }
     }
     public interface IWorker

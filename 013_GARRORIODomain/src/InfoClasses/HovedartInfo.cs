@@ -3,7 +3,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using GARRORIO.Common;
 using GARRORIO.Interfaces.Info;
-using GARRORIO.Common.Util;
 
 namespace GARRORIO.Domain.InfoClasses
 {

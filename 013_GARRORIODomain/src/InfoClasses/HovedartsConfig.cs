@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using GARRORIO.Common;
 using GARRORIO.Interfaces.Info; 
-using GARRORIO.Common.Util;
 using System.Collections;
 using GARRORIO.Framework;
 

@@ -149,6 +149,8 @@ namespace GARRORIO.Common
         //Dafault fil værdier
         public const string DEFAULT_DATABASE_DATA_FILE_EXT = ".mdf";
         public const string DEFAULT_DATABASE_LOG_FILE_EXT = ".ldf";
+        public const string DATABASE_DATAFILE_EXTENSION = DEFAULT_DATABASE_DATA_FILE_EXT;
+        public const string DATABASE_LOGFILE_EXTENSION = DEFAULT_DATABASE_LOG_FILE_EXT;
         /// <summary>
         /// The postfix and the extension are kept separate. Code that builds a file name joins the
         /// two in that order.
@@ -345,6 +347,14 @@ namespace GARRORIO.Common
         public static string SQL_SYSTEM_PATH_EXITS { get { return WizardSQL.GetSQLStatement("SQL_SYSTEM_PATH_EXITS"); } }
         public static string SQL_FIX_MISSING_UNSELECTED_SSRS_INFO { get { return WizardSQL.GetSQLStatement("SQL_FIX_MISSING_UNSELECTED_SSRS_INFO"); } }
         public static string SQL_DM_HENT_MAX_REPORT_VERSION { get { return WizardSQL.GetSQLStatement("SQL_DM_HENT_MAX_REPORT_VERSION"); } }
+        public static string SQL_HENT_JOB_SCHEDULE_INFO { get { return WizardSQL.GetSQLStatement("SQL_HENT_JOB_SCHEDULE_INFO"); } }
+        public static string SQL_ENABLE_JOBSCHEDULE { get { return WizardSQL.GetSQLStatement("SQL_ENABLE_JOBSCHEDULE"); } }
+        public static string SQL_GEM_FRONT_END_SERVER { get { return WizardSQL.GetSQLStatement("SQL_GEM_FRONT_END_SERVER"); } }
+        public static string SQL_GEM_SSRS_SERVER { get { return WizardSQL.GetSQLStatement("SQL_GEM_SSRS_SERVER"); } }
+        public static string SQL_GEM_SSAS_CUBE { get { return WizardSQL.GetSQLStatement("SQL_GEM_SSAS_CUBE"); } }
+        public static string SQL_OPDATER_SSRS_DYNAMISKE_DIMENSIONER { get { return WizardSQL.GetSQLStatement("SQL_OPDATER_SSRS_DYNAMISKE_DIMENSIONER"); } }
+        public static string SQL_OPDATER_SSAS_DYNAMISKE_DIMENSIONER { get { return WizardSQL.GetSQLStatement("SQL_OPDATER_SSAS_DYNAMISKE_DIMENSIONER"); } }
+        public static string SQL_DM_GEM_DYNAMISKE_DIMENSIONER { get { return WizardSQL.GetSQLStatement("SQL_DM_GEM_DYNAMISKE_DIMENSIONER"); } }
 
         // Kolonne navne
         public const string COLUMN_NAME_USER_LOGIN = "Login";

@@ -40,8 +40,8 @@ namespace GARRORIO.Domain.InfoClasses
 			_recursiveTriggers = false;
 			_ownershipChanging = false;
 			_quotedIdentifiers = false;
-			_recoveryModel = Common.Recoverymodel.Full;
-			_compatibilityLevel = Common.Compatibilitylevel.Version80;
+			_recoveryModel = GARRORIO.Common.Recoverymodel.Full;
+			_compatibilityLevel = GARRORIO.Common.Compatibilitylevel.Version80;
 			_trustWorthy = true;
 		}
 

@@ -1,7 +1,6 @@
 using System;
 using GARRORIO.Interfaces;
 using GARRORIO.Framework;
-using GARRORIO.Common.Util;
 using GARRORIO.Common;
 
 namespace GARRORIO.Common.Domain

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using GARRORIO.Framework.Interface;
 using GARRORIO.Common;
-using GARRORIO.Common.Util;
 using GARRORIO.Framework.Common;
 namespace GARRORIO.Framework.Classes
 
