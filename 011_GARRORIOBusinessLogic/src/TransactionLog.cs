@@ -2,7 +2,6 @@ using GARRORIO.Interfaces;
 using GARRORIO.DataAccess.Common;
 
 using GARRORIO.Domain;
-using GARRORIO.Common.Interface;
 using GARRORIO.Common;
 using GARRORIO.Common.Domain;
 

@@ -165,6 +165,14 @@ namespace GARRORIO.Common
         TALRENIX = 4,
         Function = 5,
         InternalEnd = 6,
+        DataWareHouse = 7,
+        OEG = ThirdParty,
+        SingleAssemblyPlugin = ThirdParty,
+        ThirdPartyDataSource = ThirdParty,
+        SQLScript = ThirdParty_SQL,
+        SQLSingleModulePlugin = ThirdParty_SQL,
+        ThirdPartyModules = ThirdParty_SQL,
+        Functionality = Function,
     }
     public enum Recoverymodel
     {

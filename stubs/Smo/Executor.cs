@@ -138,7 +138,7 @@ namespace Microsoft.SqlServer.Management.Smo
                     }
                     else
                     {
-                        _connection.Settings[second] = string.Join(" ", t.Skip(2).Select(x => x.Value));
+                        _connection.Set(second, string.Join(" ", t.Skip(2).Select(x => x.Value)));
                     }
                     return;
                 case "DECLARE":
@@ -240,11 +240,18 @@ namespace Microsoft.SqlServer.Management.Smo
                 {
                     name = "Column" + (i + 1);
                 }
-                table.Columns.Add(name, types.Count == 1 ? types[0] : typeof(object));
+                Type numeric = new[] { typeof(decimal), typeof(double), typeof(long), typeof(int) }.FirstOrDefault(types.Contains);
+                bool allNumeric = types.Count > 1 && types.All(x => x == typeof(decimal) || x == typeof(double) || x == typeof(long) || x == typeof(int));
+                table.Columns.Add(name, types.Count == 1 ? types[0] : allNumeric ? numeric : typeof(object));
             }
             foreach (object[] row in rows)
             {
-                table.Rows.Add(row);
+                DataRow dataRow = table.NewRow();
+                for (int i = 0; i < count; i++)
+                {
+                    dataRow[i] = row[i] == DBNull.Value || table.Columns[i].DataType == typeof(object) ? row[i] : Convert.ChangeType(row[i], table.Columns[i].DataType, System.Globalization.CultureInfo.InvariantCulture);
+                }
+                table.Rows.Add(dataRow);
             }
             return table;
         }

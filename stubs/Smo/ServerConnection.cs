@@ -157,15 +157,36 @@ namespace Microsoft.SqlServer.Management.Common
             {
                 throw new InvalidOperationException("Database '" + database + "' does not exist. Make sure that the name is entered correctly.");
             }
-            connection = new SqliteConnection("Data Source=" + path + ";Default Timeout=30");
+            connection = new SqliteConnection("Data Source=" + path);
             connection.Open();
-            Exec(connection, "PRAGMA foreign_keys=ON");
+            Exec(connection, "PRAGMA foreign_keys=ON; PRAGMA busy_timeout=" + LockTimeout);
             if (_tranCount > 0)
             {
                 Exec(connection, "BEGIN");
             }
             _open[database] = connection;
             return connection;
+        }
+
+        /// <summary>Milliseconds a statement waits for a locked database: SET LOCK_TIMEOUT, else 10 s.</summary>
+        private int LockTimeout
+        {
+            get
+            {
+                string setting;
+                int timeout;
+                return Settings.TryGetValue("LOCK_TIMEOUT", out setting) && int.TryParse(setting, out timeout) && timeout >= 0 ? timeout : 10000;
+            }
+        }
+
+        /// <summary>Keeps a SET option; LOCK_TIMEOUT applies to the open SQLite connections at once.</summary>
+        internal void Set(string option, string value)
+        {
+            Settings[option] = value;
+            foreach (SqliteConnection connection in _open.Values)
+            {
+                Exec(connection, "PRAGMA busy_timeout=" + LockTimeout);
+            }
         }
 
         /// <summary>Ends the use of a database (before it is dropped).</summary>

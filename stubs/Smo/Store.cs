@@ -120,6 +120,7 @@ namespace Microsoft.SqlServer.Management.Smo
             {
                 names.Add(Decode(Path.GetFileName(file).Substring(0, Path.GetFileName(file).Length - DatabaseExtension.Length)));
             }
+            names.Sort(StringComparer.OrdinalIgnoreCase);
             return names;
         }
 

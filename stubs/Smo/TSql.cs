@@ -350,6 +350,7 @@ namespace Microsoft.SqlServer.Management.Smo
                         || (firstWord == "UPDATE" && token.Is("SET"))
                         || (firstWord == "ALTER" && token.Is("SET", "DROP"))
                         || (token.Is("DELETE", "UPDATE") && previous != null && previous.Is("ON"))
+                        || (token.Is("ROLLBACK") && previous != null && previous.Is("WITH"))
                         || ((firstWord == "GRANT" || firstWord == "DENY" || firstWord == "REVOKE") && !grantTarget)
                         || (token.Is("SET") && previous != null && previous.Is("ON", "DELETE", "UPDATE"))
                         || allowOne;

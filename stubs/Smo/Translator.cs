@@ -1,7 +1,7 @@
 // Stand-in for SQL Server / SMO (not Microsoft's library), written for this project: turns the
 // T-SQL forms the project uses into SQLite's: [names], db.dbo.name (another database ATTACHed),
-// N'...', TOP n, ISNULL, LEN, GETDATE(), NEWID(), SCOPE_IDENTITY(), @@ variables, string "+",
-// IDENTITY columns and CREATE TABLE / INDEX noise; OBJECT_ID, HAS_DBACCESS, SERVERPROPERTY, DB_NAME
+// #temp tables, N'...', TOP n, ISNULL, LEN, CONVERT, GETDATE(), NEWID(), SCOPE_IDENTITY(), @@ variables,
+// string "+", IDENTITY columns and CREATE TABLE / INDEX noise; OBJECT_ID, HAS_DBACCESS, SERVERPROPERTY, DB_NAME
 // and OBJECTPROPERTY are answered from the stand-in's state, sysobjects / sysdatabases /
 // syscurconfigs / sys.databases / sys.configurations are filled as temporary tables.
 using System;
@@ -147,6 +147,15 @@ namespace Microsoft.SqlServer.Management.Smo
                         return Literal(Function(word, arguments));
                     }
                     break;
+                case "CONVERT":
+                    if (call)
+                    {
+                        int close = Closing(t, i + 1);
+                        List<List<Token>> items = Split(t, i + 2, close);
+                        i = close;
+                        return "CAST(" + TranslateInto(items[1], result) + " AS " + TranslateInto(items[0], result) + ")";
+                    }
+                    break;
                 case "OBJECTPROPERTY":
                     if (call)
                     {
@@ -253,6 +262,10 @@ namespace Microsoft.SqlServer.Management.Smo
             if (n == 3)
             {
                 return string.Equals(database, _database, StringComparison.OrdinalIgnoreCase) ? Emit(parts[2]) : Quote(Attach(database)) + "." + Emit(parts[2]);
+            }
+            if (n == 1 && parts[0].Value.StartsWith("#", StringComparison.Ordinal))
+            {
+                return "temp." + Quote(parts[0].Value);
             }
             if (n == 2 && string.Equals(schema, "dbo", StringComparison.OrdinalIgnoreCase))
             {
@@ -485,8 +498,8 @@ namespace Microsoft.SqlServer.Management.Smo
             string columns;
             if (view == "sysobjects")
             {
-                columns = "id INTEGER, name TEXT, xtype TEXT, type TEXT, uid INTEGER, parent_obj INTEGER";
-                rows.AddRange(Objects(database).Select(o => new object[] { ObjectId(database, o.Key), o.Key, o.Value, o.Value, 1, 0 }));
+                columns = "id INTEGER, object_id INTEGER, name TEXT, xtype TEXT, type TEXT, uid INTEGER, parent_obj INTEGER";
+                rows.AddRange(Objects(database).Select(o => new object[] { ObjectId(database, o.Key), ObjectId(database, o.Key), o.Key, o.Value, o.Value, 1, 0 }));
             }
             else if (view == "sysdatabases")
             {

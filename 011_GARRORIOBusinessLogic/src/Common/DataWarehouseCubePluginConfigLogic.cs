@@ -3,7 +3,6 @@ using GARRORIO.Interfaces.BusinessLogic;
 using GARRORIO.Interfaces.DataAccess;
 using GARRORIO.Interfaces.DBHelper;
 using GARRORIO.Framework.Interface;
-using GARRORIO.Common.Interface;
 using GARRORIO.Interface.Common;
 
 namespace GARRORIO.BusinessLogic.Common

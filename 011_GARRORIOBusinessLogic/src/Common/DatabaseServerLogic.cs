@@ -166,7 +166,7 @@ namespace GARRORIO.BusinessLogic.Common
         public bool ValidateUserRolePermissions(GARRORIO.Framework.Interface.ISQLServer server, ValidateUserRoleTasks userRoleTask)
         {
             bool permitted = true;
-            ISQLServerDatabase databaseMaster = server.DatabaseMaster;
+            ISQLDatabase databaseMaster = server.DatabaseMaster;
             if (ValidateUserRolePermissions(server, "sysadmin") == false)
                 permitted = false;
 

@@ -5,7 +5,6 @@ using GARRORIO.Interfaces.DataAccess;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Framework;
 using GARRORIO.Interfaces;
-using GARRORIO.Framework.MessageHandler;
 
 namespace GARRORIO.BusinessLogic.Plugin
 {

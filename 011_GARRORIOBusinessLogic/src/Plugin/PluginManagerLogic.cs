@@ -5,7 +5,6 @@ using GARRORIO.Interfaces.DataAccess;
 using System.Collections;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Framework.Interface;
-using GARRORIO.Framework.MessageHandler;
 
 using GARRORIO.ServiceFacade;
 using GARRORIO.DataAccess.Plugin;
@@ -13,8 +12,6 @@ using GARRORIO.Common;
 using GARRORIO.Interfaces;
 using GARRORIO.Domain;
 using GARRORIO.Common.Exceptions;
-using GARRORIO.Common.Interface;
-using GARRORIO.IxraVia;
 using GARRORIO.TALRENIXPlugin.SQLScript;
 using GARRORIO.Interfaces.DBHelper;
 using GARRORIO.Domain.DBHelper;

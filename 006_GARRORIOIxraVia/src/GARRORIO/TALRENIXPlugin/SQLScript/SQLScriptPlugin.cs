@@ -28,6 +28,16 @@ namespace GARRORIO.TALRENIXPlugin.SQLScript
             this._postProcessResult = new GARRORIOPluginPostProcessResult();
         }
 
+        /// <summary>
+        /// The plugin has no dialogs and sends no messages, so it keeps no plugin manager.
+        /// </summary>
+        public void SetPluginManager(IWizardPluginManager pluginManager) { }
+
+        /// <summary>
+        /// A SQL script has no saved configuration to load.
+        /// </summary>
+        public void LoadConfiguration(IWizardPluginManager pluginManager, IStateController stateController) { }
+
         public GARRORIOPluginInfo PluginInfo { get => _pluginInfo; set => _pluginInfo = value; }
 
         /// <summary>
