@@ -206,6 +206,7 @@ namespace Microsoft.SqlServer.Management.Smo
         {
             using (SqliteCommand command = new SqliteCommand(translation.Sql, Connection))
             {
+                command.CommandTimeout = _connection.LockTimeoutSeconds;
                 foreach (KeyValuePair<string, object> parameter in translation.Parameters)
                 {
                     command.Parameters.Add(new SqliteParameter(parameter.Key, parameter.Value ?? DBNull.Value));

@@ -179,6 +179,12 @@ namespace Microsoft.SqlServer.Management.Common
             }
         }
 
+        /// <summary>The lock timeout in whole seconds (at least 1), for SQLite commands.</summary>
+        internal int LockTimeoutSeconds
+        {
+            get { return Math.Max(1, (LockTimeout + 999) / 1000); }
+        }
+
         /// <summary>Keeps a SET option; LOCK_TIMEOUT applies to the open SQLite connections at once.</summary>
         internal void Set(string option, string value)
         {

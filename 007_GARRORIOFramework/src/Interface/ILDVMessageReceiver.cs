@@ -20,7 +20,10 @@ namespace GARRORIO.Framework.Interface
 		Full,
         SSRS,
         SSAS,
-        Security
+        Security,
+        Manual,
+        Default,
+        Initial = Default
 	}
 
 }
