@@ -20,7 +20,6 @@ namespace GARRORIO.Wizard
 	using GARRORIO.Domain.StateController;
 	using GARRORIO.Domain.InfoClasses;
 	using GARRORIO.Domain.InfoClasses.JobSchedule;
-	using GARRORIO.Framework.Interface.ConfigurationRenderer;
 	using GARRORIO.Common.Automation;
 
 	/// <summary>
@@ -222,6 +221,39 @@ namespace GARRORIO.Wizard
 		}
 
 		/// <summary>
+		/// Finder guidens plugins: den interne startplugin, TALRENIX-plugins (fra setup-mappen),
+		/// plugins fra pluginmappen ordnet efter deres afhængigheder og den interne slutplugin.
+		/// </summary>
+		public void InitializePlugins()
+		{
+			IPluginManagerLogic pluginManagerLogic = ServiceLocator.PluginManagerLogic();
+			_plugins = new ArrayList();
+			_plugins.Add(pluginManagerLogic.InitializeInternalStartPlugin(_stateController.State));
+			_plugins.AddRange(pluginManagerLogic.InitializeFolderPlugins(
+				pluginManagerLogic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName), _stateController.State));
+			_plugins.Add(pluginManagerLogic.InitializeInternalEndPlugin(_stateController.State));
+			// TALRENIX-plugins indsættes lige efter startpluginen og får pluginmanageren dér.
+			ResetIxraViaToInitState();
+			foreach (ILDVPlugin plugin in _plugins)
+			{
+				if (plugin is IPluginInternal)
+					((IPluginInternal)plugin).SetPluginManager(this);
+				else if (plugin is ILDVStatePlugin)
+					((ILDVStatePlugin)plugin).SetPluginManager(this);
+			}
+		}
+
+		public void SavePersistObject(object persistObject)
+		{
+			_persistObject = persistObject;
+		}
+
+		public object GetPersistObject()
+		{
+			return _persistObject;
+		}
+
+		/// <summary>
 		/// Initaliserer pluginmanageren så den er klar til at vise den første plugin.
 		/// </summary>
 		public void Renderplugins()
@@ -315,7 +347,7 @@ namespace GARRORIO.Wizard
 			{
 				plugin = ChosenPlugins[pluginIndex] as ILDVPlugin;
 				pluginIndex++;
-				PostProcessNext(this as GARRORIO.Common.Interfaces.IMessageForm);
+				PostProcessNext(this);
 			}
 
 		}
@@ -585,7 +617,7 @@ namespace GARRORIO.Wizard
 				}
 				CleanState();
 				// Find de valgte plugins i state'en
-				SQLServer master = ServiceLocator.DatabaseServerHelper()
+				ISQLServer master = ServiceLocator.DatabaseServerHelper()
 					.GetSQLServer(_stateController.DataWarehouseInfo.ServerInfo, true);
 				// Each row value is a Hashtable with a "Plugin" column; repeated plugin names are
 				// collapsed below.
@@ -642,7 +674,7 @@ namespace GARRORIO.Wizard
 				ArrayList alreadyUsedPlugins = new ArrayList();
 				if (warehouseInfo != null && !warehouseInfo.CreateNewEDV)
 				{
-					SQLServer master = ServiceLocator.DatabaseServerHelper()
+					ISQLServer master = ServiceLocator.DatabaseServerHelper()
 						.GetSQLServer(_stateController.DataWarehouseInfo.ServerInfo, true);
 					Hashtable plugins = master.DatabaseMaster.ExecuteWithResults("use " + QuoteDatabaseName(_stateController.DataWarehouseInfo.DataWarehouseEDVName) + ";" + Const.SQL_SYSTEM_HENTDATABASEINFO);
 
@@ -1456,6 +1488,7 @@ namespace GARRORIO.Wizard
 		private PluginMode _pluginMode;
 		private bool _pluginModeVisible;
 		private Arguments _arguments;
+		private object _persistObject;
 
 		private void cbxExecutionMode_SelectedIndexChanged(object sender, EventArgs e)
 		{

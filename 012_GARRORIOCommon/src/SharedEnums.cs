@@ -71,6 +71,8 @@ namespace GARRORIO.Common
         SqlUser = SQL,
         Database = SQL,
         Group = WindowsGroup,
+        WindowsUsergroup = WindowsGroup,
+        WindowsGruppe = WindowsGroup,
     }
     /// <summary>
     /// Values 0 through 6 line up with WeekDays. Day, Weekday and WeekendDay are placed after those
@@ -107,11 +109,19 @@ namespace GARRORIO.Common
         Server = 4,
         Database = 5,
         Dataset = 6,
+        SubHeading1 = Date,
+        SubHeading2 = Version,
+        SubHeading3 = Plugin,
+        Info = Module,
+        Info1 = Server,
+        Info2 = Database,
+        Info3 = Dataset,
     }
     public enum JobScheduleDailyUpdateFrequency
     {
         Minute = 0,
         Hour = 1,
+        Hourly = Hour,
     }
     /// <summary>
     /// The values are spaced apart rather than sequential, so they can be compared by ordering. New
@@ -192,6 +202,10 @@ namespace GARRORIO.Common
         Begin = 0,
         Commit = 1,
         Rollback = 2,
+        Resume = Begin,
+        ApplyChanges = Commit,
+        ROLLBACK = Rollback,
+        Cancel = Rollback,
     }
     public enum TransactionLogMessage
     {
@@ -204,6 +218,8 @@ namespace GARRORIO.Common
         ReadDataFromAccountSource = 2,
         ListAccountSources = 3,
         GetDatabaseInfo = 4,
+        UpdateDataWarehouse = ModifyDatabase,
+        CreateDataWarehouse = CreateDatabase,
     }
     public enum WeekDays
     {
@@ -214,5 +230,12 @@ namespace GARRORIO.Common
         Friday = 4,
         Saturday = 5,
         Sunday = 6,
+        Mandag = Monday,
+        Tirsdag = Tuesday,
+        Onsdag = Wednesday,
+        Torsdag = Thursday,
+        Fredag = Friday,
+        Lørdag = Saturday,
+        Søndag = Sunday,
     }
 }

@@ -8,8 +8,6 @@ using GARRORIO.Common;
 using GARRORIO.Domain;
 using GARRORIO.Domain.Common;
 using GARRORIO.Framework.Classes;
-using GARRORIO.Framework.Controls;
-using GARRORIO.Framework.Controls.GARRORIO.Framework.Controls;
 using GARRORIO.Framework.Interface;
 using GARRORIO.InternalPlugins.Common;
 using GARRORIO.ServiceFacade;

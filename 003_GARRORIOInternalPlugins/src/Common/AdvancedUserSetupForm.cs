@@ -5,8 +5,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using GARRORIO.Common;
-using GARRORIO.Framework.Controls;
-using GARRORIO.Framework.Controls.GARRORIO.Framework.Controls;
 using GARRORIO.Framework.Interface;
 using GARRORIO.ServiceFacade;
 

@@ -4,7 +4,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 using GARRORIO.Framework.Interface;
-using GARRORIO.Framework.Abstract.AbstractObject;
 using GARRORIO.Interface.Common;
 using System.Data;
 using GARRORIO.ServiceFacade;

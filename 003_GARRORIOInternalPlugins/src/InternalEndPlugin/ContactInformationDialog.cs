@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 
 namespace GARRORIO.InternalPlugins.InternalEndPlugin
 {
-    public partial class ContactInformationDialog : GARRORIOBaseControl, ILDVDialog
+    public partial class ContactInformationDialog : GARRORIOBaseDialog, ILDVDialog
     {
         #region Private variables
 

@@ -12,14 +12,13 @@ using GARRORIO.Framework.Interface;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Interface.Common;
 
-using GARRORIO.Common.Enum;
 using GARRORIO.Common;
 
 using GARRORIO.ServiceFacade;
 
 namespace GARRORIO.InternalPlugins.InternalEndPlugin
 {
-	public partial class DimensionMappingDialog : GARRORIOBaseControl, ILDVDialog
+	public partial class DimensionMappingDialog : GARRORIOBaseDialog, ILDVDialog
 	{		
         #region ILDVDialog Implementation
 
@@ -66,7 +65,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
                 bool lAllOk = (mDataSet.Tables[cDataTableName].Rows.Count == mNewNames.Keys.Count);
 
                 if (!lAllOk) {
-                    Common.Functions.ShowMessageBox(this, "Nogle kildenavne mangler at blive navngivet", "Mapning af kildenavne er ikke godkendt", MessageBoxIcon.Warning);
+                    GARRORIO.Common.Functions.ShowMessageBox(this, "Nogle kildenavne mangler at blive navngivet", "Mapning af kildenavne er ikke godkendt", MessageBoxIcon.Warning);
                 }
                 return lAllOk;
             }

@@ -16,7 +16,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
     /// Wizard page that runs the final processing of the chosen plugins on load, showing progress,
     /// a status line and an event tree whose selected entry is shown in full below it.
     /// </summary>
-    public class InstallModulesDialog : GARRORIOBaseControl, ILDVDialog, IDialogInternal
+    public class InstallModulesDialog : GARRORIOBaseDialog, ILDVDialog, IDialogInternal
     {
         private IWizardPluginManager _pluginManager;
         private System.Windows.Forms.ProgressBar progressBar;

@@ -12,7 +12,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
     /// Wizard page that reports the outcome of the run, reading the result and schedule from the
     /// state controller when it loads.
     /// </summary>
-    public class InstallationStatusDialog : GARRORIOBaseControl, ILDVDialog
+    public class InstallationStatusDialog : GARRORIOBaseDialog, ILDVDialog
     {
         private System.Windows.Forms.Label label_Heading;
         private System.Windows.Forms.Label lblStatusText;

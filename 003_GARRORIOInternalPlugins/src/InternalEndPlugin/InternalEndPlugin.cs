@@ -260,6 +260,12 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 
         #region ILDVPlugin Members
 
+        public GARRORIOPluginInfo PluginInfoCopyFromState
+        {
+            // This plugin's entry in the state, found by IdentityName.
+            get { return (GARRORIOPluginInfo)_stateController.ChosenPluginInfos.GetSpecificPluginInfo(PluginInfo.IdentityName); }
+        }
+
         public GARRORIOPluginInfo PluginInfo
 		{
 			get
@@ -568,7 +574,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 				}
 				catch (Exception ex)
 				{
-					Common.ExceptionLogging.Log(ex);
+					GARRORIO.Common.ExceptionLogging.Log(ex);
 					PluginManager_PluginMessage(3, ex.Message);
 					SQLServer.RollbackTransaction(Transaction);
 					
@@ -621,7 +627,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 				}
 				catch (Exception ex)
 				{
-					Common.ExceptionLogging.Log(ex);
+					GARRORIO.Common.ExceptionLogging.Log(ex);
 					PluginManager_PluginMessage(3, ex.Message);
 					SQLServer.RollbackTransaction(Transaction);
 				}
@@ -672,7 +678,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
                         else
                         {
                             this._pluginManager.SendMessage(1, "Forsøg på afvikling af ETL job fejlede, da SQLAgent ikke kunne startes. SQLAgenten havde state:" + ((Hashtable)result[0])["state"].ToString());
-                            Common.ExceptionLogging.Log("Forsøg på afvikling af ETL job fejlede, da SQLAgent ikke kunne startes. SQLAgenten havde state:" + ((Hashtable)result[0])["state"].ToString());
+                            GARRORIO.Common.ExceptionLogging.Log("Forsøg på afvikling af ETL job fejlede, da SQLAgent ikke kunne startes. SQLAgenten havde state:" + ((Hashtable)result[0])["state"].ToString());
                         }
 
                     }
@@ -680,7 +686,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 					{
 						this._pluginManager.SendMessage(1, "Forsøg på afvikling af ETL job fejlede, kører SQLserver agenten?");
 						this._pluginManager.SendMessage(2, "Logger fejl:" + ex.Message);
-						Common.ExceptionLogging.Log(ex.Message);
+						GARRORIO.Common.ExceptionLogging.Log(ex.Message);
 					}
 
 				

@@ -19,7 +19,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 	/// slots of the shared state controller. The frequency-specific editor (once, daily, weekly,
 	/// monthly) is a child control swapped into pnlOccursFrequency.
 	/// </summary>
-	public class ScheduleDatawarehouseUpdateDialog: GARRORIOBaseControl, GARRORIO.Framework.Interface.ILDVDialog
+	public class ScheduleDatawarehouseUpdateDialog: GARRORIOBaseDialog, GARRORIO.Framework.Interface.ILDVDialog
 	{
 		private Label label_Heading;
 		private Label label_Explanation;

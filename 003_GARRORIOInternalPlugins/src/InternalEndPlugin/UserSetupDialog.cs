@@ -20,7 +20,7 @@ using GARRORIO.ServiceFacade;
 
 namespace GARRORIO.InternalPlugins.InternalEndPlugin
 {
-    public class UserSetupDialog : GARRORIOBaseControl, ILDVDialog
+    public class UserSetupDialog : GARRORIOBaseDialog, ILDVDialog
     {
         private IList _lstChosenWindowsUsers;
         private IList _lstCachedUsersAndGroups = new ArrayList();

@@ -16,13 +16,11 @@ using GARRORIO.Framework;
 using GARRORIO.Interfaces.BusinessLogic;
 using GARRORIO.ServiceFacade;
 using Tulpep.ActiveDirectoryObjectPicker;
-using GARRORIO.Domain.ManagementInfoClasses;
-using GARRORIO.Interfaces.DB_Interface;
 using GARRORIO.InternalPlugins.Common;
 
 namespace GARRORIO.InternalPlugins.InternalEndPlugin
 {
-	public class UserSetupDialog_new : GARRORIOBaseControl, ILDVDialog
+	public class UserSetupDialog_new : GARRORIOBaseDialog, ILDVDialog
 	{
 		/// <summary>
 		/// The order of these members is the column order of _tblChosenUsers. Rows are read by

@@ -24,7 +24,7 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
 	/// <summary>
 	/// Summary description for ChooseDataWarehouse.
 	/// </summary>
-	public class ChooseDataWarehouseDialog : GARRORIOBaseControl, ILDVDialog, IDialogInternal
+	public class ChooseDataWarehouseDialog : GARRORIOBaseDialog, ILDVDialog, IDialogInternal
 	{
 		private IDataWarehouseInfo dataWarehouseInfo;
 
@@ -64,6 +64,14 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
 			InitializeComponent();
 			this.stateController = stateController;
 			dataWarehouseInfo = null;
+		}
+
+		public GARRORIODialogInfo GARRORIODialogInfo
+		{
+			get
+			{
+				return new GARRORIODialogInfo("Vælg datavarehus");
+			}
 		}
 
 		protected override void Dispose(bool disposing)
@@ -889,11 +897,11 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
 				// allowNormalUpdates is true only when the version matches and the block flag is
 				// set while the plugin runs in Default mode; such rows get "Nej" and are never
 				// added to the list.
-				bool allowNormalUpdates = hardVersionAndHotFixVersion.StartsWith(hardVersion) && (runWizardBlocked && pluginManager.PluginMode == GARRORIOPluginMode.Default);
+				bool allowNormalUpdates = hardVersionAndHotFixVersion.StartsWith(hardVersion) && (runWizardBlocked && pluginManager.PluginMode == PluginMode.Default);
 				// allowVersionOneUpdates is true when the version matches and either the block
 				// flag is clear or the plugin is not in Default mode, so a non-default mode
 				// ignores the block flag.
-				bool allowVersionOneUpdates = hardVersionAndHotFixVersion.StartsWith(hardVersion) && (!runWizardBlocked || pluginManager.PluginMode != GARRORIOPluginMode.Default);
+				bool allowVersionOneUpdates = hardVersionAndHotFixVersion.StartsWith(hardVersion) && (!runWizardBlocked || pluginManager.PluginMode != PluginMode.Default);
 				string unsupportVersion = System.Configuration.ConfigurationManager.AppSettings.Get("UnsupportVersion");
 
 				if (allowNormalUpdates)

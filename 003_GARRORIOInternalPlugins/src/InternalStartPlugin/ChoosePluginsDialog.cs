@@ -16,7 +16,7 @@ using GARRORIO.ServiceFacade;
 
 namespace GARRORIO.InternalPlugins.InternalStartPlugin
 {
-    public class ChoosePluginsDialog : GARRORIOBaseControl, ILDVDialog, IDialogInternal
+    public class ChoosePluginsDialog : GARRORIOBaseDialog, ILDVDialog, IDialogInternal
     {
         private Label label_Heading;
         private Label label_Explanation;

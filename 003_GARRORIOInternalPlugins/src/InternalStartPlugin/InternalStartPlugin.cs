@@ -3,16 +3,12 @@ using System.Collections;
 using System.Windows.Forms;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Framework.Interface;
-using GARRORIO.Framework.UIDialog;
 using GARRORIO.Interface.Common;
 using GARRORIO.Interfaces.BusinessLogic;
-using GARRORIO.Interfaces.Domain;
-using GARRORIO.Interfaces.Entity;
 using GARRORIO.Interfaces.Plugin;
 using GARRORIO.Common;
 using GARRORIO.Common.Exceptions;
 using GARRORIO.ServiceFacade;
-using ActiveDirectoryObjectPicker;
 using GARRORIO.Framework.Common;
 using GARRORIO.Domain.StateController;
 
@@ -129,14 +125,14 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
         //############################################################################################################
         public GARRORIOPluginPostProcessResult PostProcess()
         {
-            _pluginManager.SendMessage((int)xMessageLevel.Info, _pluginInfo.DisplayName + "::Postprocess " + DateTime.Now.ToString());
+            _pluginManager.SendMessage((int)MessageType.Info, _pluginInfo.DisplayName + "::Postprocess " + DateTime.Now.ToString());
             IDatabaseServerLogic Logic = ServiceLocator.DatabaseServerLogicInternal();
             IDataWarehouseConfigLogic pluginLogic = ServiceLocator.DataWarehouseInternalPluginConfigLogic();
             try
             {
                 if (_stateController.DataWarehouseInfo.CreateNewEDV)
                 {
-                    _pluginManager.SendMessage((int)xMessageLevel.Info, "Opretter EDV:" + _stateController.DataWarehouseInfo.DataWarehouseEDVName);
+                    _pluginManager.SendMessage((int)MessageType.Info, "Opretter EDV:" + _stateController.DataWarehouseInfo.DataWarehouseEDVName);
                     try
                     {
                         Logic.CreateDatabase(_stateController.DataWarehouseInfo.CreateEDVInfo, _stateController.SQLServerInfo);
@@ -153,7 +149,7 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
                         if (inner.Message.IndexOf("MODIFY FILE encountered operating system error 112") > -1)//disk full
                         {
                             ExceptionLogging.Log(e);
-                            _pluginManager.SendMessage((int)xMessageLevel.Error, "Der opstod en fejl under oprettelse af EDV databasen " + _stateController.DataWarehouseInfo.DataWarehouseEDVName + ", dette skyldes manglende diskplads.");
+                            _pluginManager.SendMessage((int)MessageType.Error, "Der opstod en fejl under oprettelse af EDV databasen " + _stateController.DataWarehouseInfo.DataWarehouseEDVName + ", dette skyldes manglende diskplads.");
                         }
                         throw e;
                     }
@@ -161,7 +157,7 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
 
                 if (_stateController.DataWarehouseInfo.CreateNewDatamart)
                 {
-                    _pluginManager.SendMessage((int)xMessageLevel.Info, "Opretter Datamart:" + _stateController.DataWarehouseInfo.DataWarehouseDMName);
+                    _pluginManager.SendMessage((int)MessageType.Info, "Opretter Datamart:" + _stateController.DataWarehouseInfo.DataWarehouseDMName);
                     try
                     {
                         Logic.CreateDatabase(_stateController.DataWarehouseInfo.CreateDatamartInfo, _stateController.SQLServerInfo);
@@ -181,7 +177,7 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
                         if (inner.Message.IndexOf("MODIFY FILE encountered operating system error 112") > -1)//disk full
                         {
                             ExceptionLogging.Log(e);
-                            _pluginManager.SendMessage((int)xMessageLevel.Error, "Der opstod en fejl under oprettelse af Datamart databasen " + _stateController.DataWarehouseInfo.DataWarehouseDMName + ", dette skyldes manglende diskplads.");		
+                            _pluginManager.SendMessage((int)MessageType.Error, "Der opstod en fejl under oprettelse af Datamart databasen " + _stateController.DataWarehouseInfo.DataWarehouseDMName + ", dette skyldes manglende diskplads.");		
                         }
                         throw e;
                     }
@@ -190,12 +186,12 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
                 // whether they are new or selected.
                 PrepareDatawarehouse(true,true, true);
                 // gem constanterne hvis de er ændret i wizarden.
-                _pluginManager.SendMessage((int)xMessageLevel.Info, "Gemmer plugin opsætningen");
+                _pluginManager.SendMessage((int)MessageType.Info, "Gemmer plugin opsætningen");
                 // The configuration is saved only after every database step has succeeded, so a
                 // failed run saves nothing.
                 pluginLogic.SaveConfiguration(_pluginInfo, _stateController);
 
-                _pluginManager.SendMessage((int)xMessageLevel.Info, _pluginInfo.DisplayName + "::Postprocess færdig " + DateTime.Now.ToString());
+                _pluginManager.SendMessage((int)MessageType.Info, _pluginInfo.DisplayName + "::Postprocess færdig " + DateTime.Now.ToString());
                 _postProcessResult.RunSucceeded = true;
             }
             catch (Exception e)

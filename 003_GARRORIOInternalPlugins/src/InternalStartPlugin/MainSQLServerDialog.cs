@@ -20,7 +20,7 @@ using System.Text.RegularExpressions;
 
 namespace GARRORIO.InternalPlugins.InternalStartPlugin
 {
-	public class MainSQLServerDialog : GARRORIOBaseControl, ILDVDialog
+	public class MainSQLServerDialog : GARRORIOBaseDialog, ILDVDialog
 	{
 		private System.Windows.Forms.GroupBox groupBox_Login;
 		private System.Windows.Forms.GroupBox groupBox_SQLServer;

@@ -10,7 +10,17 @@ namespace GARRORIO.Framework.Common
     public enum GARRORIODialogDirection
     {
         Forward,
-        Backward
+        Backward,
+
+        // Other names the callers use for the two directions.
+        Forwards = Forward,
+        Next = Forward,
+        MoveForward = Forward,
+        Initated = Forward,
+        Backwards = Backward,
+        Previous = Backward,
+        BACKWARD = Backward,
+        Reverse = Backward
     }
 
 
@@ -21,6 +31,24 @@ namespace GARRORIO.Framework.Common
     {
         PreUpdate,
         PostUpdate,
-        Create
+        Create,
+
+        // Other names the callers use: the first time a database gets a plugin's scripts (all
+        // groups), an existing database (the Pre group) and the update after it (WizardOpdater).
+        CreateNewEDV = Create,
+        CreateNewDatamart = Create,
+        CREATE = Create,
+        InvariantFirstTime = Create,
+        All = Create,
+        CreateOnlyEDVStruc = PreUpdate,
+        CreateOnlyDatamartStruc = PreUpdate,
+        UPDATE = PreUpdate,
+        InvariantAlways = PreUpdate,
+        Upgrade = PreUpdate,
+        Pre = PreUpdate,
+        PostUpdateEDV = PostUpdate,
+        PostUpdateDatamart = PostUpdate,
+        POSTUPDATE = PostUpdate,
+        Update = PostUpdate
     }
 }

@@ -30,12 +30,35 @@ namespace GARRORIO.Common.Automation
         RemoveIndex = 8,
         
         RemoveProperty = 9,
+
+        // The names the automation files and the wizard's Automation class use.
+        addSelection = 10,
+
+        addTextSelection = 11,
+
+        addTextSelectionOnly = 12,
+
+        removeSelection = 13,
+
+        removeTextSelection = 14,
+
+        removeItemTextSelection = 15,
+
+        invoke = 16,
+
+        setProperty = 17,
+
+        waitEnabled = 18,
+
+        assertValue = 19,
     }
     public enum DisplayFocus {
         
         N,
         
         Y,
+
+        first,
     }
     public enum PostProcess {
         
