@@ -1,0 +1,53 @@
+using System;
+using System.Collections;
+using System.IO;
+using GARRORIO.Common;
+using GARRORIO.Framework.Classes;
+using GARRORIO.Framework.Common;
+using GARRORIO.Framework.Interface;
+using GARRORIO.ServiceFacade;
+using Xunit;
+
+namespace GARRORIO.Tests
+{
+    public class ProjectSqlTests
+    {
+        /// <summary>
+        /// An EDV and a datamart on a new stand-in server with the internal plugins' structure
+        /// scripts run through the project's ConfigXMLFileDAO, as the internal start plugin runs them.
+        /// </summary>
+        internal static ISQLServer NewDataWarehouse(string edv, string dm)
+        {
+            Environment.SetEnvironmentVariable("SQLSERVER_STANDIN_DIR", Path.Combine(Path.GetTempPath(), "dw_" + Guid.NewGuid().ToString("N")));
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            SQLServerInfo serverInfo = new SQLServerInfo("(local)");
+            ISQLServer master = ServiceLocator.DatabaseServerHelper().GetSQLServer(serverInfo, true);
+            master.DatabaseMaster.ExecuteImmediate("CREATE DATABASE [" + edv + "]\nGO\nCREATE DATABASE [" + dm + "]");
+            ISQLServer server = ServiceLocator.DatabaseServerHelper().GetSQLServer(serverInfo, edv, dm);
+            server.DatabaseEDV.DataWareHouseType = DataWareHouseType.EDV;
+            server.DatabaseDM.DataWareHouseType = DataWareHouseType.DataMart;
+            ConfigXMLFileDAO scripts = new ConfigXMLFileDAO();
+            foreach (string file in new string[] { @"SQL\GARRORIO\InternalStart.xml", @"SQL\GARRORIO\InternalEnd.xml" })
+            {
+                scripts.ExecutePluginConfigXMLFile(file, ExecutionMode.CreateNewEDV, server.DatabaseEDV);
+                scripts.ExecutePluginConfigXMLFile(file, ExecutionMode.CreateNewDatamart, server.DatabaseDM);
+            }
+            return ServiceLocator.DatabaseServerHelper().GetSQLServer(serverInfo, edv, dm);
+        }
+
+        [Fact]
+        public void StructureScriptsMakeAnEdvAndADatamartThatTheCodeRecognises()
+        {
+            ISQLServer server = NewDataWarehouse("EDV1", "DM1");
+            Assert.Equal(DataWareHouseType.EDV, server.DatabaseEDV.DataWareHouseType);
+            Assert.Equal(DataWareHouseType.DataMart, server.DatabaseDM.DataWareHouseType);
+
+            server.SetFlagEDV("GARRORIOAutoOpdateringsMappe", "Opdatering", true, true);
+            string text;
+            bool? bit;
+            server.GetFlagEDV("GARRORIOAutoOpdateringsMappe", out text, out bit);
+            Assert.Equal("Opdatering", text);
+            Assert.True(bit);
+        }
+    }
+}
