@@ -22,7 +22,15 @@ namespace GARRORIO.Tests
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             SQLServerInfo serverInfo = new SQLServerInfo("(local)");
             ISQLServer master = ServiceLocator.DatabaseServerHelper().GetSQLServer(serverInfo, true);
-            master.DatabaseMaster.ExecuteImmediate("CREATE DATABASE [" + edv + "]\nGO\nCREATE DATABASE [" + dm + "]");
+            foreach (string name in new string[] { edv, dm })
+            {
+                // The default files, as the wizard's database form gives them.
+                CreateDatabaseInfo info = new CreateDatabaseInfo(name);
+                info.DataFileCollection.Add(master.DefaultDatabaseFileInfo(DatabaseFileType.Data, name));
+                info.LogFileCollection.Add(master.DefaultDatabaseFileInfo(DatabaseFileType.Log, name));
+                info.FileGroups.Add("PRIMARY");
+                ServiceLocator.DatabaseServerLogicInternal().CreateDatabase(info, serverInfo);
+            }
             ISQLServer server = ServiceLocator.DatabaseServerHelper().GetSQLServer(serverInfo, edv, dm);
             server.DatabaseEDV.DataWareHouseType = DataWareHouseType.EDV;
             server.DatabaseDM.DataWareHouseType = DataWareHouseType.DataMart;
@@ -48,6 +56,36 @@ namespace GARRORIO.Tests
             server.GetFlagEDV("GARRORIOAutoOpdateringsMappe", out text, out bit);
             Assert.Equal("Opdatering", text);
             Assert.True(bit);
+
+            IList dataWarehouses = ServiceLocator.DatabaseServerLogicInternal().DatawareHouses(new SQLServerInfo("(local)"));
+            Assert.Single(dataWarehouses);
+            Assert.Equal("EDV1", ((ISQLDatabase)dataWarehouses[0]).Name);
+        }
+
+        [Fact]
+        public void EveryConstStatementTheCodeUsesIsInTheStatementFile()
+        {
+            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
+            System.Collections.Generic.SortedSet<string> keys = new System.Collections.Generic.SortedSet<string>();
+            foreach (string file in Directory.GetFiles(root, "*.cs", SearchOption.AllDirectories))
+            {
+                if (!file.Contains(Path.DirectorySeparatorChar + "tests" + Path.DirectorySeparatorChar) && !file.EndsWith(".2.cs"))
+                {
+                    foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(file), @"Const\.(SQL_\w+)"))
+                    {
+                        keys.Add(match.Groups[1].Value);
+                    }
+                }
+            }
+            Assert.NotEmpty(keys);
+            foreach (string key in keys)
+            {
+                System.Reflection.PropertyInfo property = typeof(Const).GetProperty(key);
+                if (property != null)
+                {
+                    Assert.False(string.IsNullOrWhiteSpace((string)property.GetValue(null, null)), key);
+                }
+            }
         }
     }
 }
