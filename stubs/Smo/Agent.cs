@@ -1,6 +1,7 @@
 // Stand-in for SQL Server / SMO (not Microsoft's library), written for this project: SQL Server
 // Agent jobs and schedules, kept in the server's state.xml. There is no Agent: a started job's
-// steps are not run, the start is recorded and the job is Idle again at once.
+// steps are not run, the start is recorded and the job is Idle again at once; a schedule's next run
+// is worked out from its frequency when msdb's sysjobschedules is read.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -267,6 +268,62 @@ namespace Microsoft.SqlServer.Management.Smo.Agent
         public void Drop()
         {
             _job.Change(job => Existing(job).Remove());
+        }
+
+        /// <summary>The first run after the given time (msdb's next_run_date / next_run_time), or null when none is left.</summary>
+        internal DateTime? NextRun(DateTime after)
+        {
+            TimeSpan step = FrequencySubDayTypes == FrequencySubDayTypes.Hour ? TimeSpan.FromHours(Math.Max(1, FrequencySubDayInterval))
+                : FrequencySubDayTypes == FrequencySubDayTypes.Minute ? TimeSpan.FromMinutes(Math.Max(1, FrequencySubDayInterval)) : TimeSpan.Zero;
+            DateTime last = ActiveEndDate.Date < after.Date.AddYears(10) ? ActiveEndDate.Date : after.Date.AddYears(10);
+            for (DateTime day = after.Date > ActiveStartDate.Date ? after.Date : ActiveStartDate.Date; day <= last; day = day.AddDays(1))
+            {
+                if (!RunsOn(day))
+                {
+                    continue;
+                }
+                for (TimeSpan time = ActiveStartTimeOfDay; time <= ActiveEndTimeOfDay && time.TotalDays < 1; time += step)
+                {
+                    if (day + time > after)
+                    {
+                        return day + time;
+                    }
+                    if (step == TimeSpan.Zero)
+                    {
+                        break;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>True when the schedule runs on the day (freq_type, freq_interval, freq_relative_interval, freq_recurrence_factor).</summary>
+        private bool RunsOn(DateTime day)
+        {
+            DateTime start = ActiveStartDate.Date;
+            int every = Math.Max(1, FrequencyRecurrenceFactor);
+            int months = (day.Year - start.Year) * 12 + day.Month - start.Month;
+            switch (FrequencyTypes)
+            {
+                case FrequencyTypes.OneTime:
+                    return day == start;
+                case FrequencyTypes.Daily:
+                    return (day - start).Days % Math.Max(1, FrequencyInterval) == 0;
+                case FrequencyTypes.Weekly:
+                    return (FrequencyInterval & (1 << (int)day.DayOfWeek)) != 0
+                        && ((day.AddDays(-(int)day.DayOfWeek) - start.AddDays(-(int)start.DayOfWeek)).Days / 7) % every == 0;
+                case FrequencyTypes.Monthly:
+                    return day.Day == FrequencyInterval && months % every == 0;
+                case FrequencyTypes.MonthlyRelative:
+                    // freq_interval 1-7: Sunday-Saturday, 8: day, 9: weekday, 10: weekend day; the first to fourth or last of them.
+                    List<DateTime> days = Enumerable.Range(1, DateTime.DaysInMonth(day.Year, day.Month)).Select(d => new DateTime(day.Year, day.Month, d))
+                        .Where(d => FrequencyInterval <= 7 ? (int)d.DayOfWeek == FrequencyInterval - 1 : FrequencyInterval == 8
+                            || (FrequencyInterval == 9) == (d.DayOfWeek != DayOfWeek.Saturday && d.DayOfWeek != DayOfWeek.Sunday)).ToList();
+                    int n = FrequencyRelativeIntervals == FrequencyRelativeIntervals.Last ? days.Count - 1 : (int)Math.Log((int)FrequencyRelativeIntervals, 2);
+                    return months % every == 0 && FrequencyRelativeIntervals != FrequencyRelativeIntervals.Unused && n < days.Count && days[n] == day;
+                default:
+                    return false;
+            }
         }
 
         private XElement Existing(XElement job)

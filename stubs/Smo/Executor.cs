@@ -1,11 +1,14 @@
 // Stand-in for SQL Server / SMO (not Microsoft's library), written for this project: runs a T-SQL
-// script statement by statement: USE, variables (DECLARE / SET / SELECT @v =), IF / ELSE, BEGIN ...
-// END, stored procedures (kept in the server's state, run on EXEC with bound parameters), and hands
-// everything else, translated, to SQLite. Every result set becomes a DataTable.
+// script statement by statement: USE, variables (DECLARE / SET / SELECT @v =, table variables as
+// temporary tables), IF / ELSE, BEGIN ... END, TRY / CATCH with RAISERROR, stored procedures (kept in
+// the server's state, run on EXEC with bound parameters, INSERT ... EXEC), and hands everything
+// else, translated, to SQLite. Every result set becomes a DataTable.
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Microsoft.SqlServer.Management.Common;
 using Mono.Data.Sqlite;
@@ -20,6 +23,10 @@ namespace Microsoft.SqlServer.Management.Smo
         private DataSet _results = new DataSet();
         private bool _returned;
         private object _returnValue;
+        private string _errorMessage;
+        private static int _tableVariables;
+
+        private static readonly Regex DateTimeText = new Regex(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}\.\d{3}$");
 
         internal class Variable
         {
@@ -62,7 +69,7 @@ namespace Microsoft.SqlServer.Management.Smo
             foreach (string batch in TSql.Batches(script))
             {
                 _variables = new Dictionary<string, Variable>(StringComparer.OrdinalIgnoreCase);
-                RunStatements(TSql.Parse(TSql.Tokenize(batch), batch));
+                RunStatements(TSql.ParseBatch(batch));
                 _returned = false;
             }
             return _results;
@@ -84,9 +91,22 @@ namespace Microsoft.SqlServer.Management.Smo
         {
             BlockStatement block = statement as BlockStatement;
             IfStatement ifStatement = statement as IfStatement;
+            TryStatement tryStatement = statement as TryStatement;
             if (block != null)
             {
                 RunStatements(block.Body);
+            }
+            else if (tryStatement != null)
+            {
+                try
+                {
+                    RunStatements(tryStatement.Try.Body);
+                }
+                catch (Exception ex) when (ex is InvalidOperationException || ex is SqliteException)
+                {
+                    _errorMessage = ex.Message;
+                    RunStatements(tryStatement.Catch.Body);
+                }
             }
             else if (ifStatement != null)
             {
@@ -130,6 +150,17 @@ namespace Microsoft.SqlServer.Management.Smo
                     return;
                 case "PRINT":
                     return;
+                case "RAISERROR":
+                    RaiseError(t);
+                    return;
+                case "INSERT":
+                    int exec = t.FindIndex(x => x.Is("EXEC", "EXECUTE"));
+                    if (exec > 0 && Depth(t, 0, exec) == 0)
+                    {
+                        InsertExec(t.GetRange(0, exec), t.GetRange(exec, t.Count - exec));
+                        return;
+                    }
+                    break;
                 case "SET":
                     if (t[1].Kind == TokenKind.Variable)
                     {
@@ -218,7 +249,8 @@ namespace Microsoft.SqlServer.Management.Smo
             }
         }
 
-        /// <summary>Reads a result; integers that fit are Int32 as SQL Server's int (but bigint columns stay Int64).</summary>
+        /// <summary>Reads a result; integers that fit are Int32 as SQL Server's int (but bigint columns stay Int64), computed
+        /// datetimes are DateTime.</summary>
         private static DataTable ReadTable(SqliteDataReader reader)
         {
             int count = reader.FieldCount;
@@ -278,6 +310,13 @@ namespace Microsoft.SqlServer.Management.Smo
             {
                 value = (int)(long)value;
             }
+            DateTime date;
+            if (value is string && declared == "" && DateTimeText.IsMatch((string)value)
+                && DateTime.TryParseExact((string)value, "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+            {
+                // A computed datetime (GETDATE(), agent_datetime, ...): SQLite gives the text the stand-in writes datetimes as.
+                value = date;
+            }
             return value;
         }
 
@@ -313,9 +352,17 @@ namespace Microsoft.SqlServer.Management.Smo
                 {
                     i++;
                 }
-                if (i >= t.Count || t[i].Is("TABLE", "CURSOR"))
+                if (i < t.Count && t[i].Is("TABLE"))
                 {
-                    throw new NotSupportedException("The SQL Server stand-in takes only scalar variables: " + name + ".");
+                    int close = Closing(t, i + 1);
+                    DeclareTable(name, t.GetRange(i + 1, close - i));
+                    i = close + 1;
+                    i += i < t.Count && t[i].IsSymbol(",") ? 1 : 0;
+                    continue;
+                }
+                if (i >= t.Count || t[i].Is("CURSOR"))
+                {
+                    throw new NotSupportedException("The SQL Server stand-in takes no cursor variables: " + name + ".");
                 }
                 string type = t[i++].Text;
                 if (i < t.Count && t[i].IsSymbol("("))
@@ -333,7 +380,7 @@ namespace Microsoft.SqlServer.Management.Smo
                     value = Scalar(t.GetRange(i + 1, end - i - 1));
                     i = end;
                 }
-                _variables[name] = new Variable { Value = value, Type = type };
+                _variables[name] = new Variable { Value = Typed(value, type), Type = type };
                 if (i < t.Count && t[i].IsSymbol(","))
                 {
                     i++;
@@ -348,7 +395,84 @@ namespace Microsoft.SqlServer.Management.Smo
             {
                 throw new InvalidOperationException("Must declare the scalar variable \"" + name + "\".");
             }
-            variable.Value = value;
+            variable.Value = Typed(value, variable.Type);
+        }
+
+        /// <summary>A value as a variable or parameter of the type holds it: bit as 0/1 (also from 'true' / 'false'), integer
+        /// types as numbers ('' is 0, as in SQL Server).</summary>
+        private static object Typed(object value, string type)
+        {
+            string upper = (type ?? "").ToUpperInvariant();
+            bool bit = upper == "BIT";
+            if (value == null || !(bit || upper.EndsWith("INT", StringComparison.Ordinal)))
+            {
+                return value;
+            }
+            string text = Convert.ToString(value, CultureInfo.InvariantCulture).Trim();
+            if (bit && (value is bool || text.Equals("true", StringComparison.OrdinalIgnoreCase) || text.Equals("false", StringComparison.OrdinalIgnoreCase)))
+            {
+                return text.Equals("true", StringComparison.OrdinalIgnoreCase) ? 1 : 0;
+            }
+            decimal number = 0;
+            if (text != "" && !decimal.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+            {
+                throw new InvalidOperationException("Conversion failed when converting the value '" + text + "' to data type " + type.ToLowerInvariant() + ".");
+            }
+            return bit ? (number != 0 ? 1 : 0) : (object)(long)decimal.Truncate(number);
+        }
+
+        /// <summary>DECLARE @t TABLE (...): a temporary table of its own name (gone when the connection closes).</summary>
+        private void DeclareTable(string name, List<Token> columns)
+        {
+            string table = "#" + name.Substring(1) + "$" + System.Threading.Interlocked.Increment(ref _tableVariables).ToString(CultureInfo.InvariantCulture);
+            List<Token> create = new List<Token> { Token.Word("CREATE"), Token.Word("TABLE"), new Token(TokenKind.Identifier, Quote(table), table, 0, 0) };
+            create.AddRange(columns);
+            RunSql(Translate(create));
+            _variables[name] = new Variable { Value = table, Type = "TABLE" };
+        }
+
+        /// <summary>INSERT INTO target [(columns)] EXEC ...: the rows of the procedure's result sets go into the target.</summary>
+        private void InsertExec(List<Token> insert, List<Token> exec)
+        {
+            DataSet results = _results;
+            _results = new DataSet();
+            try
+            {
+                Exec(exec);
+            }
+            finally
+            {
+                DataSet produced = _results;
+                _results = results;
+                results = produced;
+            }
+            foreach (DataTable table in results.Tables)
+            {
+                foreach (DataRow row in table.Rows)
+                {
+                    Translation translation = Translate(insert);
+                    translation.Sql += " VALUES (" + string.Join(",", row.ItemArray.Select((v, index) => "@insert" + index)) + ")";
+                    for (int index = 0; index < row.ItemArray.Length; index++)
+                    {
+                        translation.Parameters["@insert" + index] = row[index];
+                    }
+                    RunSql(translation);
+                }
+            }
+        }
+
+        /// <summary>RAISERROR (message, severity, state [, argument ...]): severity 11 and up is an error, the rest a message.</summary>
+        private void RaiseError(List<Token> t)
+        {
+            int open = t.FindIndex(x => x.IsSymbol("("));
+            List<object> items = Split(t, open + 1, Closing(t, open)).Select(Constant).ToList();
+            int argument = 3;
+            string message = Regex.Replace(Convert.ToString(items[0], CultureInfo.InvariantCulture), @"%%|%[-+ 0#]*\d*(?:\.\d+)?(?:I64|h|l)?[sdiuxXo]",
+                m => m.Value == "%%" ? "%" : argument < items.Count ? Convert.ToString(items[argument++], CultureInfo.InvariantCulture) : "(null)");
+            if (Convert.ToInt32(items[1], CultureInfo.InvariantCulture) > 10)
+            {
+                throw new InvalidOperationException(message);
+            }
         }
 
         private static int TopEnd(List<Token> t, int i)
@@ -415,7 +539,7 @@ namespace Microsoft.SqlServer.Management.Smo
             {
                 string sql = Convert.ToString(Scalar(t.GetRange(i, t.Count - i)));
                 Executor dynamic = new Executor(_connection, _database) { _results = _results };
-                dynamic.RunStatements(TSql.Parse(TSql.Tokenize(sql), sql));
+                dynamic.RunStatements(TSql.ParseBatch(sql));
                 return;
             }
             List<string> name = ReadName(t, ref i);
@@ -532,7 +656,7 @@ namespace Microsoft.SqlServer.Management.Smo
                 object value;
                 if (argument != null && !argument.IsDefault)
                 {
-                    value = argument.Value;
+                    value = Typed(argument.Value, type);
                 }
                 else if (equals > 0)
                 {

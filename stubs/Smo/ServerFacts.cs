@@ -14,16 +14,21 @@ namespace Microsoft.SqlServer.Management.Smo
 {
     internal static class ServerFacts
     {
-        /// <summary>Configuration options a new server has: name, number, minimum, maximum, value.</summary>
+        /// <summary>
+        /// Configuration options a new server has: name, number, minimum, maximum, value. A new
+        /// server is set up as the installer requires it (README): CLR, Ole Automation and
+        /// xp_cmdshell on, Danish_Greenlandic_100_CS_AS collation.
+        /// </summary>
         private static readonly object[][] Options =
         {
             new object[] { "remote access", 117, 0, 1, 1 },
             new object[] { "show advanced options", 518, 0, 1, 0 },
             new object[] { "max server memory (MB)", 1544, 16, 2147483647, 2147483647 },
-            new object[] { "clr enabled", 1562, 0, 1, 0 },
+            new object[] { "clr enabled", 1562, 0, 1, 1 },
             new object[] { "Agent XPs", 16384, 0, 1, 1 },
             new object[] { "Database Mail XPs", 16386, 0, 1, 0 },
-            new object[] { "xp_cmdshell", 16390, 0, 1, 0 },
+            new object[] { "Ole Automation Procedures", 16388, 0, 1, 1 },
+            new object[] { "xp_cmdshell", 16390, 0, 1, 1 },
             new object[] { "Ad Hoc Distributed Queries", 16391, 0, 1, 0 }
         };
 
@@ -31,7 +36,7 @@ namespace Microsoft.SqlServer.Management.Smo
         {
             XElement state = new XElement("server", new XAttribute("name", serverName),
                 new XAttribute("version", "10.50.1600.1"), new XAttribute("level", "RTM"),
-                new XAttribute("edition", "Developer Edition (64-bit)"), new XAttribute("collation", "SQL_Latin1_General_CP1_CI_AS"),
+                new XAttribute("edition", "Developer Edition (64-bit)"), new XAttribute("collation", "Danish_Greenlandic_100_CS_AS"),
                 new XElement("login", new XAttribute("name", "sa"), new XAttribute("type", "SqlLogin"), new XAttribute("roles", "sysadmin")),
                 new XElement("login", new XAttribute("name", Environment.UserDomainName + "\\" + Environment.UserName),
                     new XAttribute("type", "WindowsUser"), new XAttribute("roles", "sysadmin")),

@@ -1,12 +1,14 @@
 // Stand-in for SQL Server / SMO (not Microsoft's library), written for this project: the statements
 // and system procedures about things SQLite has no notion of (logins, users, roles, owners, database
 // options, configuration, services, linked servers, Agent jobs, DBCC, GRANT). They change or are
-// recorded in the server's state.xml; xp_msver, sp_configure and xp_servicecontrol QUERYSTATE
-// answer from it.
+// recorded in the server's state.xml; xp_msver, sp_configure, xp_servicecontrol QUERYSTATE and the
+// state views (syslogins, sysservers, sysusers, msdb's categories and schedules) answer from it,
+// xp_fileexist from this machine's file system.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -37,6 +39,7 @@ namespace Microsoft.SqlServer.Management.Smo
         private static readonly Dictionary<string, string[]> ProcedureParameters = new Dictionary<string, string[]>
         {
             { "xp_msver", new[] { "@optname" } },
+            { "xp_fileexist", new[] { "@filename" } },
             { "sp_configure", new[] { "@configname", "@configvalue" } },
             { "xp_servicecontrol", new[] { "@action", "@service" } },
             { "sp_changedbowner", new[] { "@loginame", "@map" } },
@@ -71,8 +74,9 @@ namespace Microsoft.SqlServer.Management.Smo
             {
                 case "CREATE LOGIN":
                     int password = t.FindIndex(x => x.Is("PASSWORD"));
+                    int defaultDatabase = t.FindIndex(x => x.Is("DEFAULT_DATABASE"));
                     AddLogin(name, t.Any(x => x.Is("WINDOWS")) ? "WindowsUser" : "SqlLogin",
-                        password > 0 ? Convert.ToString(Constant(t.GetRange(password + 2, 1))) : null);
+                        password > 0 ? Convert.ToString(Constant(t.GetRange(password + 2, 1))) : null, defaultDatabase > 0 ? t[defaultDatabase + 2].Value : null);
                     return true;
                 case "CREATE USER":
                     int login = t.FindIndex(x => x.Is("LOGIN"));
@@ -141,6 +145,9 @@ namespace Microsoft.SqlServer.Management.Smo
                 case "xp_msver":
                     _results.Tables.Add(ServerFacts.MsVer(ServerName, a["@optname"]));
                     break;
+                case "xp_fileexist":
+                    FileExist(a["@filename"]);
+                    break;
                 case "sp_configure":
                     Configure(a["@configname"], a["@configvalue"]);
                     break;
@@ -195,7 +202,7 @@ namespace Microsoft.SqlServer.Management.Smo
                     AddRole(a["@rolename"]);
                     break;
                 case "sp_addlogin":
-                    AddLogin(a["@loginame"], "SqlLogin", a["@passwd"]);
+                    AddLogin(a["@loginame"], "SqlLogin", a["@passwd"], a["@defdb"]);
                     break;
                 case "sp_droplogin":
                     DropPrincipal("login", a["@loginame"]);
@@ -216,6 +223,84 @@ namespace Microsoft.SqlServer.Management.Smo
                     break;
             }
             return true;
+        }
+
+        /// <summary>Columns and rows of a system view kept in the state: syslogins, sysservers, sysusers (of the database),
+        /// and msdb's syscategories, sysjobschedules and sysschedules.</summary>
+        private string StateView(string view, string database, List<object[]> rows)
+        {
+            XElement state = Store.Load(ServerName);
+            switch (view)
+            {
+                case "syslogins":
+                    foreach (XElement login in state.Elements("login"))
+                    {
+                        string type = (string)login.Attribute("type");
+                        rows.Add(new object[] { (string)login.Attribute("name"), (string)login.Attribute("name"), (string)login.Attribute("defaultDatabase") ?? "master",
+                            type == "SqlLogin" ? 0 : 1, type == "WindowsGroup" ? 1 : 0, type == "WindowsUser" ? 1 : 0, ServerFacts.HasServerRole(login, "sysadmin") ? 1 : 0, 1, 0 });
+                    }
+                    return "name TEXT, loginname TEXT, dbname TEXT, isntname INTEGER, isntgroup INTEGER, isntuser INTEGER, sysadmin INTEGER, hasaccess INTEGER, denylogin INTEGER";
+                case "sysservers":
+                    string local = (string)ServerFacts.Property(ServerName, "ServerName");
+                    rows.Add(new object[] { 0, local, "SQL Server", "SQLOLEDB", local, null, 1, 0 });
+                    rows.AddRange(state.Elements("linkedserver").Select((s, i) => new object[] { i + 1, (string)s.Attribute("name"), (string)s.Attribute("product"),
+                        (string)s.Attribute("provider"), (string)s.Attribute("datasrc") == "" ? (string)s.Attribute("name") : (string)s.Attribute("datasrc"), (string)s.Attribute("catalog"), 0, 1 }));
+                    return "srvid INTEGER, srvname TEXT, srvproduct TEXT, providername TEXT, datasource TEXT, catalog TEXT, isremote INTEGER, dataaccess INTEGER";
+                case "sysusers":
+                    if (Store.DatabaseFile(ServerName, database) == null)
+                    {
+                        throw new InvalidOperationException("Database '" + database + "' does not exist. Make sure that the name is entered correctly.");
+                    }
+                    XElement db = Store.DatabaseElement(state, database, false);
+                    string[] special = { "dbo", "guest", "INFORMATION_SCHEMA", "sys" };
+                    rows.Add(new object[] { 0, "public", 0, 0, 0, 1, 0 });
+                    rows.AddRange(special.Select((name, i) => new object[] { i + 1, name, i < 2 ? 1 : 0, 0, 1, 0, i == 0 ? 1 : 0 }));
+                    List<XElement> users = db == null ? new List<XElement>() : db.Elements("user").ToList();
+                    rows.AddRange(users.Select((u, i) => new object[] { special.Length + 1 + i, (string)u.Attribute("name"), (string)u.Attribute("login") == "" ? 0 : 1,
+                        (string)Store.Named(state, "login", (string)u.Attribute("login"))?.Attribute("type") == "SqlLogin" ? 0 : 1,
+                        (string)Store.Named(state, "login", (string)u.Attribute("login"))?.Attribute("type") == "SqlLogin" ? 1 : 0, 0, 1 }));
+                    rows.AddRange(FixedDatabaseRoles.Skip(1).Concat(db == null ? new string[0] : db.Elements("role").Select(r => (string)r.Attribute("name")))
+                        .Select((role, i) => new object[] { 16384 + i, role, 0, 0, 0, 1, 0 }));
+                    return "uid INTEGER, name TEXT, islogin INTEGER, isntname INTEGER, issqluser INTEGER, issqlrole INTEGER, hasdbaccess INTEGER";
+                case "syscategories":
+                    string[] classes = { "JOB", "ALERT", "OPERATOR" };
+                    string[] types = { "LOCAL", "MULTI-SERVER", "NONE" };
+                    rows.Add(new object[] { 0, 1, 1, "[Uncategorized (Local)]" });
+                    rows.AddRange(state.Elements("category").Select((c, i) => new object[] { 100 + i,
+                        Array.IndexOf(classes, ((string)c.Attribute("class")).ToUpperInvariant()) + 1, Array.IndexOf(types, ((string)c.Attribute("type")).ToUpperInvariant()) + 1, (string)c.Attribute("name") }));
+                    return "category_id INTEGER, category_class INTEGER, category_type INTEGER, name TEXT";
+                default:
+                    int id = 0;
+                    DateTime now = DateTime.Now;
+                    foreach (Agent.Job job in new Agent.JobServer(_connection.Server).Jobs)
+                    {
+                        foreach (Agent.JobSchedule schedule in job.JobSchedules)
+                        {
+                            id++;
+                            DateTime? next = schedule.NextRun(now);
+                            rows.Add(view == "sysjobschedules"
+                                ? new object[] { id, job.JobID.ToString(), next.HasValue ? AgentDate(next.Value) : 0, next.HasValue ? AgentTime(next.Value.TimeOfDay) : 0 }
+                                : new object[] { id, schedule.Name, schedule.IsEnabled ? 1 : 0, (int)schedule.FrequencyTypes, schedule.FrequencyInterval, (int)schedule.FrequencySubDayTypes,
+                                    schedule.FrequencySubDayInterval, (int)schedule.FrequencyRelativeIntervals, schedule.FrequencyRecurrenceFactor, AgentDate(schedule.ActiveStartDate),
+                                    AgentDate(schedule.ActiveEndDate), AgentTime(schedule.ActiveStartTimeOfDay), AgentTime(schedule.ActiveEndTimeOfDay) });
+                        }
+                    }
+                    return view == "sysjobschedules" ? "schedule_id INTEGER, job_id TEXT COLLATE NOCASE, next_run_date INTEGER, next_run_time INTEGER"
+                        : "schedule_id INTEGER, name TEXT, enabled INTEGER, freq_type INTEGER, freq_interval INTEGER, freq_subday_type INTEGER, freq_subday_interval INTEGER, "
+                            + "freq_relative_interval INTEGER, freq_recurrence_factor INTEGER, active_start_date INTEGER, active_end_date INTEGER, active_start_time INTEGER, active_end_time INTEGER";
+            }
+        }
+
+        /// <summary>A date as msdb keeps it: yyyymmdd.</summary>
+        private static int AgentDate(DateTime date)
+        {
+            return date.Year * 10000 + date.Month * 100 + date.Day;
+        }
+
+        /// <summary>A time of day as msdb keeps it: hhmmss.</summary>
+        private static int AgentTime(TimeSpan time)
+        {
+            return time.Hours * 10000 + time.Minutes * 100 + time.Seconds;
         }
 
         /// <summary>Arguments by name or position, as text (null when not given).</summary>
@@ -261,7 +346,7 @@ namespace Microsoft.SqlServer.Management.Smo
             }
         }
 
-        private void AddLogin(string name, string type, string password)
+        private void AddLogin(string name, string type, string password, string defaultDatabase)
         {
             ChangeState(state =>
             {
@@ -274,6 +359,7 @@ namespace Microsoft.SqlServer.Management.Smo
                 {
                     login.SetAttributeValue("password", password);
                 }
+                login.SetAttributeValue("defaultDatabase", defaultDatabase);
                 state.Add(login);
             });
         }
@@ -463,6 +549,19 @@ namespace Microsoft.SqlServer.Management.Smo
                 table.Rows.Add((string)setting.Attribute("name"), (int)setting.Attribute("minimum"), (int)setting.Attribute("maximum"),
                     (int)setting.Attribute("config"), (int)setting.Attribute("run"));
             }
+            _results.Tables.Add(table);
+        }
+
+        /// <summary>xp_fileexist: whether the path is a file, a folder, and whether its parent folder exists (on this machine).</summary>
+        private void FileExist(string path)
+        {
+            string local = Path.DirectorySeparatorChar == '/' ? (path ?? "").Replace('\\', '/') : path ?? "";
+            string parent = Path.GetDirectoryName(local.TrimEnd('/', '\\'));
+            DataTable table = new DataTable();
+            table.Columns.Add("File Exists", typeof(int));
+            table.Columns.Add("File is a Directory", typeof(int));
+            table.Columns.Add("Parent Directory Exists", typeof(int));
+            table.Rows.Add(File.Exists(local) ? 1 : 0, Directory.Exists(local) ? 1 : 0, !string.IsNullOrEmpty(parent) && Directory.Exists(parent) ? 1 : 0);
             _results.Tables.Add(table);
         }
 

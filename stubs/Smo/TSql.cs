@@ -1,6 +1,7 @@
 // Stand-in for SQL Server / SMO (not Microsoft's library), written for this project: splits a
 // T-SQL script into GO batches, a batch into tokens, and the tokens into statements (IF / ELSE,
-// BEGIN ... END blocks and simple statements), the forms the project's SQL uses.
+// BEGIN ... END blocks, BEGIN TRY ... END TRY BEGIN CATCH ... END CATCH and simple statements),
+// the forms the project's SQL uses.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,6 +76,12 @@ namespace Microsoft.SqlServer.Management.Smo
         internal List<Statement> Body = new List<Statement>();
     }
 
+    internal class TryStatement : Statement
+    {
+        internal BlockStatement Try;
+        internal BlockStatement Catch;
+    }
+
     internal class IfStatement : Statement
     {
         internal List<Token> Condition;
@@ -90,7 +97,7 @@ namespace Microsoft.SqlServer.Management.Smo
         {
             "SELECT", "INSERT", "UPDATE", "DELETE", "CREATE", "ALTER", "DROP", "EXEC", "EXECUTE", "DECLARE", "SET", "IF",
             "ELSE", "BEGIN", "END", "PRINT", "USE", "TRUNCATE", "RETURN", "GRANT", "DENY", "REVOKE", "DBCC", "COMMIT",
-            "ROLLBACK", "RECONFIGURE", "WHILE"
+            "ROLLBACK", "RECONFIGURE", "WHILE", "RAISERROR"
         };
 
         /// <summary>The batches of a script: the text between lines that hold only GO.</summary>
@@ -229,6 +236,30 @@ namespace Microsoft.SqlServer.Management.Smo
             throw new InvalidOperationException("Unclosed quotation mark after the character string '" + value + "'.");
         }
 
+        /// <summary>Parses a batch; a first statement that is a procedure name, alone or followed by its
+        /// arguments (a variable, literal, NULL or DEFAULT), is a call without EXEC.</summary>
+        internal static List<Statement> ParseBatch(string batch)
+        {
+            List<Statement> statements = Parse(Tokenize(batch), batch);
+            SimpleStatement first = statements.Count > 0 ? statements[0] as SimpleStatement : null;
+            List<Token> t = first == null ? null : first.Tokens;
+            if (t != null && !(t[0].Kind == TokenKind.Word && StatementStarts.Contains(t[0].Text)))
+            {
+                int i = 0;
+                while (i + 2 < t.Count && t[i].IsName && t[i + 1].IsSymbol("."))
+                {
+                    i += 2;
+                }
+                Token next = i + 1 < t.Count ? t[i + 1] : null;
+                if (t[i].IsName && (next == null || next.Kind == TokenKind.Variable || next.Kind == TokenKind.String
+                    || next.Kind == TokenKind.Number || next.Is("NULL", "DEFAULT")))
+                {
+                    t.Insert(0, Token.Word("EXEC"));
+                }
+            }
+            return statements;
+        }
+
         /// <summary>Parses a batch (or a procedure body) into statements.</summary>
         internal static List<Statement> Parse(List<Token> tokens, string text)
         {
@@ -254,20 +285,20 @@ namespace Microsoft.SqlServer.Management.Smo
         {
             Token first = tokens[position];
             Token second = position + 1 < tokens.Count ? tokens[position + 1] : null;
+            if (first.Is("BEGIN") && second != null && second.Is("TRY"))
+            {
+                TryStatement statement = new TryStatement { Try = Block(tokens, text, ref position, "TRY") };
+                SkipSemicolons(tokens, ref position);
+                if (position + 1 >= tokens.Count || !tokens[position].Is("BEGIN") || !tokens[position + 1].Is("CATCH"))
+                {
+                    throw new InvalidOperationException("Incorrect syntax: END TRY must be followed by BEGIN CATCH.");
+                }
+                statement.Catch = Block(tokens, text, ref position, "CATCH");
+                return statement;
+            }
             if (first.Is("BEGIN") && (second == null || !second.Is("TRAN", "TRANSACTION", "DISTRIBUTED")))
             {
-                position++;
-                BlockStatement block = new BlockStatement();
-                while (SkipSemicolons(tokens, ref position) && !tokens[position].Is("END"))
-                {
-                    block.Body.Add(ParseStatement(tokens, text, ref position));
-                }
-                if (position >= tokens.Count)
-                {
-                    throw new InvalidOperationException("Incorrect syntax: BEGIN without END.");
-                }
-                position++;
-                return block;
+                return Block(tokens, text, ref position, null);
             }
             if (first.Is("IF"))
             {
@@ -303,6 +334,23 @@ namespace Microsoft.SqlServer.Management.Smo
             }
             Token last = statementTokens[statementTokens.Count - 1];
             return new SimpleStatement { Tokens = statementTokens, Source = text.Substring(tokens[start].Start, last.End - tokens[start].Start) };
+        }
+
+        /// <summary>BEGIN [kind] statements END [kind], kind being TRY, CATCH or none.</summary>
+        private static BlockStatement Block(List<Token> tokens, string text, ref int position, string kind)
+        {
+            position += kind == null ? 1 : 2;
+            BlockStatement block = new BlockStatement();
+            while (SkipSemicolons(tokens, ref position) && !tokens[position].Is("END"))
+            {
+                block.Body.Add(ParseStatement(tokens, text, ref position));
+            }
+            if (position >= tokens.Count || (kind != null && (position + 1 >= tokens.Count || !tokens[position + 1].Is(kind))))
+            {
+                throw new InvalidOperationException("Incorrect syntax: BEGIN " + kind + " without END " + kind + ".");
+            }
+            position += kind == null ? 1 : 2;
+            return block;
         }
 
         /// <summary>Tokens up to the start of the next statement, at paren depth 0 and outside CASE.</summary>
@@ -349,10 +397,10 @@ namespace Microsoft.SqlServer.Management.Smo
                         || (firstWord == "INSERT" && !insertSource && token.Is("SELECT", "EXEC", "EXECUTE"))
                         || (firstWord == "UPDATE" && token.Is("SET"))
                         || (firstWord == "ALTER" && token.Is("SET", "DROP"))
-                        || (token.Is("DELETE", "UPDATE") && previous != null && previous.Is("ON"))
+                        || (firstWord != "SET" && token.Is("DELETE", "UPDATE") && previous != null && previous.Is("ON"))
                         || (token.Is("ROLLBACK") && previous != null && previous.Is("WITH"))
                         || ((firstWord == "GRANT" || firstWord == "DENY" || firstWord == "REVOKE") && !grantTarget)
-                        || (token.Is("SET") && previous != null && previous.Is("ON", "DELETE", "UPDATE"))
+                        || (firstWord != "SET" && token.Is("SET") && previous != null && previous.Is("ON", "DELETE", "UPDATE"))
                         || allowOne;
                     if (!continues)
                     {

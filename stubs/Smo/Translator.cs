@@ -1,9 +1,12 @@
 // Stand-in for SQL Server / SMO (not Microsoft's library), written for this project: turns the
 // T-SQL forms the project uses into SQLite's: [names], db.dbo.name (another database ATTACHed),
 // #temp tables, N'...', TOP n, ISNULL, LEN, CONVERT, GETDATE(), NEWID(), SCOPE_IDENTITY(), @@ variables,
-// string "+", IDENTITY columns and CREATE TABLE / INDEX noise; OBJECT_ID, HAS_DBACCESS, SERVERPROPERTY, DB_NAME
-// and OBJECTPROPERTY are answered from the stand-in's state, sysobjects / sysdatabases /
-// syscurconfigs / sys.databases / sys.configurations are filled as temporary tables.
+// LEFT, RIGHT, SUBSTRING, ERROR_MESSAGE(), table variables, string "+" (by the declared types of literals,
+// variables and columns), IDENTITY columns and CREATE TABLE / INDEX noise; OBJECT_ID, HAS_DBACCESS,
+// SERVERPROPERTY, DB_NAME and OBJECTPROPERTY are answered from the stand-in's state, sysobjects /
+// sysdatabases / syscurconfigs / sys.databases / sys.configurations and the state views (syslogins,
+// sysservers, sysusers, msdb's syscategories, sysjobschedules, sysschedules) are filled as temporary
+// tables; msdb.dbo.agent_datetime is computed.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,6 +20,8 @@ namespace Microsoft.SqlServer.Management.Smo
     internal class Translation
     {
         internal string Sql;
+        internal List<Token> Tokens;
+        internal Dictionary<string, string> ColumnTypes;
         internal Dictionary<string, object> Parameters = new Dictionary<string, object>(StringComparer.Ordinal);
     }
 
@@ -30,7 +35,7 @@ namespace Microsoft.SqlServer.Management.Smo
 
         private Translation Translate(List<Token> tokens)
         {
-            Translation result = new Translation();
+            Translation result = new Translation { Tokens = tokens };
             result.Sql = TranslateInto(tokens, result);
             return result;
         }
@@ -56,7 +61,13 @@ namespace Microsoft.SqlServer.Management.Smo
                         text = token.Text;
                         break;
                     case TokenKind.Variable:
-                        result.Parameters[token.Text] = Lookup(token.Text).Value;
+                        Variable variable = Lookup(token.Text);
+                        if (variable.Type == "TABLE")
+                        {
+                            text = "temp." + Quote((string)variable.Value);
+                            break;
+                        }
+                        result.Parameters[token.Text] = variable.Value;
                         text = token.Text;
                         break;
                     case TokenKind.SystemVariable:
@@ -82,7 +93,7 @@ namespace Microsoft.SqlServer.Management.Smo
                             }
                             depth--;
                         }
-                        else if (text == "+" && (IsText(i > 0 ? t[i - 1] : null) || IsText(i + 1 < t.Count ? t[i + 1] : null)))
+                        else if (text == "+" && (IsTextOperand(t, i - 1, true, result) || IsTextOperand(t, i + 1, false, result)))
                         {
                             text = "||";
                         }
@@ -129,10 +140,23 @@ namespace Microsoft.SqlServer.Management.Smo
                 case "GETDATE":
                 case "NEWID":
                 case "SCOPE_IDENTITY":
+                case "ERROR_MESSAGE":
                     if (call && Closing(t, i + 1) == i + 2)
                     {
                         i += 2;
-                        return word == "GETDATE" ? Now : word == "NEWID" ? NewId : "last_insert_rowid()";
+                        return word == "GETDATE" ? Now : word == "NEWID" ? NewId : word == "ERROR_MESSAGE" ? Literal(_errorMessage) : "last_insert_rowid()";
+                    }
+                    break;
+                case "LEFT":
+                case "RIGHT":
+                case "SUBSTRING":
+                    if (call)
+                    {
+                        int close = Closing(t, i + 1);
+                        List<string> items = Split(t, i + 2, close).Select(a => TranslateInto(a, result)).ToList();
+                        i = close;
+                        return word == "SUBSTRING" ? "substr(" + string.Join(", ", items) + ")"
+                            : "substr(" + items[0] + ", " + (word == "LEFT" ? "1, " + items[1] : "-(" + items[1] + ")") + ")";
                     }
                     break;
                 case "OBJECT_ID":
@@ -212,6 +236,15 @@ namespace Microsoft.SqlServer.Management.Smo
                     return i == 0 && next != null && next.IsName && !next.Is("FROM") ? "DELETE FROM" : token.Text;
             }
             List<Token> parts = NameParts(t, ref i);
+            if (i < t.Count && t[i].IsSymbol("(") && parts[parts.Count - 1].Is("agent_datetime"))
+            {
+                // msdb.dbo.agent_datetime(yyyymmdd, hhmmss): the date and time as the stand-in writes a datetime.
+                int close = Closing(t, i);
+                List<string> items = Split(t, i + 1, close).Select(a => "(" + TranslateInto(a, result) + ")").ToList();
+                i = close;
+                return "printf('%04d-%02d-%02d %02d:%02d:%02d.000', " + items[0] + " / 10000, " + items[0] + " / 100 % 100, " + items[0] + " % 100, "
+                    + items[1] + " / 10000, " + items[1] + " / 100 % 100, " + items[1] + " % 100)";
+            }
             i--;
             return MapName(parts);
         }
@@ -286,9 +319,9 @@ namespace Microsoft.SqlServer.Management.Smo
             {
                 return "sysdatabases";
             }
-            if (upper == "SYSCURCONFIGS")
+            if (new[] { "SYSCURCONFIGS", "SYSLOGINS", "SYSSERVERS", "SYSUSERS", "SYSCATEGORIES", "SYSJOBSCHEDULES", "SYSSCHEDULES" }.Contains(upper))
             {
-                return "syscurconfigs";
+                return name.ToLowerInvariant();
             }
             return sys && upper == "CONFIGURATIONS" ? "configurations" : null;
         }
@@ -303,20 +336,84 @@ namespace Microsoft.SqlServer.Management.Smo
             return "\"" + name.Replace("\"", "\"\"") + "\"";
         }
 
-        /// <summary>True for a string literal or a variable declared with a character type.</summary>
-        private bool IsText(Token token)
+        private static readonly string[] TextFunctions = { "REPLACE", "LEFT", "RIGHT", "SUBSTRING", "UPPER", "LOWER", "LTRIM", "RTRIM", "DB_NAME", "CAST", "CONVERT" };
+
+        /// <summary>True when the operand of "+" that ends (before) or starts (after) at i is character data: a string
+        /// literal, a variable or column declared with a character type, or a string function / cast to a character type.</summary>
+        private bool IsTextOperand(List<Token> t, int i, bool before, Translation result)
         {
-            Variable variable;
-            if (token == null || (token.Kind == TokenKind.Variable && !_variables.TryGetValue(token.Text, out variable)))
+            if (i < 0 || i >= t.Count)
             {
                 return false;
             }
+            Token token = t[i];
+            Variable variable;
             if (token.Kind == TokenKind.String)
             {
                 return true;
             }
-            string type = token.Kind == TokenKind.Variable ? (_variables[token.Text].Type ?? "").ToUpperInvariant() : "";
-            return type.Contains("CHAR") || type.Contains("TEXT") || type == "SYSNAME";
+            if (token.Kind == TokenKind.Variable)
+            {
+                return _variables.TryGetValue(token.Text, out variable) && IsTextType(variable.Type);
+            }
+            int open = !before && token.IsName && i + 1 < t.Count && t[i + 1].IsSymbol("(") ? i + 1 : -1;
+            for (int o = i, depth = 0; before && token.IsSymbol(")") && o >= 0 && open < 0; o--)
+            {
+                depth += t[o].IsSymbol(")") ? 1 : t[o].IsSymbol("(") ? -1 : 0;
+                open = depth == 0 ? o : -1;
+            }
+            if (open > 0 && t[open - 1].Is(TextFunctions))
+            {
+                int target = t[open - 1].Is("CONVERT") ? open + 1 : t.FindLastIndex(Closing(t, open), x => x.Is("AS")) + 1;
+                return !t[open - 1].Is("CAST", "CONVERT") || IsTextType(t[target].Value);
+            }
+            if (open >= 0 || !token.IsName || (i + 1 < t.Count && t[i + 1].IsSymbol(".")))
+            {
+                return false;
+            }
+            if (result.ColumnTypes == null)
+            {
+                result.ColumnTypes = ColumnTypes(result.Tokens);
+            }
+            string type;
+            return result.ColumnTypes.TryGetValue(token.Value, out type) && IsTextType(type);
+        }
+
+        private static bool IsTextType(string type)
+        {
+            string upper = (type ?? "").ToUpperInvariant();
+            return upper.Contains("CHAR") || upper.Contains("TEXT") || upper == "SYSNAME";
+        }
+
+        /// <summary>Declared types of the columns of the tables the statement reads or writes (after FROM, JOIN, UPDATE, INTO).</summary>
+        private Dictionary<string, string> ColumnTypes(List<Token> t)
+        {
+            Dictionary<string, string> types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; i + 1 < t.Count; i++)
+            {
+                if (!t[i].Is("FROM", "JOIN", "UPDATE", "INTO") || !(t[i + 1].IsName || t[i + 1].Kind == TokenKind.Variable))
+                {
+                    continue;
+                }
+                int position = i + 1;
+                string table = t[position].Kind == TokenKind.Variable ? TranslateInto(t.GetRange(position, 1), new Translation()) : MapName(NameParts(t, ref position));
+                try
+                {
+                    using (SqliteCommand command = new SqliteCommand("SELECT * FROM " + table + " LIMIT 0", Connection))
+                    using (SqliteDataReader reader = command.ExecuteReader())
+                    {
+                        for (int column = 0; column < reader.FieldCount; column++)
+                        {
+                            types[reader.GetName(column)] = reader.GetDataTypeName(column);
+                        }
+                    }
+                }
+                catch (SqliteException)
+                {
+                    // Not there (yet), e.g. the target of SELECT ... INTO: its statement says so itself.
+                }
+            }
+            return types;
         }
 
         private Variable Lookup(string name)
@@ -493,7 +590,8 @@ namespace Microsoft.SqlServer.Management.Smo
         /// <summary>Fills a temporary table for a system view and gives its name.</summary>
         private string Materialize(string view, string database)
         {
-            string table = Quote(view == "sysobjects" && !string.Equals(database, _database, StringComparison.OrdinalIgnoreCase) ? view + "$" + database : view);
+            bool perDatabase = view == "sysobjects" || view == "sysusers";
+            string table = Quote(perDatabase && !string.Equals(database, _database, StringComparison.OrdinalIgnoreCase) ? view + "$" + database : view);
             List<object[]> rows = new List<object[]>();
             string columns;
             if (view == "sysobjects")
@@ -513,7 +611,7 @@ namespace Microsoft.SqlServer.Management.Smo
                         db.DatabaseOptions.RecoveryModel.ToString().ToUpperInvariant(), (int)db.CompatibilityLevel, Store.DatabaseFile(ServerName, name) });
                 }
             }
-            else
+            else if (view == "syscurconfigs" || view == "configurations")
             {
                 columns = view == "syscurconfigs" ? "value INTEGER, config INTEGER, comment TEXT, status INTEGER"
                     : "configuration_id INTEGER, name TEXT, value INTEGER, minimum INTEGER, maximum INTEGER, value_in_use INTEGER";
@@ -524,6 +622,10 @@ namespace Microsoft.SqlServer.Management.Smo
                         : new object[] { (int)setting.Attribute("number"), (string)setting.Attribute("name"), (int)setting.Attribute("config"),
                             (int)setting.Attribute("minimum"), (int)setting.Attribute("maximum"), (int)setting.Attribute("run") });
                 }
+            }
+            else
+            {
+                columns = StateView(view, database, rows);
             }
             SqliteConnection connection = Connection;
             using (SqliteCommand command = new SqliteCommand("DROP TABLE IF EXISTS temp." + table + "; CREATE TEMP TABLE " + table + " (" + columns + ")", connection))

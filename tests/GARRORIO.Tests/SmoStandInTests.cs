@@ -48,6 +48,21 @@ namespace GARRORIO.Tests
         }
 
         [Fact]
+        public void ServerQuestionsAndTryCatchAnswerFromTheState()
+        {
+            ISQLServer server;
+            ISQLDatabase db = NewDatabase(out server);
+            Assert.Equal(1, ((Hashtable)server.DatabaseMaster.ExecuteWithResults(GARRORIO.Common.Const.SQL_VALIDATE_SA_USER)[0])["Result"]);
+            Assert.Equal("Running.", ((Hashtable)server.DatabaseMaster.ExecuteWithResults(
+                GARRORIO.Common.Const.SQL_HENT_SERVICE_STATE_SQLSERVERAGENT.Replace("#instanceName#", ""))[0])["state"]);
+            Exception error = Assert.Throws<GARRORIO.Common.Exceptions.SQLException>(() => db.ExecuteImmediate(
+                "BEGIN TRY\n BEGIN TRANSACTION\n SELECT * FROM NoSuchTable\n COMMIT TRANSACTION\nEND TRY\nBEGIN CATCH\n" +
+                " IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION\n DECLARE @Besked nvarchar(4000)\n SET @Besked = ERROR_MESSAGE()\n RAISERROR('Fejl: %s', 16, 1, @Besked)\nEND CATCH"));
+            Assert.StartsWith("Fejl: ", error.InnerException.Message);
+            Assert.False(server.IsInTransaction);
+        }
+
+        [Fact]
         public void RefusedStatementGivesTheProjectsSQLException()
         {
             ISQLServer server;
