@@ -207,8 +207,8 @@ namespace GARRORIO.DataAccess.Common
 			string netBIOSDomainName="";
 			string whole_domain = WindowsIdentity.GetCurrent().Name.ToString();
 
-			// Throws if the current identity name has no backslash.
-			netBIOSDomainName = whole_domain.Substring(0, whole_domain.LastIndexOf("\\"));
+			// A name without a domain (a local account outside Windows) belongs to this machine.
+			netBIOSDomainName = whole_domain.Contains("\\") ? whole_domain.Substring(0, whole_domain.LastIndexOf("\\")) : Environment.UserDomainName;
 
 		    netBIOSDomainName= netBIOSDomainName.Replace("\\","/");
 

@@ -176,7 +176,7 @@ namespace Microsoft.SqlServer.Management.Smo
                 XElement db = Store.DatabaseElement(state, _name, true);
                 db.SetAttributeValue("owner", owner);
                 db.Add(new XElement("file", new XAttribute("kind", "Data"), new XAttribute("group", "PRIMARY"),
-                    new XAttribute("name", _name), new XAttribute("fileName", path), new XAttribute("primary", "true")));
+                    new XAttribute("name", _name), new XAttribute("fileName", Store.ServerPath(path)), new XAttribute("primary", "true")));
                 Save(db);
             });
         }

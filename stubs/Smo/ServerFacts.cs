@@ -87,7 +87,7 @@ namespace Microsoft.SqlServer.Management.Smo
                     return "DISABLED";
                 case "INSTANCEDEFAULTDATAPATH":
                 case "INSTANCEDEFAULTLOGPATH":
-                    return Store.ServerFolder(serverName) + Path.DirectorySeparatorChar;
+                    return Store.ServerPath(Store.ServerFolder(serverName) + Path.DirectorySeparatorChar);
                 default:
                     return null;
             }

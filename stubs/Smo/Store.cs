@@ -15,6 +15,15 @@ namespace Microsoft.SqlServer.Management.Smo
     internal static class Store
     {
         internal const string DatabaseExtension = ".sqlite";
+
+        /// <summary>
+        /// A path on this machine as the stand-in reports it: with backslashes, as a SQL Server on
+        /// Windows gives its paths (statements that touch the disk turn them back).
+        /// </summary>
+        internal static string ServerPath(string localPath)
+        {
+            return localPath.Replace('/', '\\');
+        }
         private static readonly object Gate = new object();
 
         /// <summary>The root folder, read anew at every use.</summary>
@@ -89,7 +98,7 @@ namespace Microsoft.SqlServer.Management.Smo
                     Directory.CreateDirectory(folder);
                     string master = Path.Combine(folder, "master" + DatabaseExtension);
                     CreateDatabaseFile(master);
-                    Write(folder, ServerFacts.InitialState(serverName, master));
+                    Write(folder, ServerFacts.InitialState(serverName, ServerPath(master)));
                 }
             }
             return folder;

@@ -31,7 +31,11 @@ namespace GARRORIO.DataAccess.Plugin
 			ArrayList plugins = new ArrayList();
 			foreach (GARRORIOPluginInfo pluginInfo in InitializeThirdPartyPluginsInFolder(pluginFolderName, pluginSchemaFolderName))
 			{
-				plugins.Add(_pluginDAO.InstanciatePlugin(pluginInfo, state));
+				// The internal plugins' config files lie in the same folder.
+				if (pluginInfo.PluginType == PluginType.TALRENIX)
+				{
+					plugins.Add(_pluginDAO.InstanciatePlugin(pluginInfo, state));
+				}
 			}
 			return plugins;
 		}
@@ -62,12 +66,46 @@ namespace GARRORIO.DataAccess.Plugin
 
 		public ILDVPlugin InitializeInternalStartPlugin(GARRORIOState state)
 		{
-			return (ILDVPlugin)Activator.CreateInstance(INTERNAL_PLUGINS_ASSEMBLY, "GARRORIO.InternalPlugins.InternalStartPlugin.InternalStartPlugin", false, 0, null, new object[] { state }, null, null).Unwrap();
+			return InitializeInternalPlugin(PluginType.InternalStart, state);
 		}
 
 		public ILDVPlugin InitializeInternalEndPlugin(GARRORIOState state)
 		{
-			return (ILDVPlugin)Activator.CreateInstance(INTERNAL_PLUGINS_ASSEMBLY, "GARRORIO.InternalPlugins.InternalEndPlugin.InternalEndPlugin", false, 0, null, new object[] { state }, null, null).Unwrap();
+			return InitializeInternalPlugin(PluginType.InternalEnd, state);
+		}
+
+		/// <summary>
+		/// Opretter den interne plugin, hvis konfigurationsfil i setup-mappen har pluginTypen; den
+		/// interne plugin tager kun state, og filens oplysninger sættes på dens plugininfo.
+		/// </summary>
+		private ILDVPlugin InitializeInternalPlugin(PluginType pluginType, GARRORIOState state)
+		{
+			foreach (GARRORIOPluginInfo info in InitializeThirdPartyPluginsInFolder(Configuration.SetupFolderName, Configuration.PluginSchemaFolderName))
+			{
+				if (info.PluginType == pluginType)
+				{
+					ILDVPlugin plugin = (ILDVPlugin)Activator.CreateInstance(INTERNAL_PLUGINS_ASSEMBLY, info.ClassFullName, false, 0, null, new object[] { state }, null, null).Unwrap();
+					if (plugin.PluginInfo == null)
+					{
+						plugin.PluginInfo = info;
+					}
+					else
+					{
+						// The plugin's own info may already be handed to its dialogs.
+						plugin.PluginInfo.ClassName = info.ClassName;
+						plugin.PluginInfo.Namespace = info.Namespace;
+						plugin.PluginInfo.IdentityName = info.IdentityName;
+						plugin.PluginInfo.DisplayName = info.DisplayName;
+						plugin.PluginInfo.PluginType = info.PluginType;
+						plugin.PluginInfo.AlwaysChosen = info.AlwaysChosen;
+						plugin.PluginInfo.PluginFolderName = info.PluginFolderName;
+						plugin.PluginInfo.PluginConfigEDVXMLFileLocation = info.PluginConfigEDVXMLFileLocation;
+						plugin.PluginInfo.PluginConfigDMXMLFileLocation = info.PluginConfigDMXMLFileLocation;
+					}
+					return plugin;
+				}
+			}
+			throw new GARRORIO.Common.Exceptions.FatalSystemException("Der er ingen plugin-konfigurationsfil med plugin_type " + pluginType + " i mappen " + Configuration.SetupFolderName + ".");
 		}
 
 		/// <summary>

@@ -104,8 +104,9 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
         {
             string res = "";
             string name = WindowsIdentity.GetCurrent().Name.ToString();
-            // Takes everything before the last backslash, so the account name itself is dropped.
-            res = name.Substring(0, name.LastIndexOf("\\")).Replace("\\", "/");
+            // Takes everything before the last backslash, so the account name itself is dropped. A
+            // name without a domain (a local account outside Windows) belongs to this machine.
+            res = name.Contains("\\") ? name.Substring(0, name.LastIndexOf("\\")).Replace("\\", "/") : Environment.UserDomainName;
 
             try
             {
