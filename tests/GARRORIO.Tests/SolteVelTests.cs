@@ -13,25 +13,11 @@ namespace GARRORIO.Tests
 {
     public class SolteVelTests
     {
-        private static readonly string OutFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "out"));
+        private static readonly string OutFolder = Programs.OutFolder;
 
-        /// <summary>Starter out/SolteVel.exe under mono som en bruger gør, på stand-in'ens mappe.</summary>
         private static int RunSolteVel(string standInDir, out string output, params string[] args)
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(OutFolder, "SolteVel.exe") + "\" " + string.Join(" ", args));
-            start.UseShellExecute = false;
-            start.RedirectStandardOutput = true;
-            start.RedirectStandardError = true;
-            start.WorkingDirectory = OutFolder;
-            start.EnvironmentVariables["SQLSERVER_STANDIN_DIR"] = standInDir;
-            start.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (Process process = Process.Start(start))
-            {
-                string error = process.StandardError.ReadToEndAsync().Result;
-                output = process.StandardOutput.ReadToEnd() + error;
-                process.WaitForExit();
-                return process.ExitCode;
-            }
+            return Programs.Run("SolteVel.exe", standInDir, out output, args);
         }
 
         /// <summary>
