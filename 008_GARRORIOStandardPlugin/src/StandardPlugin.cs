@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data.SqlClient;
 using GARRORIO.Common;
-using GARRORIO.Common.Configuration;
 using GARRORIO.Common.Logging;
 using GARRORIO.Framework.Common;
 using GARRORIO.Framework.Interface;

@@ -67,6 +67,7 @@ namespace GARRORIO.Common
         Windows = 0,
         SQL = 1,
         WindowsGroup = 2,
+        BuiltInAdministrator = 3,
         WindowsUser = Windows,
         SqlUser = SQL,
         Database = SQL,

@@ -1,9 +1,6 @@
 using System.Windows.Forms;
-using GARRORIO.Common.Classes;
 using GARRORIO.Framework.Classes;
-using GARRORIO.Framework.Classes.GUIWidgets;
 using GARRORIO.Framework.Interface;
-using GARRORIO.Framework.Utils;
 
 namespace DallaVel.ChooseDataSetSourcePlugin
 {

@@ -22,6 +22,18 @@ namespace GARRORIO.Framework.Common
 
         ChosenPluginInfos = ChoosenPluginInfos,
         ChosenDataSetSourcesInfos = ChosenAccountSourcesInfo,
-        GARRORIORunResult = RunResult
+        GARRORIORunResult = RunResult,
+
+        // Names DallaVel.StateController keys the shared GARRORIOState by (same keys as 013's StateController).
+        ISQLServerInfo = SQLServerInfo,
+        IDataWarehouseInfo = DataWarehouseInfo,
+        IUsersInfo = UsersInfo,
+        ICreateDatabaseInfo = CreateDatabaseInfo,
+        IChosenPluginInfos = ChoosenPluginInfos,
+        IChosenDataSetSourcesInfos = ChosenAccountSourcesInfo,
+        ISQLServerList = SQLServerList,
+        IRunResult = RunResult,
+        IWindowsUser = WindowsUserList,
+        ISEDVPlugins = EDVPluginList
     }
 }
