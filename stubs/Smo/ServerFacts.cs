@@ -32,12 +32,16 @@ namespace Microsoft.SqlServer.Management.Smo
             new object[] { "Ad Hoc Distributed Queries", 16391, 0, 1, 0 }
         };
 
+        /// <summary>The password a new server gives sa ($SQLSERVER_STANDIN_SA_PASSWORD); without it, sa takes any password.</summary>
+        private static readonly string SaPassword = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_SA_PASSWORD");
+
         internal static XElement InitialState(string serverName, string masterPath)
         {
             XElement state = new XElement("server", new XAttribute("name", serverName),
                 new XAttribute("version", "10.50.1600.1"), new XAttribute("level", "RTM"),
                 new XAttribute("edition", "Developer Edition (64-bit)"), new XAttribute("collation", "Danish_Greenlandic_100_CS_AS"),
-                new XElement("login", new XAttribute("name", "sa"), new XAttribute("type", "SqlLogin"), new XAttribute("roles", "sysadmin")),
+                new XElement("login", new XAttribute("name", "sa"), new XAttribute("type", "SqlLogin"), new XAttribute("roles", "sysadmin"),
+                    SaPassword == null ? null : new XAttribute("password", SaPassword)),
                 new XElement("login", new XAttribute("name", Environment.UserDomainName + "\\" + Environment.UserName),
                     new XAttribute("type", "WindowsUser"), new XAttribute("roles", "sysadmin")),
                 new XElement("service", new XAttribute("name", "MSSQLSERVER"), new XAttribute("state", "Running.")),

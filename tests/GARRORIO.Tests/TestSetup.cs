@@ -32,3 +32,41 @@ namespace GARRORIO.Tests
         }
     }
 }
+
+namespace GARRORIO.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Reflection;
+    using System.Windows.Forms;
+
+    internal static class Dialogs
+    {
+        /// <summary>Kører action og lukker de modale beskedbokse den viser, som en bruger trykker OK; giver deres titler.</summary>
+        internal static List<string> AnswerMessageBoxes(Action action)
+        {
+            List<string> titles = new List<string>();
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    {
+                        titles.Add(form.Text);
+                        form.Close();
+                    }
+                };
+                timer.Start();
+                action();
+            }
+            return titles;
+        }
+
+        /// <summary>En dialogs kontrol (et privat felt), som brugeren ser den.</summary>
+        internal static T Control<T>(object dialog, string name)
+        {
+            return (T)dialog.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+        }
+    }
+}

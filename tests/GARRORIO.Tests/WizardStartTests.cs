@@ -1,8 +1,13 @@
 using System.Collections;
+using System.Linq;
+using System.Windows.Forms;
 using GARRORIO.Common;
+using GARRORIO.Domain.StateController;
+using GARRORIO.Framework.Common;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Framework.Interface;
 using GARRORIO.Interfaces.BusinessLogic;
+using GARRORIO.InternalPlugins.InternalStartPlugin;
 using GARRORIO.ServiceFacade;
 using Xunit;
 
@@ -28,6 +33,59 @@ namespace GARRORIO.Tests
             Assert.Equal("Standard", standard.PluginInfo.IdentityName);
             Assert.Equal(PluginType.DataWareHouse, standard.PluginInfo.PluginType);
             Assert.Single(standard.PluginInfo.PluginModuleInfos);
+        }
+
+        [Fact]
+        public void TheServerPageRefusesAWrongPasswordAndALoginWithoutSysadminAndChecksTheServer()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            server.DatabaseMaster.ExecuteImmediate("EXEC sp_addlogin 'wizard', 'rigtig'\nEXEC sp_addsrvrolemember 'wizard', 'sysadmin'\nEXEC sp_addlogin 'laeser', 'rigtig'");
+            MainSQLServerDialog page = new MainSQLServerDialog(new StateController(new GARRORIOState()));
+            page.StartDisplay(GARRORIODialogDirection.Forward);
+            Assert.Contains("(local)", Dialogs.Control<ComboBox>(page, "cbbSQLServer").Items.Cast<string>());
+            Dialogs.Control<ComboBox>(page, "cbbSQLServer").Text = "(local)";
+            Dialogs.Control<RadioButton>(page, "radioButton_SQLServerLogin").Checked = true;
+            Label message = Dialogs.Control<Label>(page, "lblTestMessage");
+
+            foreach (string[] login in new[] { new[] { "wizard", "forkert" }, new[] { "laeser", "rigtig" } })
+            {
+                Dialogs.Control<TextBox>(page, "textBox_UserName").Text = login[0];
+                Dialogs.Control<TextBox>(page, "textBox_PassWord").Text = login[1];
+                bool valid = true;
+                Assert.Equal(new[] { "Fejl ved login" }, Dialogs.AnswerMessageBoxes(() => valid = page.ValidateTermination(GARRORIODialogDirection.Initated)));
+                Assert.False(valid);
+            }
+            Assert.Equal("Den anvendte login har ikke administrative rettigheder til SQL serveren.", message.Text);
+
+            Dialogs.Control<TextBox>(page, "textBox_UserName").Text = "wizard";
+            Assert.True(page.ValidateTermination(GARRORIODialogDirection.Initated));
+            Assert.Equal("Serverforbindelse ok!", message.Text);
+            Assert.Equal("Danish_Greenlandic_100_CS_AS", Dialogs.Control<Label>(page, "lblCollationInfo").Text);
+        }
+
+        [Fact]
+        public void TheDataWarehousePageListsTheDatamartAndRefusesItsNameForANewOne()
+        {
+            ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            GARRORIOState state = new GARRORIOState();
+            StateController stateController = new StateController(state);
+            stateController.SQLServerInfo = new SQLServerInfo("(local)");
+            ChooseDataWarehouseDialog page = new ChooseDataWarehouseDialog(stateController);
+            page.StartDisplay(GARRORIODialogDirection.Forward);
+            Assert.Equal("DM1", Assert.Single(Dialogs.Control<ListView>(page, "listView_DataWarehouses").Items.Cast<ListViewItem>()).Text);
+
+            Dialogs.Control<RadioButton>(page, "radioButton_CreateDataWarehouse").Checked = true;
+            TextBox name = Dialogs.Control<TextBox>(page, "textBox_NewDataWarehouseName");
+            bool valid = true;
+            foreach (string refused in new[] { "DM1", "" })
+            {
+                name.Text = refused;
+                Assert.Equal(new[] { "Manglende oplysninger" }, Dialogs.AnswerMessageBoxes(() => valid = page.ValidateTermination(GARRORIODialogDirection.Forward)));
+                Assert.False(valid);
+            }
+            name.Text = "DM2";
+            Assert.Empty(Dialogs.AnswerMessageBoxes(() => valid = page.ValidateTermination(GARRORIODialogDirection.Forward)));
+            Assert.True(valid);
         }
     }
 }
