@@ -32,7 +32,9 @@ namespace GARRORIO.Tests
             ILDVPlugin standard = (ILDVPlugin)Assert.Single(plugins);
             Assert.Equal("Standard", standard.PluginInfo.IdentityName);
             Assert.Equal(PluginType.DataWareHouse, standard.PluginInfo.PluginType);
-            Assert.Single(standard.PluginInfo.PluginModuleInfos);
+            ILDVPluginModuleInfo module = (ILDVPluginModuleInfo)Assert.Single(standard.PluginInfo.PluginModuleInfos);
+            // The module's default role is the one the user pages give each chosen user.
+            Assert.Equal("Standardbruger", ((IRoleInfo)Assert.Single(module.DefaultRoles)).Title);
         }
 
         [Fact]

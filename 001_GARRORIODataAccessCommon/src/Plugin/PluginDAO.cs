@@ -108,13 +108,18 @@ namespace GARRORIO.DataAccess.Plugin
 			{
 				pluginInfo.Filename = Path.Combine(Path.Combine(folder, Const.PLUGIN_BIN_FOLDER_NAME), assembly.GetAttribute(Const.PLUGIN_XML_ATTRIB_ASSEMBLY_FILENAME));
 			}
-			// Pluginens moduler, som guiden viser under pluginen og gemmer i datavarehuset.
+			// Pluginens moduler, som guiden viser under pluginen og gemmer i datavarehuset, med deres standardroller.
 			foreach (XmlElement module in plugin.GetElementsByTagName("module"))
 			{
+				System.Collections.ArrayList defaultRoles = new System.Collections.ArrayList();
+				foreach (XmlElement role in module.GetElementsByTagName("role"))
+				{
+					defaultRoles.Add(new GARRORIO.Domain.InfoClasses.RoleInfo(role.InnerText.Trim()));
+				}
 				pluginInfo.PluginModuleInfos.Add(new GARRORIO.Domain.Common.GARRORIOPluginModuleInfo(module.GetAttribute(Const.PLUGIN_XML_ATTRIB_PLUGIN_TITLE),
 					module.GetAttribute(Const.PLUGIN_XML_ATTRIB_PLUGIN_IDENTITY), null,
 					Functions.ParseBool(module.GetAttribute(Const.PLUGIN_XML_ATTRIB_PLUGIN_DEFAULT_CHOSEN), false),
-					Functions.ParseBool(module.GetAttribute(Const.PLUGIN_XML_ATTRIB_PLUGIN_ALWAYS_CHOSEN), false), new System.Collections.ArrayList()));
+					Functions.ParseBool(module.GetAttribute(Const.PLUGIN_XML_ATTRIB_PLUGIN_ALWAYS_CHOSEN), false), defaultRoles));
 			}
 			foreach (XmlElement dependency in plugin.GetElementsByTagName(Const.PLUGIN_XML_NODE_DEPENDENCY))
 			{

@@ -720,6 +720,12 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 				// Create the directory.
 				dInfo.Create();
 			}
+			// Access rules are Windows': under Mono on another system they are not supported
+			// (PlatformNotSupportedException), and the folder keeps the system's own rights.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+			{
+				return;
+			}
 			// Get a DirectorySecurity object that represents the 
 			// current security settings.
 			DirectorySecurity dSecurity = dInfo.GetAccessControl();

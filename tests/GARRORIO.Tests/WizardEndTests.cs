@@ -1,0 +1,66 @@
+using System.Linq;
+using System.Windows.Forms;
+using GARRORIO.Common;
+using GARRORIO.Domain.StateController;
+using GARRORIO.Framework.Classes;
+using GARRORIO.Framework.Common;
+using GARRORIO.Framework.Interface;
+using GARRORIO.InternalPlugins.InternalEndPlugin;
+using GARRORIO.ServiceFacade;
+using Microsoft.SqlServer.Management.Smo;
+using Microsoft.SqlServer.Management.Smo.Agent;
+using Xunit;
+
+namespace GARRORIO.Tests
+{
+    public class WizardEndTests
+    {
+        [Fact]
+        public void TheContactPageRefusesAMissingInstitutionAndKeepsTheAnswersInThePluginInfo()
+        {
+            GARRORIOPluginInfo pluginInfo = ServiceLocator.PluginManagerLogic().InitializeInternalEndPlugin(new GARRORIOState()).PluginInfo;
+            ContactInformationDialog page = new ContactInformationDialog(pluginInfo, new StateController(new GARRORIOState()));
+            page.StartDisplay(GARRORIODialogDirection.Forward);
+            Dialogs.Control<TextBox>(page, "tbxContactPerson").Text = "Anna Jensen";
+            Dialogs.Control<TextBox>(page, "tbxContactEmail").Text = "anna@example.dk";
+            Dialogs.Control<TextBox>(page, "tbxContactMobile").Text = "12345678";
+            Dialogs.Control<ComboBox>(page, "cbxHostingSupplier").SelectedIndex = 0;
+            Dialogs.Control<ComboBox>(page, "cbxPurpose").SelectedIndex = 0;
+            bool valid = true;
+            Assert.Equal(new[] { "Kontakt oplysninger mangler" }, Dialogs.AnswerMessageBoxes(() => valid = page.ValidateTermination(GARRORIODialogDirection.Forward)));
+            Assert.False(valid);
+
+            Dialogs.Control<TextBox>(page, "tbxInstitution").Text = "Statens Institut";
+            Assert.Empty(Dialogs.AnswerMessageBoxes(() => valid = page.ValidateTermination(GARRORIODialogDirection.Forward)));
+            Assert.True(valid);
+            page.EndDisplay(GARRORIODialogDirection.Forward);
+            Assert.Equal("Statens Institut", pluginInfo["tbxInstitution"]);
+            Assert.Equal("Egen drift", pluginInfo["cbxHostingSupplier"]);
+        }
+
+        [Fact]
+        public void AWeeklyChoiceOnTheSchedulePageGivesBothJobsAWeeklyScheduleOnTheServer()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            StateController stateController = new StateController(new GARRORIOState());
+            DataWarehouseInfo dataWarehouseInfo = new DataWarehouseInfo();
+            dataWarehouseInfo.ServerInfo = server.SQLServerInfo;
+            dataWarehouseInfo.CreateNewEDV = dataWarehouseInfo.CreateNewDatamart = true;
+            dataWarehouseInfo.CreateEDVInfo.DatabaseName = "EDV1";
+            dataWarehouseInfo.CreateDatamartInfo.DatabaseName = "DM1";
+            stateController.DataWarehouseInfo = dataWarehouseInfo;
+
+            ScheduleDatawarehouseUpdateDialog page = new ScheduleDatawarehouseUpdateDialog(stateController);
+            page.StartDisplay(GARRORIODialogDirection.Forward);
+            Dialogs.Control<RadioButton>(page, "radioOccursWeekly").Checked = true;
+            page.EndDisplay(GARRORIODialogDirection.Forward);
+            ServiceLocator.DataWarehouseInternalPluginConfigLogic().SaveEndConfiguration(null, stateController);
+
+            foreach (string database in new[] { "EDV1", "DM1" })
+            {
+                Job job = new Server("(local)").JobServer.Jobs.Single(j => j.Name == Const.JOB_NAME_PREFIX + database);
+                Assert.Equal(FrequencyTypes.Weekly, job.JobSchedules.Single().FrequencyTypes);
+            }
+        }
+    }
+}
