@@ -488,8 +488,12 @@ namespace GARRORIO.IxraVia
 				// same dataset depends on how that type defines Equals.
 				if (!AccountSourceExists(_chosenDataSetSourceInfo.DataSetSources, dataSource))
 				{
-					_chosenDataSetSourceInfo.DataSetSources.Add(dataSource);
-					BindAccountSources();
+					// The plugin's dialog may ask before a dataset is added (e.g. to replace one of the same name).
+					if (ConfirmAddAccountRessource(dataSource))
+					{
+						_chosenDataSetSourceInfo.DataSetSources.Add(dataSource);
+						BindAccountSources();
+					}
 				}
 				else
 				{
@@ -507,7 +511,15 @@ namespace GARRORIO.IxraVia
 			}
 		}
 
-		private bool AccountSourceExists(System.Collections.IList accountSources, IDataSourceSetInfo dataSetSourceInfo)
+		/// <summary>
+		/// Asks whether the dataset may be added; the base adds every dataset that is not already chosen.
+		/// </summary>
+		protected virtual bool ConfirmAddAccountRessource(IDataSourceSetInfo dataSetSourceInfo)
+		{
+			return true;
+		}
+
+		protected virtual bool AccountSourceExists(System.Collections.IList accountSources, IDataSourceSetInfo dataSetSourceInfo)
 		{
 			foreach (object dataSource in accountSources)
 			{

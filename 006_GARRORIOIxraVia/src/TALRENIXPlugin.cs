@@ -6,7 +6,6 @@ using GARRORIO.Framework.Classes;
 using GARRORIO.Framework.Common;
 using GARRORIO.Framework.Interface;
 using GARRORIO.Interfaces.BusinessLogic;
-using GARRORIO.Interfaces.DBAccessLayer;
 using GARRORIO.Interfaces.DBHelper;
 using GARRORIO.Interfaces.Plugin;
 using GARRORIO.Interface.Common;

@@ -221,6 +221,7 @@ namespace GARRORIO.Common
         GetDatabaseInfo = 4,
         UpdateDataWarehouse = ModifyDatabase,
         CreateDataWarehouse = CreateDatabase,
+        H4dAccess = ReadDataFromAccountSource,
     }
     public enum WeekDays
     {

@@ -1,6 +1,5 @@
 using System;
 using GARRORIO.Common;
-using GARRORIO.Common.Compressor;
 using GARRORIO.Common.Logging;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Framework.Common;
