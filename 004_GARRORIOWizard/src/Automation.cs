@@ -456,6 +456,10 @@ namespace GARRORIO.Wizard
 		private void MatchControlAction(Control dialog, GARRORIO.Common.Automation.ControlAction controlAction)
 		{
 			Control control = MatchControl(dialog,controlAction.name);
+			if (control == null)
+			{
+				HandleError("Kontrollen " + controlAction.name + " findes ikke i " + dialog.Name);
+			}
 			PerformControlAction(control , controlAction);
 		}
 		/// <summary>

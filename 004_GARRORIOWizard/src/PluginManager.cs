@@ -241,6 +241,12 @@ namespace GARRORIO.Wizard
 				else if (plugin is ILDVStatePlugin)
 					((ILDVStatePlugin)plugin).SetPluginManager(this);
 			}
+			// -mode (Full | SSRS | SSAS) eller -auto (Full) vælger automationen i mode-vælgeren; -s, -DM og
+			// de øvrige argumenter bliver dér til variablerne [!s!], [!DM!] osv.
+			if (Arguments != null && (Arguments["mode"] != null || Arguments["auto"] != null))
+			{
+				cbxExecutionMode.SelectedIndex = (int)(Arguments["mode"] != null ? (PluginMode)Enum.Parse(typeof(PluginMode), Arguments["mode"], true) : PluginMode.Full);
+			}
 		}
 
 		public void SavePersistObject(object persistObject)
@@ -1555,9 +1561,9 @@ namespace GARRORIO.Wizard
 					}
 				}
 			}
-			// Reapplies automation to the dialog already shown; this needs a current plugin and at
-			// least one control in pnlDialog.
-			if (_automationHelper != null) _automationHelper.PerformDialogAction(_currentWizardPlugin.PluginInfo.IdentityName, pnlDialog.Controls[0]);
+			// Reapplies automation to the dialog already shown, when one is (at start, from
+			// InitializePlugins, the first dialog gets it when it is added).
+			if (_automationHelper != null && _currentWizardPlugin != null) _automationHelper.PerformDialogAction(_currentWizardPlugin.PluginInfo.IdentityName, pnlDialog.Controls[0]);
 		}
 
 		private void radioButton2_CheckedChanged(object sender, EventArgs e)
