@@ -149,10 +149,10 @@ namespace GARRORIO.DataAccess.Common
                     // forms must agree for a round trip.
                     sql = AddSQLParameter(sql, "#ErAktiv#", hovedartInfo.Active.ToString());
                     sql = AddSQLParameter(sql, "#TemplateNavn#", hovedartInfo.TemplateName);
-                    // Keeps only the second character of the enum's name, so a two-character or
-                    // longer name is required or Substring throws. LoadHovedarter reads the stored
-                    // "2" back as Version2 and any other value as Version1.
-                    sql = AddSQLParameter(sql, "#KontoplanVersion#", hovedartInfo.kontoplanVersion.ToString().Substring(1,1));
+                    // The version's number, "1" for v1 and "2" for v2 (the enum has several names
+                    // per value, so its name is not used). LoadHovedarter reads the stored "2" back
+                    // as Version2 and any other value as Version1.
+                    sql = AddSQLParameter(sql, "#KontoplanVersion#", ((int)hovedartInfo.kontoplanVersion + 1).ToString());
 
                     sqlServer.DatabaseDM.ExecuteImmediate(sql);
                 }

@@ -3,7 +3,7 @@
 // #temp tables, N'...', TOP n, ISNULL, LEN, CONVERT, GETDATE(), NEWID(), SCOPE_IDENTITY(), @@ variables,
 // LEFT, RIGHT, SUBSTRING, ERROR_MESSAGE(), table variables, string "+" (by the declared types of literals,
 // variables and columns), IDENTITY columns and CREATE TABLE / INDEX noise; OBJECT_ID, HAS_DBACCESS,
-// SERVERPROPERTY, DB_NAME and OBJECTPROPERTY are answered from the stand-in's state, sysobjects /
+// SERVERPROPERTY, DB_NAME, DATABASEPROPERTYEX (collation) and OBJECTPROPERTY are answered from the stand-in's state, sysobjects /
 // sysdatabases / syscurconfigs / sys.databases / sys.configurations and the state views (syslogins,
 // sysservers, sysusers, msdb's syscategories, sysjobschedules, sysschedules) are filled as temporary
 // tables; msdb.dbo.agent_datetime is computed.
@@ -163,6 +163,7 @@ namespace Microsoft.SqlServer.Management.Smo
                 case "HAS_DBACCESS":
                 case "SERVERPROPERTY":
                 case "DB_NAME":
+                case "DATABASEPROPERTYEX":
                     if (call)
                     {
                         int close = Closing(t, i + 1);
@@ -479,6 +480,12 @@ namespace Microsoft.SqlServer.Management.Smo
                     return ServerFacts.Property(ServerName, first);
                 case "DB_NAME":
                     return arguments.Count == 0 ? _database : null;
+                case "DATABASEPROPERTYEX":
+                    // Collation alone: the database's own, else the server's.
+                    XElement state = Store.Load(ServerName);
+                    XElement db = Store.DatabaseElement(state, first, false);
+                    return string.Equals(Convert.ToString(arguments[1]), "Collation", StringComparison.OrdinalIgnoreCase) && db != null
+                        ? (string)db.Attribute("collation") ?? (string)state.Attribute("collation") : null;
                 default:
                     return ObjectIdOf(first, arguments.Count > 1 ? Convert.ToString(arguments[1]) : null);
             }
