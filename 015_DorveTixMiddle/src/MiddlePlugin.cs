@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using GARRORIO.Framework.Classes;
+using GARRORIO.Framework.Interface;
 using DallaVel;
 using GARRORIO.Common;
 
@@ -42,7 +43,7 @@ namespace DorveTix.Middle
             {
                 // Plugin information is fetched again from the chosen set, because the copy held
                 // since construction may be stale after the wizard run.
-                _pluginInfo = _stateController.ChosenPluginInfos.GetSpecificPluginInfo(_pluginInfo.IdentityName);
+                _pluginInfo = (GARRORIOPluginInfo)_stateController.ChosenPluginInfos.GetSpecificPluginInfo(_pluginInfo.IdentityName);
 
                 PluginManager_PluginMessage((int)MessageType.status, _pluginInfo.DisplayName + "::" + "Postprocess " + System.DateTime.Now.ToString());
                 PluginManager_PluginMessage((int)MessageType.status, _pluginInfo.DisplayName + "::" + "Postprocess færdig " + System.DateTime.Now.ToString());

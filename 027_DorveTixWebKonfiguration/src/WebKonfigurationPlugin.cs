@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Windows.Forms;
 
-using GARRORIO.Framework.Plugins;
 using GARRORIO.Framework.Common;
 using GARRORIO.Framework.Classes;
 using DallaVel;
