@@ -16,7 +16,7 @@ namespace GARRORIO.Tests
     public class WizardStartTests
     {
         [Fact]
-        public void TheShippedPluginConfigsGiveTheInternalPluginsAndTheStandardPlugin()
+        public void TheShippedPluginConfigsGiveTheInternalPluginsAndTheFolderPluginsInTheirOrder()
         {
             GARRORIOState state = new GARRORIOState();
             IPluginManagerLogic logic = ServiceLocator.PluginManagerLogic();
@@ -29,7 +29,9 @@ namespace GARRORIO.Tests
             Assert.Empty(logic.InitializeTALRENIXFolderPlugins(Configuration.SetupFolderName, Configuration.PluginSchemaFolderName, state));
 
             ArrayList plugins = logic.InitializeFolderPlugins(logic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName), state);
-            ILDVPlugin standard = (ILDVPlugin)Assert.Single(plugins);
+            // The Middle plug-in names the dimensions of the data sets chosen before it.
+            Assert.Equal(new[] { "Standard", "GARRORIO_MiddlePlugin", "WebKonfiguration" }, plugins.Cast<ILDVPlugin>().Select(p => p.PluginInfo.IdentityName));
+            ILDVPlugin standard = (ILDVPlugin)plugins[0];
             Assert.Equal("Standard", standard.PluginInfo.IdentityName);
             Assert.Equal(PluginType.DataWareHouse, standard.PluginInfo.PluginType);
             ILDVPluginModuleInfo module = (ILDVPluginModuleInfo)Assert.Single(standard.PluginInfo.PluginModuleInfos);

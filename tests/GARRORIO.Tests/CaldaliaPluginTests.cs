@@ -1,0 +1,162 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using DorveTix.WebKonfiguration;
+using GARRORIO.Common;
+using GARRORIO.Common.Interfaces;
+using GARRORIO.Domain.InfoClasses;
+using GARRORIO.Domain.StateController;
+using GARRORIO.Framework.Classes;
+using GARRORIO.Framework.Common;
+using GARRORIO.Framework.Interface;
+using GARRORIO.Interfaces.BusinessLogic;
+using GARRORIO.ServiceFacade;
+using GARRORIO.Wizard;
+using Xunit;
+
+namespace GARRORIO.Tests
+{
+    public class CaldaliaPluginTests
+    {
+        /// <summary>Pluginen fra dens konfigurationsfil i plugin-mappen, valgt i state og knyttet til en guide, hvis beskeder samles.</summary>
+        private static ILDVStatePlugin ChosenFolderPlugin(string identity, StateController stateController, List<string> messages)
+        {
+            IPluginManagerLogic logic = ServiceLocator.PluginManagerLogic();
+            ILDVPlugin plugin = logic.InitializeFolderPlugins(logic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName), stateController.State)
+                .Cast<ILDVPlugin>().Single(p => p.PluginInfo.IdentityName == identity);
+            PluginManager pluginManager = new PluginManager();
+            pluginManager.PluginMessage += (level, message) => messages.Add(message);
+            ((ILDVStatePlugin)plugin).SetPluginManager(pluginManager);
+            // Som i guiden: konfigurationen indlæses, før pluginen vælges.
+            ((ILDVStatePlugin)plugin).LoadConfiguration();
+            // State gemmer kopier: listen hentes, udvides og gemmes igen.
+            IChosenPluginInfos chosenPluginInfos = stateController.ChosenPluginInfos ?? new ChosenPluginInfos();
+            chosenPluginInfos.ChosenPluginInfosAll.Add(plugin.PluginInfo);
+            stateController.ChosenPluginInfos = chosenPluginInfos;
+            return (ILDVStatePlugin)plugin;
+        }
+
+        /// <summary>Siden på guidens formular, som guiden viser den.</summary>
+        private static T Shown<T>(ILDVDialog dialog) where T : Control
+        {
+            PluginManager form = new PluginManager();
+            form.Controls.Add((Control)dialog);
+            form.Show();
+            return (T)dialog;
+        }
+
+        [Fact]
+        public void TheWebPageRefusesAnEmptyUrlAndPostProcessingSavesTheUrlFlagsAndTheWebScriptsInTheDatamart()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            StateController stateController = new StateController(new GARRORIOState());
+            List<string> messages = new List<string>();
+            ILDVStatePlugin plugin = ChosenFolderPlugin("WebKonfiguration", stateController, messages);
+
+            // En webserver med mappens index.html, som siden tjekker forbindelsen til.
+            TcpListener port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            string url = "http://localhost:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
+            port.Stop();
+            using (HttpListener webServer = new HttpListener())
+            {
+                webServer.Prefixes.Add(url);
+                webServer.Start();
+                webServer.BeginGetContext(result => { HttpListenerContext context = webServer.EndGetContext(result); context.Response.StatusCode = 200; context.Response.Close(); }, null);
+
+                WebKonfigurationDialog page = Shown<WebKonfigurationDialog>(plugin.GetFirstDialog());
+                page.StartDisplay(GARRORIODialogDirection.Forward);
+                Assert.Equal(Configuration.WebKonfigurationWebServerURL, Dialogs.Control<TextBox>(page, "tbxWebsiteUrl").Text);
+                Dialogs.Control<TextBox>(page, "tbxWebsiteUrl").Text = "";
+                bool valid = true;
+                Assert.Equal(new[] { "Webserver oplysninger mangler" }, Dialogs.AnswerMessageBoxes(() => valid = page.ValidateTermination(GARRORIODialogDirection.Forward)));
+                Assert.False(valid);
+
+                Dialogs.Control<TextBox>(page, "tbxWebsiteUrl").Text = url.TrimEnd('/');
+                Dialogs.Control<TextBox>(page, "tbxWebsitePrefix").Text = "GARRORIO";
+                Assert.Empty(Dialogs.AnswerMessageBoxes(() => valid = page.ValidateTermination(GARRORIODialogDirection.Forward)));
+                Assert.True(valid);
+                page.EndDisplay(GARRORIODialogDirection.Forward);
+            }
+
+            // Som guiden efterbehandler et datavarehusplugin: med forbindelse til EDV og datamart.
+            plugin.SQLServer = server;
+            GARRORIOPluginPostProcessResult postProcess = plugin.PostProcess();
+            Assert.True(postProcess.RunSucceeded, string.Join("\n", messages));
+
+            string text;
+            bool? bit;
+            server.GetFlagDM("WebKonfigurationURL", out text, out bit);
+            Assert.Equal(url, text);
+            server.GetFlagDM("WebKonfigurationPrefix", out text, out bit);
+            Assert.Equal("GARRORIO", text);
+            DataRow script = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT ScriptNavn, ScriptType, ScriptVaerdi FROM dbo.System_WebScripts").Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal("WebKonfiguration|web", script["ScriptNavn"] + "|" + script["ScriptType"]);
+            Assert.Contains("WebKonfigurationURL", script["ScriptVaerdi"].ToString());
+        }
+
+        [Fact]
+        public void ADimensionNamedOnTheMiddlePageIsSavedAsADynamicDimensionInTheDatamart()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            StateController stateController = new StateController(new GARRORIOState());
+            DataWarehouseInfo dataWarehouseInfo = new DataWarehouseInfo();
+            dataWarehouseInfo.ServerInfo = server.SQLServerInfo;
+            dataWarehouseInfo.CreateNewEDV = dataWarehouseInfo.CreateNewDatamart = true;
+            dataWarehouseInfo.CreateEDVInfo.DatabaseName = "EDV1";
+            dataWarehouseInfo.CreateDatamartInfo.DatabaseName = "DM1";
+            stateController.DataWarehouseInfo = dataWarehouseInfo;
+
+            // Et datasæt med to dimensioner, valgt i et datakildeplugin.
+            GARRORIOPluginInfo source = new GARRORIOPluginInfo();
+            source.IdentityName = "Standard";
+            source.ChosenDataSetSourcesInfos = new ChosenDataSetSourcesInfos();
+            DataSourceSetInfo dataSet = new DataSourceSetInfo();
+            dataSet.SQLServerInfo = server.SQLServerInfo;
+            dataSet.DatabaseName = "Kilde";
+            dataSet.DataSetSourceName = "Regnskab";
+            foreach (string code in new[] { "Konto", "Afdeling" })
+            {
+                dataSet.DataSetSourceDimensionSet.DimmensionSet.Add(code, new Hashtable { { "Code", code }, { "PC_Count", "0" } });
+            }
+            source.ChosenDataSetSourcesInfos.DataSetSources.Add(dataSet);
+            IChosenPluginInfos chosenPluginInfos = new ChosenPluginInfos();
+            chosenPluginInfos.ChosenPluginInfosAll.Add(source);
+            stateController.ChosenPluginInfos = chosenPluginInfos;
+            List<string> messages = new List<string>();
+            ILDVStatePlugin plugin = ChosenFolderPlugin("GARRORIO_MiddlePlugin", stateController, messages);
+
+            UserControl page = Shown<UserControl>(plugin.GetFirstDialog());
+            ((ILDVDialog)page).StartDisplay(GARRORIODialogDirection.Forward);
+            ListView names = Dialogs.Control<ListView>(page, "lvxDimNames");
+            ListView maps = Dialogs.Control<ListView>(page, "lvxMaps");
+            Assert.Equal(new[] { "Afdeling", "Konto" }, maps.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text).OrderBy(n => n));
+            // Siden beder om navne i guidens beskedfelt.
+            Assert.False(((ILDVDialog)page).ValidateTermination(GARRORIODialogDirection.Forward));
+            Assert.Equal("Mapning af kildenavne mangler", Dialogs.Control<GroupBox>(((IMessageForm)page.FindForm()).DialogMessage, "gbxHeadLine").Text.Trim());
+
+            // Konto får et nyt navn; Afdeling beholder kildenavnet.
+            Dialogs.Control<TextBox>(page, "tbxName").Text = "Kontonummer";
+            Dialogs.Control<Button>(page, "btnAddDimName").PerformClick();
+            names.Items.Cast<ListViewItem>().Single(i => i.Text == "Kontonummer").Selected = true;
+            maps.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == "Konto").Selected = true;
+            Dialogs.Control<Button>(page, "btnRename").PerformClick();
+            maps.SelectedItems.Clear();
+            maps.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == "Afdeling").Selected = true;
+            Dialogs.Control<Button>(page, "btnCopyName").PerformClick();
+            Assert.True(((ILDVDialog)page).ValidateTermination(GARRORIODialogDirection.Forward));
+            ((ILDVDialog)page).EndDisplay(GARRORIODialogDirection.Forward);
+
+            // Guidens slutplugin gemmer de valgte plugins med mapningen (her uden brugere); Middle pluginets efterbehandling følger.
+            stateController.UsersInfo = new UsersInfo();
+            ServiceLocator.DataWarehouseInternalPluginConfigLogic().SaveConfiguration(null, stateController);
+            Assert.True(plugin.PostProcess().RunSucceeded, string.Join("\n", messages));
+            DataTable dimensions = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT NytDimensionsNavn FROM dbo.System_DynamiskeDimensioner ORDER BY NytDimensionsNavn").Tables[0];
+            Assert.Equal(new[] { "Afdeling", "Kontonummer" }, dimensions.Rows.Cast<DataRow>().Select(r => r[0].ToString()));
+        }
+    }
+}
