@@ -57,8 +57,8 @@ namespace GARRORIO.Framework.Classes.SSAS
         #endregion
 
         /// <summary>
-        /// Never filled by deserialization. It must be assigned before ToSQL, which reads it
-        /// without a null check.
+        /// Never filled by deserialization. Null (as LorroLor loads it) leaves the dynamic
+        /// dimensions' choices out of ToSQL.
         /// </summary>
         [XmlIgnore]
         public Dictionary<string, bool> DimensionList { get; set; }
@@ -89,7 +89,7 @@ namespace GARRORIO.Framework.Classes.SSAS
                 query += p.ToSQL();
             }
 
-            foreach (String dimensionsnavn in DimensionList.Keys)
+            foreach (String dimensionsnavn in (DimensionList ?? new Dictionary<string, bool>()).Keys)
             {
                 string sql = Const.SQL_OPDATER_SSAS_DYNAMISKE_DIMENSIONER;
                 sql = GARRORIO.Common.Functions.AddSQLParameter(sql, "#Dimensionsnavn#", dimensionsnavn);

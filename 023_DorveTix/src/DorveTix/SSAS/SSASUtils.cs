@@ -249,6 +249,10 @@ namespace DorveTix.SSAS
                     }
                     if (connected)
                     {
+                        foreach (Microsoft.AnalysisServices.Database db in svr.Databases)
+                        {
+                            Console.WriteLine(db.Name);
+                        }
                         svr.Disconnect();
                     }
                 }

@@ -136,3 +136,18 @@ CREATE TABLE dbo.System_WebScripts (
     ScriptVaerdi nvarchar(max) NOT NULL
 )
 GO
+
+-- Kubedatabasens measure groups pr. kube (DSVID: tabellen i data source view'et; Factless 'Y' faar ingen
+-- dynamiske dimensioner). Udfyldes af kubepakkens SQL sammen med dens noegler i System_SSASInfo
+-- (DataSourceModelName, BackupFilSti, BackupFilNavn); LorroLor laeser dem.
+IF OBJECT_ID('dbo.System_SSASMeasureGroups') IS NULL
+CREATE TABLE dbo.System_SSASMeasureGroups (
+    SSASMeasureGroupID int IDENTITY(1,1) PRIMARY KEY,
+    Navn nvarchar(256) NOT NULL,
+    MeasureGroupID nvarchar(256) NOT NULL,
+    DSVID nvarchar(256) NOT NULL,
+    Drillthrough nvarchar(max) NOT NULL DEFAULT '',
+    Factless nvarchar(1) NOT NULL DEFAULT 'N',
+    PluginNavn nvarchar(128) NOT NULL
+)
+GO

@@ -1,0 +1,128 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using GARRORIO.Common;
+using GARRORIO.Framework.Classes;
+using GARRORIO.Framework.Interface;
+using Microsoft.AnalysisServices;
+using Xunit;
+
+namespace GARRORIO.Tests
+{
+    public class LorroLorTests
+    {
+        /// <summary>
+        /// Kubepakkens model på SSAS-stand-in'en, som backup: tre kuber (Salg, Lager, Budget) over data
+        /// source og view "Model", hver med sin faktatabel, measure group og tidsdimension; Salg har
+        /// perspektivet Salgsoversigt og en ekstra measure group (SalgPrognose).
+        /// </summary>
+        private static void BackupModel(string backupFile)
+        {
+            using (Server server = new Server())
+            {
+                server.Connect("(local)");
+                Database db = new Database();
+                db.ID = "GARRORIOModel";
+                db.Name = "GARRORIOModel";
+                server.Databases.Add(db);
+                db.DataSources.Add("Model");
+                DataSourceView dsv = db.DataSourceViews.Add("Model");
+                foreach (string navn in new string[] { "Salg", "Lager", "Budget", "SalgPrognose" })
+                {
+                    DataTable fakta = dsv.Schema.Tables.Add("Fakta_" + navn);
+                    fakta.Columns.Add("Beloeb", typeof(decimal));
+                    fakta.ExtendedProperties.Add("QueryDefinition", "SELECT Beloeb FROM dbo.Fakta_" + navn);
+                    db.Dimensions.Add("Dim_Tid" + navn);
+                }
+                foreach (string navn in new string[] { "Salg", "Lager", "Budget" })
+                {
+                    Cube cube = db.Cubes.Add(navn);
+                    foreach (string gruppe in navn == "Salg" ? new string[] { "Salg", "SalgPrognose" } : new string[] { navn })
+                    {
+                        cube.Dimensions.Add(new CubeDimension("Dim_Tid" + gruppe, "Tid" + gruppe, "Tid" + gruppe));
+                        cube.MeasureGroups.Add(gruppe).Dimensions.Add(new RegularMeasureGroupDimension("Tid" + gruppe));
+                    }
+                    if (navn == "Salg")
+                    {
+                        cube.Perspectives.Add("Salgsoversigt").MeasureGroups.Add("Salg");
+                    }
+                }
+                db.Update();
+                db.Backup(backupFile, true);
+                server.Disconnect();
+            }
+        }
+
+        private static string Names<T>(System.Collections.IEnumerable items, Func<T, string> name)
+        {
+            return string.Join(",", items.Cast<T>().Select(name).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void LorroLorRestoresTheCubeDatabaseWithTheChosenCubesDynamicDimensionsAndRoles()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDVKube", "DMKube");
+            server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameter(Const.SQL_DM_GEM_DATAVAREHUS_MAPPING, "#DatavarehusNavn#", "EDVKube"));
+            server.DatabaseEDV.ExecuteImmediate(Functions.AddSQLParameter(Const.SQL_EDV_GEM_DATAVAREHUS_MAPPING, "#DatavarehusNavn#", "DMKube"));
+            string sqlDir = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_DIR");
+            Environment.SetEnvironmentVariable("SSAS_STANDIN_DIR", Path.Combine(Path.GetTempPath(), "ssas_" + Guid.NewGuid().ToString("N")));
+            BackupModel("GARRORIOModel.abf");
+
+            // Datamarten uden SSAS-pluginen springes over: ingen kubedatabase.
+            string output;
+            int exitCode = Programs.Run("LorroLor.exe", sqlDir, out output, "/Server:(local)", "/EDVDatabase:EDVKube", "/ErWindowsLogin:True");
+            Assert.True(exitCode == 0, output);
+            Programs.Run("LorroLor.exe", sqlDir, out output, "/server:(local)", "/listdatabases");
+            Assert.DoesNotContain("GARRORIOKube", output);
+
+            // Som wizarden efterlader datamarten: SSAS-pluginen med kubeserver og -database, en dynamisk
+            // dimension valgt til kuber, en bruger i en rolle; og kubepakkens opsætning (modellens navn,
+            // backupfilen, kubernes measure groups).
+            string sql = Functions.AddSQLParameter(Const.SQL_DM_GEM_PLUGIN_KONFIG, "#PluginIdentityName#", "SSAS Cube");
+            sql = Functions.AddSQLParameter(Functions.AddSQLParameter(sql, "#VisningsNavn#", "SSAS Kuber"), "#PluginVersion#", "1.0.0");
+            server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameterBoolean(Functions.AddSQLParameter(sql, "#PluginUdgiverNavn#", ""), "#ErEksterntPlugin#", true));
+            sql = Functions.AddSQLParameter(Const.SQL_GEM_FRONT_END_SERVER, "#FrontEndServer#", "(local)");
+            sql = Functions.AddSQLParameter(Functions.AddSQLParameter(sql, "#FrontEnd#", "SSAS"), "#FrontEndPakke#", "GARRORIOKube");
+            server.DatabaseDM.ExecuteWithResults(Functions.AddSQLParameter(sql, "#FrontEndPakkeVersion#", "1.0.0"));
+            sql = Functions.AddSQLParameter(Const.SQL_DM_GEM_DYNAMISKE_DIMENSIONER, "#NytDimensionsNavn#", "Omraade");
+            sql = Functions.AddSQLParameterBoolean(Functions.AddSQLParameter(sql, "#DimensionsDatatype#", "INT"), "#ErParentChild#", false);
+            server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameter(sql, "#ID_DimensionTable#", "1"));
+            sql = Functions.AddSQLParameter(Functions.AddSQLParameter(Const.SQL_DM_GEM_BRUGER_KONFIG, "#Login#", @"DOMAENE\Kube"), "#BrugerNavn#", "Kube");
+            server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameterBoolean(Functions.AddSQLParameterBoolean(sql, "#ErWindowsBruger#", true), "#ErWindowsGruppe#", false));
+            server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameter(Functions.AddSQLParameter(Const.SQL_DM_GEM_BRUGER_ROLLE_KONFIG, "#Login#", @"DOMAENE\Kube"), "#RolleNavn#", "dv_Kubebruger"));
+            server.DatabaseDM.ExecuteImmediate(
+                "INSERT INTO dbo.System_SSASInfo (Noegle, Vaerdi) VALUES (N'DataSourceModelName', N'Model');\n" +
+                "INSERT INTO dbo.System_SSASInfo (Noegle, Vaerdi) VALUES (N'BackupFilNavn', N'GARRORIOModel.abf');\n" +
+                "INSERT INTO dbo.System_SSASMeasureGroups (Navn, MeasureGroupID, DSVID, PluginNavn) VALUES (N'Salg', N'Salg', N'Fakta_Salg', N'Standard');\n" +
+                "INSERT INTO dbo.System_SSASMeasureGroups (Navn, MeasureGroupID, DSVID, PluginNavn) VALUES (N'Lager', N'Lager', N'Fakta_Lager', N'Standard');");
+            server.Disconnect();
+
+            exitCode = Programs.Run("LorroLor.exe", sqlDir, out output, "/Server:(local)", "/EDVDatabase:EDVKube", "/ErWindowsLogin:True");
+
+            Assert.True(exitCode == 0, output);
+            using (Server ssas = new Server())
+            {
+                ssas.Connect("(local)");
+                Database kube = ssas.Databases.FindByName("GARRORIOKube");
+                Assert.NotNull(kube);
+                Assert.Equal("Lager,Salg", Names<Cube>(kube.Cubes, c => c.Name));
+                Assert.Equal("Salg", Names<MeasureGroup>(kube.Cubes.FindByName("Salg").MeasureGroups, m => m.ID));
+                Assert.Equal("Salgsoversigt", Names<Perspective>(kube.Cubes.FindByName("Salg").Perspectives, p => p.Name));
+                Assert.Equal("Dim_Omraade,Dim_OmraadeIDKode,Dim_TidLager,Dim_TidSalg", Names<Dimension>(kube.Dimensions, d => d.ID));
+                Assert.NotNull(kube.Cubes.FindByName("Salg").Dimensions.FindByName("Dim_Omraade"));
+                Assert.Equal("DMKube", kube.DataSources[0].Name);
+                Role rolle = kube.Roles.FindByName("dv_Kubebruger");
+                Assert.Equal(@"DOMAENE\Kube", rolle.Members.Cast<RoleMember>().Single().Name);
+                Assert.Equal(ReadAccess.Allowed, kube.Cubes.FindByName("Salg").CubePermissions.Cast<CubePermission>().Single().Read);
+            }
+            server = GARRORIO.ServiceFacade.ServiceLocator.DatabaseServerHelper().GetSQLServer(new SQLServerInfo("(local)"), "EDVKube", "DMKube");
+            DataTable kuber = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT SSASCube FROM dbo.System_FrontEnd WHERE FrontEnd = N'SSAS' AND SSASCube <> N'' ORDER BY SSASCube").Tables[0];
+            Assert.Equal("Lager,Salg", string.Join(",", kuber.Rows.Cast<DataRow>().Select(r => (string)r[0])));
+            server.Disconnect();
+
+            Programs.Run("LorroLor.exe", sqlDir, out output, "/server:(local)", "/listdatabases");
+            Assert.Contains("GARRORIOKube", output);
+        }
+    }
+}
