@@ -228,6 +228,16 @@ namespace DallaVel
         {
             _pluginManager.SendMessage(level, message);
         }
+
+        /// <summary>
+        /// Message levels for PluginManager_PluginMessage, as MessageType's (an error is only
+        /// reported; it does not end the wizard as level -1 does).
+        /// </summary>
+        public enum UserMessageTypeEnum
+        {
+            Information = MessageType.Info,
+            Error = MessageType.Error
+        }
         #endregion
         #endregion
 

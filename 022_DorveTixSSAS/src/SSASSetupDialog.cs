@@ -334,7 +334,7 @@ namespace DorveTix.SSAS
             {
                 if (ExistsInfoData(dynamicDimensionSets))
                 {
-                    List<string> choosenDimensions = GetInfoDataList(dynamicDimensionSets);
+                    List<string> choosenDimensions = GetInfoDataList(dynamicDimensionSets).ToList();
 
                     foreach (var item in choosenDimensions)
                     {

@@ -76,9 +76,9 @@ namespace GARRORIO.Tests
             Programs.Run("LorroLor.exe", sqlDir, out output, "/server:(local)", "/listdatabases");
             Assert.DoesNotContain("GARRORIOKube", output);
 
-            // Som wizarden efterlader datamarten: SSAS-pluginen med kubeserver og -database, en dynamisk
-            // dimension valgt til kuber, en bruger i en rolle; og kubepakkens opsætning (modellens navn,
-            // backupfilen, kubernes measure groups).
+            // Som wizarden efterlader datamarten: SSAS-pluginen med kubeserver og -database og dens
+            // værdier fra SSAS.plugin.config (modellens navn, backupfilen), en dynamisk dimension valgt
+            // til kuber, en bruger i en rolle; og kubepakkens measure groups.
             string sql = Functions.AddSQLParameter(Const.SQL_DM_GEM_PLUGIN_KONFIG, "#PluginIdentityName#", "SSAS Cube");
             sql = Functions.AddSQLParameter(Functions.AddSQLParameter(sql, "#VisningsNavn#", "SSAS Kuber"), "#PluginVersion#", "1.0.0");
             server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameterBoolean(Functions.AddSQLParameter(sql, "#PluginUdgiverNavn#", ""), "#ErEksterntPlugin#", true));
@@ -91,9 +91,11 @@ namespace GARRORIO.Tests
             sql = Functions.AddSQLParameter(Functions.AddSQLParameter(Const.SQL_DM_GEM_BRUGER_KONFIG, "#Login#", @"DOMAENE\Kube"), "#BrugerNavn#", "Kube");
             server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameterBoolean(Functions.AddSQLParameterBoolean(sql, "#ErWindowsBruger#", true), "#ErWindowsGruppe#", false));
             server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameter(Functions.AddSQLParameter(Const.SQL_DM_GEM_BRUGER_ROLLE_KONFIG, "#Login#", @"DOMAENE\Kube"), "#RolleNavn#", "dv_Kubebruger"));
+            foreach (string[] info in new[] { new[] { "DataSourceModelName", "Model" }, new[] { "BackupFilNavn", "GARRORIOModel.abf" } })
+            {
+                server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameter(Functions.AddSQLParameter(Const.SQL_INSERT_SYSTEM_SSAS_INFO, "#Noegle#", info[0]), "#Vaerdi#", info[1]));
+            }
             server.DatabaseDM.ExecuteImmediate(
-                "INSERT INTO dbo.System_SSASInfo (Noegle, Vaerdi) VALUES (N'DataSourceModelName', N'Model');\n" +
-                "INSERT INTO dbo.System_SSASInfo (Noegle, Vaerdi) VALUES (N'BackupFilNavn', N'GARRORIOModel.abf');\n" +
                 "INSERT INTO dbo.System_SSASMeasureGroups (Navn, MeasureGroupID, DSVID, PluginNavn) VALUES (N'Salg', N'Salg', N'Fakta_Salg', N'Standard');\n" +
                 "INSERT INTO dbo.System_SSASMeasureGroups (Navn, MeasureGroupID, DSVID, PluginNavn) VALUES (N'Lager', N'Lager', N'Fakta_Lager', N'Standard');");
             server.Disconnect();

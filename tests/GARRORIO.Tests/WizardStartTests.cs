@@ -28,7 +28,13 @@ namespace GARRORIO.Tests
             // The internal plugins' config files lie in the setup folder but are no TALRENIX plugins.
             Assert.Empty(logic.InitializeTALRENIXFolderPlugins(Configuration.SetupFolderName, Configuration.PluginSchemaFolderName, state));
 
-            ArrayList plugins = logic.InitializeFolderPlugins(logic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName), state);
+            ArrayList pluginInfos = logic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName);
+            // The SSAS cube plug-in, a functionality plug-in, is made only where the wizard runs: it reads
+            // SSAS\SSASCubeModules.xml beside the program (Application.StartupPath), here the test host's folder.
+            GARRORIOPluginInfo ssas = pluginInfos.Cast<GARRORIOPluginInfo>().Single(p => p.IdentityName == "SSAS Cube");
+            Assert.Equal(PluginType.Functionality, ssas.PluginType);
+            pluginInfos.Remove(ssas);
+            ArrayList plugins = logic.InitializeFolderPlugins(pluginInfos, state);
             ILDVPlugin standard = (ILDVPlugin)Assert.Single(plugins);
             Assert.Equal("Standard", standard.PluginInfo.IdentityName);
             Assert.Equal(PluginType.DataWareHouse, standard.PluginInfo.PluginType);
