@@ -60,7 +60,7 @@ namespace GARRORIO.Tests
         }
 
         [Fact]
-        public void LorroLorRestoresTheCubeDatabaseWithTheChosenCubesDynamicDimensionsAndRoles()
+        public void LorroLorRestoresTheCubeDatabaseWithTheSetupsCubesDynamicDimensionsAndRoles()
         {
             ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDVKube", "DMKube");
             server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameter(Const.SQL_DM_GEM_DATAVAREHUS_MAPPING, "#DatavarehusNavn#", "EDVKube"));
