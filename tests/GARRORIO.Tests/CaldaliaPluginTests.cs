@@ -26,7 +26,10 @@ namespace GARRORIO.Tests
         private static ILDVStatePlugin ChosenFolderPlugin(string identity, StateController stateController, List<string> messages)
         {
             IPluginManagerLogic logic = ServiceLocator.PluginManagerLogic();
-            ILDVPlugin plugin = logic.InitializeFolderPlugins(logic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName), stateController.State)
+            ArrayList pluginInfos = logic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName);
+            // SSAS-kubepluginen laves kun, hvor guiden kører (se WizardStartTests).
+            pluginInfos.Remove(pluginInfos.Cast<GARRORIOPluginInfo>().Single(p => p.IdentityName == "SSAS Cube"));
+            ILDVPlugin plugin = logic.InitializeFolderPlugins(pluginInfos, stateController.State)
                 .Cast<ILDVPlugin>().Single(p => p.PluginInfo.IdentityName == identity);
             PluginManager pluginManager = new PluginManager();
             pluginManager.PluginMessage += (level, message) => messages.Add(message);

@@ -25,10 +25,17 @@ namespace GARRORIO.Tests
             Assert.Equal(Const.INTERNALSTART_PLUGIN_IDENTITYNAME, start.PluginInfo.IdentityName);
             Assert.EndsWith("InternalStart.xml", start.PluginInfo.PluginConfigEDVXMLFileLocation);
             Assert.Equal(PluginType.InternalEnd, logic.InitializeInternalEndPlugin(state).PluginInfo.PluginType);
-            // The internal plugins' config files lie in the setup folder but are no TALRENIX plugins.
-            Assert.Empty(logic.InitializeTALRENIXFolderPlugins(Configuration.SetupFolderName, Configuration.PluginSchemaFolderName, state));
+            // The setup folder's TALRENIX plugins; the internal plugins' config files lie there too but are none.
+            Assert.Equal(new[] { "NS", "SLS" }, logic.InitializeTALRENIXFolderPlugins(Configuration.SetupFolderName, Configuration.PluginSchemaFolderName, state)
+                .Cast<ILDVPlugin>().Select(p => p.PluginInfo.IdentityName));
 
-            ArrayList plugins = logic.InitializeFolderPlugins(logic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName), state);
+            ArrayList pluginInfos = logic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName);
+            // The SSAS cube plug-in, a functionality plug-in, is made only where the wizard runs: it reads
+            // SSAS\SSASCubeModules.xml beside the program (Application.StartupPath), here the test host's folder.
+            GARRORIOPluginInfo ssas = pluginInfos.Cast<GARRORIOPluginInfo>().Single(p => p.IdentityName == "SSAS Cube");
+            Assert.Equal(PluginType.Functionality, ssas.PluginType);
+            pluginInfos.Remove(ssas);
+            ArrayList plugins = logic.InitializeFolderPlugins(pluginInfos, state);
             // The Middle plug-in names the dimensions of the data sets chosen before it.
             Assert.Equal(new[] { "Standard", "GARRORIO_MiddlePlugin", "WebKonfiguration" }, plugins.Cast<ILDVPlugin>().Select(p => p.PluginInfo.IdentityName));
             ILDVPlugin standard = (ILDVPlugin)plugins[0];
