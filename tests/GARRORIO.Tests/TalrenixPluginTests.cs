@@ -65,5 +65,25 @@ namespace GARRORIO.Tests
             Assert.Equal(new[] { "Drift", "Anlæg" }, rows.Values.Cast<Hashtable>().Select(r => r["HovedartNavn"].ToString()).OrderBy(n => n == "Anlæg"));
             Assert.All(rows.Values.Cast<Hashtable>(), r => Assert.Equal("2", r["KontoplanVersion"].ToString()));
         }
+
+        [Fact]
+        public void APluginRegisteredInAnExistingEdvWithNoAssemblyHereIsCarriedAsADummyPlugin()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            // Two registered plug-ins with a data set each: NS, which is here, and one that is not.
+            server.DatabaseEDV.ExecuteImmediate("INSERT INTO dbo.System_Servere (ServerNavn) VALUES (N'KILDE')\nINSERT INTO dbo.System_KildeDatabaser (ServerID, DatabaseNavn) VALUES (1, N'Kilde')\n" +
+                "INSERT INTO dbo.System_Plugins (PluginNavn, VisningsNavn) VALUES (N'Gammel', N'Gammelt plugin')\nINSERT INTO dbo.System_Plugins (PluginNavn, VisningsNavn) VALUES (N'NS', N'Navision')\n" +
+                "INSERT INTO dbo.System_KildeDatasaets (PluginID, KildeDatabaseID, DatasaetNavn) SELECT PluginID, 1, N'A' FROM dbo.System_Plugins WHERE PluginNavn IN (N'Gammel', N'NS')");
+            DataWarehouseInfo dataWarehouseInfo = new DataWarehouseInfo();
+            dataWarehouseInfo.ServerInfo = server.SQLServerInfo;
+            dataWarehouseInfo.SelectedEDVName = "EDV1";
+            dataWarehouseInfo.SelectedDatamartName = "DM1";
+            GARRORIOState state = new GARRORIOState();
+            ArrayList plugins = ServiceLocator.PluginManagerLogic().InitializeTALRENIXFolderPlugins(GARRORIO.Common.Configuration.SetupFolderName, GARRORIO.Common.Configuration.PluginSchemaFolderName, state);
+
+            ILDVPlugin dummy = (ILDVPlugin)Assert.Single(ServiceLocator.PluginManagerLogic().InitializeDummyPlugins(plugins, dataWarehouseInfo, state));
+            Assert.Equal("Gammel", dummy.PluginInfo.IdentityName);
+            Assert.IsType<GARRORIO.IxraVia.DummyPlugin.DummyPlugin>(dummy);
+        }
     }
 }
