@@ -85,5 +85,31 @@ namespace GARRORIO.Tests
             Assert.Equal("Gammel", dummy.PluginInfo.IdentityName);
             Assert.IsType<GARRORIO.IxraVia.DummyPlugin.DummyPlugin>(dummy);
         }
+
+        [Fact]
+        public void AnAddedSqlFileRunsInBothDatabasesWhenItsPluginIsPostProcessed()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(file, "CREATE TABLE dbo.Egen (Navn nvarchar(20))\nGO\nINSERT INTO dbo.Egen VALUES (N'fra fil')");
+            // As ChoosePluginsDialog's advanced form gives it.
+            GARRORIOPluginInfo pluginInfo = new GARRORIOPluginInfo();
+            pluginInfo.PluginType = GARRORIO.Common.PluginType.SQLSingleModulePlugin;
+            pluginInfo.IdentityName = pluginInfo.DisplayName = "Egen";
+            pluginInfo.Filename = file;
+            GARRORIOState state = new GARRORIOState();
+            DataWarehouseInfo dataWarehouseInfo = new DataWarehouseInfo();
+            dataWarehouseInfo.ServerInfo = server.SQLServerInfo;
+            dataWarehouseInfo.SelectedEDVName = "EDV1";
+            dataWarehouseInfo.SelectedDatamartName = "DM1";
+            new StateController(state).DataWarehouseInfo = dataWarehouseInfo;
+
+            ILDVPlugin plugin = (ILDVPlugin)Assert.Single(ServiceLocator.PluginManagerLogic().InitializeThirdPartyPlugin(pluginInfo, GARRORIO.Common.Configuration.PluginSchemaFolderName, state));
+            Assert.True(plugin.PostProcess().RunSucceeded);
+            foreach (ISQLDatabase database in new[] { server.DatabaseEDV, server.DatabaseDM })
+            {
+                Assert.Equal("fra fil", ((Hashtable)database.ExecuteWithResults("SELECT Navn FROM dbo.Egen")[0])["Navn"]);
+            }
+        }
     }
 }
