@@ -44,6 +44,8 @@ namespace GARRORIO.Tests
             ILDVPluginModuleInfo module = (ILDVPluginModuleInfo)Assert.Single(standard.PluginInfo.PluginModuleInfos);
             // The module's default role is the one the user pages give each chosen user.
             Assert.Equal("Standardbruger", ((IRoleInfo)Assert.Single(module.DefaultRoles)).Title);
+            // The data sets' dimensions (for the Middle page) come from the config's query.
+            Assert.Contains("dbo.StandardDimension", standard.PluginInfo.DataSetDimensionSetSQL);
         }
 
         [Fact]

@@ -99,6 +99,11 @@ namespace GARRORIO.DataAccess.Plugin
 			{
 				string name = infoProperty.GetAttribute(Const.PLUGIN_XML_ATTRIB_INFO_PROPERTY_NAME);
 				pluginInfo.AddInfoData(name, infoProperty.GetAttribute(Const.PLUGIN_XML_ATTRIB_INFO_PROPERTY_VALUE));
+				// Forespørgslen, der giver et datasæts dimensioner (kolonnen Code), er pluginens egenskab.
+				if (name == "DataSetDimensionSetSQL")
+				{
+					pluginInfo.DataSetDimensionSetSQL = infoProperty.GetAttribute(Const.PLUGIN_XML_ATTRIB_INFO_PROPERTY_VALUE);
+				}
 				if (!Functions.ParseBool(infoProperty.GetAttribute(Const.PLUGIN_XML_ATTRIB_INFO_PROPERTY_PERSISTABLE), true))
 				{
 					pluginInfo.NonPersistableInfo.Add(name);
