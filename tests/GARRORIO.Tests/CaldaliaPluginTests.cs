@@ -107,11 +107,7 @@ namespace GARRORIO.Tests
         {
             ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
             StateController stateController = new StateController(new GARRORIOState());
-            DataWarehouseInfo dataWarehouseInfo = new DataWarehouseInfo();
-            dataWarehouseInfo.ServerInfo = server.SQLServerInfo;
-            dataWarehouseInfo.CreateNewEDV = dataWarehouseInfo.CreateNewDatamart = true;
-            dataWarehouseInfo.CreateEDVInfo.DatabaseName = "EDV1";
-            dataWarehouseInfo.CreateDatamartInfo.DatabaseName = "DM1";
+            DataWarehouseInfo dataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, true);
             stateController.DataWarehouseInfo = dataWarehouseInfo;
 
             // Et datasæt med to dimensioner, valgt i et datakildeplugin.

@@ -16,6 +16,17 @@ namespace GARRORIO.Tests
         /// An EDV and a datamart on a new stand-in server with the internal plugins' structure
         /// scripts run through the project's ConfigXMLFileDAO, as the internal start plugin runs them.
         /// </summary>
+        /// <summary>Datavarehuset på serveren, som guidens side vælger det: nyt (oprettes) eller eksisterende.</summary>
+        internal static DataWarehouseInfo ChosenDataWarehouse(ISQLServer server, bool createNew)
+        {
+            DataWarehouseInfo dataWarehouseInfo = new DataWarehouseInfo();
+            dataWarehouseInfo.ServerInfo = server.SQLServerInfo;
+            dataWarehouseInfo.CreateNewEDV = dataWarehouseInfo.CreateNewDatamart = createNew;
+            dataWarehouseInfo.CreateEDVInfo.DatabaseName = dataWarehouseInfo.SelectedEDVName = server.DatabaseEDV.Name;
+            dataWarehouseInfo.CreateDatamartInfo.DatabaseName = dataWarehouseInfo.SelectedDatamartName = server.DatabaseDM.Name;
+            return dataWarehouseInfo;
+        }
+
         internal static ISQLServer NewDataWarehouse(string edv, string dm)
         {
             Environment.SetEnvironmentVariable("SQLSERVER_STANDIN_DIR", Path.Combine(Path.GetTempPath(), "dw_" + Guid.NewGuid().ToString("N")));

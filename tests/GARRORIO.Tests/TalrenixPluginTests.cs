@@ -51,10 +51,7 @@ namespace GARRORIO.Tests
         {
             ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
             StateController stateController = new StateController(new GARRORIOState());
-            DataWarehouseInfo dataWarehouseInfo = new DataWarehouseInfo();
-            dataWarehouseInfo.ServerInfo = server.SQLServerInfo;
-            dataWarehouseInfo.SelectedEDVName = "EDV1";
-            dataWarehouseInfo.SelectedDatamartName = "DM1";
+            DataWarehouseInfo dataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, false);
             stateController.DataWarehouseInfo = dataWarehouseInfo;
             ILDVPluginInfo ns = new GARRORIOPluginInfo();
 
@@ -74,10 +71,7 @@ namespace GARRORIO.Tests
             server.DatabaseEDV.ExecuteImmediate("INSERT INTO dbo.System_Servere (ServerNavn) VALUES (N'KILDE')\nINSERT INTO dbo.System_KildeDatabaser (ServerID, DatabaseNavn) VALUES (1, N'Kilde')\n" +
                 "INSERT INTO dbo.System_Plugins (PluginNavn, VisningsNavn) VALUES (N'Gammel', N'Gammelt plugin')\nINSERT INTO dbo.System_Plugins (PluginNavn, VisningsNavn) VALUES (N'NS', N'Navision')\n" +
                 "INSERT INTO dbo.System_KildeDatasaets (PluginID, KildeDatabaseID, DatasaetNavn) SELECT PluginID, 1, N'A' FROM dbo.System_Plugins WHERE PluginNavn IN (N'Gammel', N'NS')");
-            DataWarehouseInfo dataWarehouseInfo = new DataWarehouseInfo();
-            dataWarehouseInfo.ServerInfo = server.SQLServerInfo;
-            dataWarehouseInfo.SelectedEDVName = "EDV1";
-            dataWarehouseInfo.SelectedDatamartName = "DM1";
+            DataWarehouseInfo dataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, false);
             GARRORIOState state = new GARRORIOState();
             ArrayList plugins = ServiceLocator.PluginManagerLogic().InitializeTALRENIXFolderPlugins(GARRORIO.Common.Configuration.SetupFolderName, GARRORIO.Common.Configuration.PluginSchemaFolderName, state);
 
@@ -98,10 +92,7 @@ namespace GARRORIO.Tests
             pluginInfo.IdentityName = pluginInfo.DisplayName = "Egen";
             pluginInfo.Filename = file;
             GARRORIOState state = new GARRORIOState();
-            DataWarehouseInfo dataWarehouseInfo = new DataWarehouseInfo();
-            dataWarehouseInfo.ServerInfo = server.SQLServerInfo;
-            dataWarehouseInfo.SelectedEDVName = "EDV1";
-            dataWarehouseInfo.SelectedDatamartName = "DM1";
+            DataWarehouseInfo dataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, false);
             new StateController(state).DataWarehouseInfo = dataWarehouseInfo;
 
             ILDVPlugin plugin = (ILDVPlugin)Assert.Single(ServiceLocator.PluginManagerLogic().InitializeThirdPartyPlugin(pluginInfo, GARRORIO.Common.Configuration.PluginSchemaFolderName, state));
