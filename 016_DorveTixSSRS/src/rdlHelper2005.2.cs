@@ -6,7 +6,7 @@ namespace DorveTix.SSRS
     /// <summary>
     /// Helper methods for manipulating a SQL 2005 RDL document.
     /// </summary>
-    public class rdlHelper2005 : rdlHelper {
+    public partial class rdlHelper2005 : rdlHelper {
         #region Control SQL version
         protected override void SetXpathValues()
         {

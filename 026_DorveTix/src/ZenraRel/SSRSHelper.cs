@@ -7,13 +7,9 @@ using System.IO;
 using System.IO.Compression;
 
 using GARRORIO.Common;
-using GARRORIO.Omraade;
 
-using GARRORIO.DM;
 
-using GARRORIO.Common.ParsingHelper;
 
-using GARRORIO.Framework.Events;
 using GARRORIO.Framework.Interface;
 
 using GARRORIO.Interfaces.DBHelper;

@@ -295,11 +295,11 @@ namespace DorveTix.SSRS
 
         public void SetDataSourceReference(string path, string dataSourcePath, string name)
         {
-            DataSourceReference dataSourceReference = new DataSourceReference();
+            ZenraRel.ReportService.DataSourceReference dataSourceReference = new ZenraRel.ReportService.DataSourceReference();
             // The data source reference is resolved relative to the current root path.
             dataSourceReference.Reference = URLPathCombine(_path,dataSourcePath);
-            DataSource dataSource = new DataSource();
-            DataSource[] dataSource2 = _rs.GetItemDataSources(URLPath(path));
+            ZenraRel.ReportService.DataSource dataSource = new ZenraRel.ReportService.DataSource();
+            ZenraRel.ReportService.DataSource[] dataSource2 = _rs.GetItemDataSources(URLPath(path));
             dataSource.Item = dataSourceReference;
             dataSource.Name = name;
             // Only entries whose name matches are replaced. Entries the report does not already
@@ -329,13 +329,13 @@ namespace DorveTix.SSRS
 
         public void SetDataSourceReference(string path, string dataSourcePath, string name, string dataSourcePath2, string name2)
         {
-            DataSourceReference dataSourceReference = new DataSourceReference();
-            DataSourceReference dataSourceReference2 = new DataSourceReference();
+            ZenraRel.ReportService.DataSourceReference dataSourceReference = new ZenraRel.ReportService.DataSourceReference();
+            ZenraRel.ReportService.DataSourceReference dataSourceReference2 = new ZenraRel.ReportService.DataSourceReference();
             dataSourceReference.Reference = URLPathCombine(_path, dataSourcePath);
             dataSourceReference2.Reference = URLPathCombine(_path, dataSourcePath2);
-            DataSource dataSource = new DataSource();
-            DataSource dataSource3 = new DataSource();
-            DataSource[] dataSource2 = _rs.GetItemDataSources(URLPath(path));
+            ZenraRel.ReportService.DataSource dataSource = new ZenraRel.ReportService.DataSource();
+            ZenraRel.ReportService.DataSource dataSource3 = new ZenraRel.ReportService.DataSource();
+            ZenraRel.ReportService.DataSource[] dataSource2 = _rs.GetItemDataSources(URLPath(path));
             dataSource.Item = dataSourceReference;
             dataSource.Name = name;
             dataSource3.Item = dataSourceReference2;
