@@ -283,7 +283,8 @@ namespace DorveTix.SSAS
             catch (Exception e)
             {
                 ExceptionLogging.Log(e);
-                PluginManager_PluginMessage((int)DallaVel.CALDALIA_Plugin.UserMessageTypeEnum.Error, e.Message);
+                // Sent as a line under the status line (level 2): a level 3 detail needs a level 2 line before it.
+                PluginManager_PluginMessage((int)MessageType.Warning, e.Message);
                 _postProcessResult.Exceptions.Add(e);
                 _postProcessResult.RunSucceeded = false;
             }

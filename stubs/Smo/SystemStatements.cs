@@ -226,7 +226,7 @@ namespace Microsoft.SqlServer.Management.Smo
         }
 
         /// <summary>Columns and rows of a system view kept in the state: syslogins, sysservers, sysusers (of the database),
-        /// and msdb's syscategories, sysjobschedules and sysschedules.</summary>
+        /// sys.dm_server_services (a service's account defaults to its virtual account) and msdb's syscategories, sysjobschedules and sysschedules.</summary>
         private string StateView(string view, string database, List<object[]> rows)
         {
             XElement state = Store.Load(ServerName);
@@ -269,6 +269,14 @@ namespace Microsoft.SqlServer.Management.Smo
                     rows.AddRange(state.Elements("category").Select((c, i) => new object[] { 100 + i,
                         Array.IndexOf(classes, ((string)c.Attribute("class")).ToUpperInvariant()) + 1, Array.IndexOf(types, ((string)c.Attribute("type")).ToUpperInvariant()) + 1, (string)c.Attribute("name") }));
                     return "category_id INTEGER, category_class INTEGER, category_type INTEGER, name TEXT";
+                case "dm_server_services":
+                    foreach (XElement service in state.Elements("service"))
+                    {
+                        string serviceName = (string)service.Attribute("name");
+                        rows.Add(new object[] { (serviceName == "SQLSERVERAGENT" ? "SQL Server Agent" : "SQL Server") + " (MSSQLSERVER)",
+                            ((string)service.Attribute("state")).TrimEnd('.').ToUpperInvariant(), (string)service.Attribute("account") ?? "NT SERVICE\\" + serviceName });
+                    }
+                    return "servicename TEXT, status_desc TEXT, service_account TEXT";
                 default:
                     int id = 0;
                     DateTime now = DateTime.Now;

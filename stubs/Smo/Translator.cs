@@ -324,6 +324,10 @@ namespace Microsoft.SqlServer.Management.Smo
             {
                 return name.ToLowerInvariant();
             }
+            if (sys && upper == "DM_SERVER_SERVICES")
+            {
+                return "dm_server_services";
+            }
             return sys && upper == "CONFIGURATIONS" ? "configurations" : null;
         }
 

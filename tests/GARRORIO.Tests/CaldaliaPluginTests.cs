@@ -1,10 +1,13 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Data;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
+using DorveTix.SSAS;
 using DorveTix.WebKonfiguration;
 using GARRORIO.Common;
 using GARRORIO.Common.Interfaces;
@@ -16,6 +19,7 @@ using GARRORIO.Framework.Interface;
 using GARRORIO.Interfaces.BusinessLogic;
 using GARRORIO.ServiceFacade;
 using GARRORIO.Wizard;
+using Microsoft.AnalysisServices;
 using Xunit;
 
 namespace GARRORIO.Tests
@@ -27,8 +31,11 @@ namespace GARRORIO.Tests
         {
             IPluginManagerLogic logic = ServiceLocator.PluginManagerLogic();
             ArrayList pluginInfos = logic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName);
-            // SSAS-kubepluginen laves kun, hvor guiden kører (se WizardStartTests).
-            pluginInfos.Remove(pluginInfos.Cast<GARRORIOPluginInfo>().Single(p => p.IdentityName == "SSAS Cube"));
+            // SSAS-kubepluginen laves kun, hvor guiden kører (se WizardStartTests), eller hvor testen har lagt dens fil.
+            if (identity != "SSAS Cube")
+            {
+                pluginInfos.Remove(pluginInfos.Cast<GARRORIOPluginInfo>().Single(p => p.IdentityName == "SSAS Cube"));
+            }
             ILDVPlugin plugin = logic.InitializeFolderPlugins(pluginInfos, stateController.State)
                 .Cast<ILDVPlugin>().Single(p => p.PluginInfo.IdentityName == identity);
             PluginManager pluginManager = new PluginManager();
@@ -156,6 +163,65 @@ namespace GARRORIO.Tests
             Assert.True(plugin.PostProcess().RunSucceeded, string.Join("\n", messages));
             DataTable dimensions = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT NytDimensionsNavn FROM dbo.System_DynamiskeDimensioner ORDER BY NytDimensionsNavn").Tables[0];
             Assert.Equal(new[] { "Afdeling", "Kontonummer" }, dimensions.Rows.Cast<DataRow>().Select(r => r[0].ToString()));
+        }
+
+        [Fact]
+        public void TheCubePageListsTheServersCubeDatabasesAndPostProcessingSavesTheChoiceAndGivesTheServiceUserTheServerRole()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            StateController stateController = new StateController(new GARRORIOState());
+            stateController.DataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, false);
+            stateController.SQLServerInfo = server.SQLServerInfo;
+            stateController.SQLServerList = new ArrayList { "(local)" };
+            Environment.SetEnvironmentVariable("SSAS_STANDIN_DIR", Path.Combine(Path.GetTempPath(), "ssas_" + Guid.NewGuid().ToString("N")));
+            using (Server ssas = new Server())
+            {
+                ssas.Connect("(local)");
+                Database kuber = new Database();
+                kuber.ID = kuber.Name = "Kuber";
+                ssas.Databases.Add(kuber);
+                kuber.Update();
+            }
+            // Pluginen læser SSAS\SSASCubeModules.xml ved siden af programmet, her testværtens mappe.
+            string modules = Path.Combine(System.Windows.Forms.Application.StartupPath, "SSAS");
+            Directory.CreateDirectory(modules);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SSAS", "SSASCubeModules.xml"), Path.Combine(modules, "SSASCubeModules.xml"), true);
+            List<string> messages = new List<string>();
+            ILDVStatePlugin plugin;
+            try
+            {
+                plugin = ChosenFolderPlugin("SSAS Cube", stateController, messages);
+            }
+            finally
+            {
+                Directory.Delete(modules, true);
+            }
+
+            // Siden vælger datavarehusets server og viser dens kubedatabaser; en eksisterende skal accepteres overskrevet.
+            SSASDialog page = Shown<SSASDialog>(plugin.GetFirstDialog());
+            page.StartDisplay(GARRORIODialogDirection.Forward);
+            ComboBox databases = Dialogs.Control<ComboBox>(page, "cbxDSODatabases");
+            Assert.Equal(new[] { "Kuber" }, databases.Items.Cast<string>());
+            databases.SelectedIndex = 0;
+            Assert.False(page.ValidateTermination(GARRORIODialogDirection.Forward));
+            Dialogs.Control<CheckBox>(page, "cbxAccept").Checked = true;
+            Assert.True(page.ValidateTermination(GARRORIODialogDirection.Forward));
+            page.EndDisplay(GARRORIODialogDirection.Forward);
+
+            plugin.SQLServer = server;
+            Assert.True(plugin.PostProcess().RunSucceeded, string.Join("\n", messages));
+            DataRow frontEnd = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT FrontEndServer, FrontEndPakke FROM dbo.System_FrontEnd WHERE FrontEnd = 'SSAS'").Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal("(LOCAL)|Kuber", frontEnd[0] + "|" + frontEnd[1]);
+            DataTable cubes = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT Navn FROM dbo.System_SSASCube WHERE ErTilvalgt = 1").Tables[0];
+            Assert.Equal(new[] { "Salg" }, cubes.Rows.Cast<DataRow>().Select(r => r[0].ToString()));
+            string serviceUser;
+            bool? bit;
+            server.GetFlagEDV("ServiceBrugerNavn", out serviceUser, out bit);
+            using (Server ssas = new Server())
+            {
+                ssas.Connect("(local)");
+                Assert.Contains(serviceUser, ssas.Roles.GetByName("Administrators").Members.Cast<RoleMember>().Select(m => m.Name));
+            }
         }
     }
 }

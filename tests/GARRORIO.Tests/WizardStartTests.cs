@@ -30,10 +30,12 @@ namespace GARRORIO.Tests
                 .Cast<ILDVPlugin>().Select(p => p.PluginInfo.IdentityName));
 
             ArrayList pluginInfos = logic.InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName);
-            // The SSAS cube plug-in, a functionality plug-in, is made only where the wizard runs: it reads
-            // SSAS\SSASCubeModules.xml beside the program (Application.StartupPath), here the test host's folder.
+            // The SSAS cube plug-in, a data-warehouse plug-in like the other CALDALIA plug-ins (the wizard hands those
+            // the server connection), is made only where the wizard runs: it reads SSAS\SSASCubeModules.xml beside the
+            // program (Application.StartupPath), here the test host's folder. Its dimensions come from cube sources.
             GARRORIOPluginInfo ssas = pluginInfos.Cast<GARRORIOPluginInfo>().Single(p => p.IdentityName == "SSAS Cube");
-            Assert.Equal(PluginType.Functionality, ssas.PluginType);
+            Assert.Equal(PluginType.DataWareHouse, ssas.PluginType);
+            Assert.True(pluginInfos.Cast<GARRORIOPluginInfo>().Single(p => p.IdentityName == "Standard").CubeSource);
             pluginInfos.Remove(ssas);
             ArrayList plugins = logic.InitializeFolderPlugins(pluginInfos, state);
             // The Middle plug-in names the dimensions of the data sets chosen before it.

@@ -104,6 +104,11 @@ namespace GARRORIO.DataAccess.Plugin
 				{
 					pluginInfo.DataSetDimensionSetSQL = infoProperty.GetAttribute(Const.PLUGIN_XML_ATTRIB_INFO_PROPERTY_VALUE);
 				}
+				// Om pluginens datasæts dimensioner kommer med i kuberne (SSAS-siden viser kun dem fra kubekilder).
+				if (name == "CubeSource")
+				{
+					pluginInfo.CubeSource = Functions.ParseBool(infoProperty.GetAttribute(Const.PLUGIN_XML_ATTRIB_INFO_PROPERTY_VALUE), false);
+				}
 				if (!Functions.ParseBool(infoProperty.GetAttribute(Const.PLUGIN_XML_ATTRIB_INFO_PROPERTY_PERSISTABLE), true))
 				{
 					pluginInfo.NonPersistableInfo.Add(name);

@@ -66,6 +66,11 @@ GO
 IF NOT EXISTS (SELECT 1 FROM dbo.System_Flag WHERE FlagNavn = N'Dimensionsdatatype')
     INSERT INTO dbo.System_Flag (FlagNavn, FlagVarcharVaerdi, FlagBitVaerdi) VALUES (N'Dimensionsdatatype', N'INT', 0)
 GO
+-- Servicebrugeren er kontoen, som SQL Server Agent (og dermed opdateringsjobbene) koerer under.
+IF NOT EXISTS (SELECT 1 FROM dbo.System_Flag WHERE FlagNavn = N'ServiceBrugerNavn')
+    INSERT INTO dbo.System_Flag (FlagNavn, FlagVarcharVaerdi, FlagBitVaerdi)
+    SELECT N'ServiceBrugerNavn', service_account, 0 FROM sys.dm_server_services WHERE servicename LIKE N'SQL Server Agent%'
+GO
 
 -- Wizardens eget plugin (datamarten faar det via SQL_CREATE_LDVINTERNT_PLUGIN).
 IF NOT EXISTS (SELECT 1 FROM dbo.System_Plugins WHERE PluginNavn = N'GARRORIOInternt')
