@@ -14,11 +14,9 @@ using Microsoft.Win32;
 
 using GARRORIO;
 using GARRORIO.Framework;
-using GARRORIO.OPUS34.Adapter;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Common;
 using GARRORIO.Framework.Interface;
-using GARRORIO.Exceptions;
 using System.Data.SqlClient;
 
 namespace DorveTix.SSRS
@@ -219,23 +217,24 @@ namespace DorveTix.SSRS
                         ""  //FrontEnd pakke bruges ikke i forbindelse med Rapportservere
                         );
 
+                    // Dimensionerne gemmes før logoet, som gemmes over en egen SqlConnection (uden server her fejler den).
+                    SaveDynamiskeDimensioner(new List<String>((String[])selectedValues.ToArray(typeof(String))));
+
                     FileInfo _logoFileInfo = new FileInfo(_pluginInfo["tbxLogoFilePath"]);
                     SaveLogoInDB(_logoFileInfo.Name);
-
-                    SaveDynamiskeDimensioner(new List<String>((String[])selectedValues.ToArray(typeof(String))));
                 }
                 catch (Exception exp)
                 {
                     ExceptionLogging.Log(exp);
-                    this.PluginManager_PluginMessage(Framework.Interface.MessageEventArgs.MessageType.Error, exp.Message);
+                    this.PluginManager_PluginMessage((int)GARRORIO.Framework.Interface.MessageType.Error, exp.Message);
                     // The error is logged, shown and rolled back, but not rethrown. The outer
                     // block therefore still goes on to mark the run as succeeded.
                     SQLServer.RollbackTransaction(FrontEndID);
                 }
 
-                this.PluginManager_PluginMessage(Framework.Interface.MessageEventArgs.MessageType.Info, this._pluginInfo.DisplayName + "::Postprocess " + DateTime.Now.ToString());                
+                this.PluginManager_PluginMessage((int)GARRORIO.Framework.Interface.MessageType.Info, this._pluginInfo.DisplayName + "::Postprocess " + DateTime.Now.ToString());                
 
-                this.PluginManager_PluginMessage(Framework.Interface.MessageEventArgs.MessageType.Info, this._pluginInfo.DisplayName + "::Postprocess færdig " + DateTime.Now.ToString());
+                this.PluginManager_PluginMessage((int)GARRORIO.Framework.Interface.MessageType.Info, this._pluginInfo.DisplayName + "::Postprocess færdig " + DateTime.Now.ToString());
                 _postProcessResult.RunSucceeded = true;
             }
             catch (Exception exp)
@@ -279,7 +278,7 @@ namespace DorveTix.SSRS
                 {
                     ExceptionLogging.Log("Ingen service bruger angivet i System.Flag");
 
-                    this.PluginManager_PluginMessage(Framework.Interface.MessageEventArgs.MessageType.Warning, "Ingen service bruger angivet i System.Flag");
+                    this.PluginManager_PluginMessage((int)GARRORIO.Framework.Interface.MessageType.Warning, "Ingen service bruger angivet i System.Flag");
                 }
             }
             catch (Exception exp)
@@ -288,7 +287,7 @@ namespace DorveTix.SSRS
 
                 String message = "Fejl i forsøget på at tildele servicebrugeren: " + servicebrugerUser + " de nødvendige rettigheder. Fejlbesked: " + exp.Message;
 
-                this.PluginManager_PluginMessage(Framework.Interface.MessageEventArgs.MessageType.Warning, message);
+                this.PluginManager_PluginMessage((int)GARRORIO.Framework.Interface.MessageType.Warning, message);
 
                 _postProcessResult.Exceptions.Add(exp);
                 _postProcessResult.RunSucceeded = false;

@@ -13,7 +13,8 @@ using GARRORIO.Framework.Common;
 using GARRORIO.Framework.Interface;
 using GARRORIO.Framework.Classes;
 
-using GARRORIO.DorveTix;
+using DallaVel;
+using ReportService = ZenraRel.ReportService;
 using Tulpep.ActiveDirectoryObjectPicker;
 using GARRORIO.Framework;
 using System.Reflection;

@@ -1,13 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using DorveTix.SSAS;
+using DorveTix.SSRS;
 using DorveTix.WebKonfiguration;
 using GARRORIO.Common;
 using GARRORIO.Common.Interfaces;
@@ -222,6 +223,72 @@ namespace GARRORIO.Tests
                 ssas.Connect("(local)");
                 Assert.Contains(serviceUser, ssas.Roles.GetByName("Administrators").Members.Cast<RoleMember>().Select(m => m.Name));
             }
+        }
+
+        [Fact]
+        public void TheSsrsPagesPickServerAndFolderAndPostProcessingSavesTheFrontEndAndGivesTheServiceAccountItsRoles()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            // Servicebrugeren er EDV-flaget ServiceBrugerNavn (SQL Server Agents konto).
+            string serviceUser;
+            bool? bit;
+            server.GetFlagEDV("ServiceBrugerNavn", out serviceUser, out bit);
+            Environment.SetEnvironmentVariable("SSRS_STANDIN_DIR", Path.Combine(Path.GetTempPath(), "ssrs_" + Guid.NewGuid().ToString("N")));
+            ReportServiceHelper admin = new ReportServiceHelper();
+            admin.Connect("http://localhost/ReportServer");
+            admin.CreateFolder("Rapporter", "", "False", "/");
+            StateController stateController = new StateController(new GARRORIOState());
+            stateController.DataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, true);
+            List<string> messages = new List<string>();
+            ILDVStatePlugin plugin = ChosenFolderPlugin("SSRS", stateController, messages);
+
+            // Første side: rapportserveren på denne maskine (pluginens standard-URL) testes; foldernavnet er datamartens.
+            UserControl page = Shown<UserControl>(plugin.GetFirstDialog());
+            ((ILDVDialog)page).StartDisplay(GARRORIODialogDirection.Forward);
+            string url = Dialogs.Control<ComboBox>(page, "cbxSSRSServerURL").Text;
+            Assert.Equal("http://" + Environment.MachineName + "/ReportServer", url, true);
+            Dialogs.Control<Button>(page, "btnUseChosenServer").PerformClick();
+            Assert.Equal("DM1", Dialogs.Control<TextBox>(page, "tbxRootFolderName").Text);
+            ((ILDVDialog)page).EndDisplay(GARRORIODialogDirection.Forward);
+
+            // Anden side: folderen lægges i /Rapporter, valgt i mappetræet.
+            page = Shown<UserControl>(plugin.GetNextDialog());
+            ((ILDVDialog)page).StartDisplay(GARRORIODialogDirection.Forward);
+            Control wizardForm = page.Parent;
+            Dialogs.Control<Button>(page, "btnSSRSChooseFolder").PerformClick();
+            SSRSChooseFolder chooser = wizardForm.Controls.OfType<SSRSChooseFolder>().Single();
+            TreeView folders = Dialogs.Control<TreeView>(chooser, "tvxFolders");
+            folders.SelectedNode = folders.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Rapporter");
+            Dialogs.Control<Button>(chooser, "btnOK").PerformClick();
+            Assert.Equal("/Rapporter/DM1", Dialogs.Control<TextBox>(page, "tbxRaportFolder").Text);
+            ((ILDVDialog)page).PreEndDisplay(GARRORIODialogDirection.Forward);
+            ((ILDVDialog)page).EndDisplay(GARRORIODialogDirection.Forward);
+
+            plugin.SQLServer = server;
+            Assert.True(plugin.PostProcess().RunSucceeded, string.Join("\n", messages));
+            DataRow frontEnd = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT FrontEndServer, FrontEndFolder FROM dbo.System_FrontEnd WHERE FrontEnd = 'SSRS'").Tables[0].Rows.Cast<DataRow>().Single();
+            Assert.Equal(url + "|/Rapporter/DM1", frontEnd[0] + "|" + frontEnd[1]);
+            Assert.Equal("/Rapporter/DM1", server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT Vaerdi FROM dbo.System_SSRSInfo WHERE Noegle = 'FrontEndFolder'").Tables[0].Rows[0][0]);
+            bool inherits;
+            Assert.Contains(admin.ReadSystemPolicies().Single(p => p.GroupUserName == serviceUser).Roles, r => r.Name == "System Administrator");
+            Assert.Contains(admin.ReadPolicies("/Rapporter", out inherits).Single(p => p.GroupUserName == serviceUser).Roles, r => r.Name == "Content Manager");
+        }
+
+        [Fact]
+        public void TheSsrsPageReportsAReportServerThatCannotBeReached()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            Environment.SetEnvironmentVariable("SSRS_STANDIN_DIR", Path.Combine(Path.GetTempPath(), "ssrs_" + Guid.NewGuid().ToString("N")));
+            StateController stateController = new StateController(new GARRORIOState());
+            stateController.DataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, true);
+            ILDVStatePlugin plugin = ChosenFolderPlugin("SSRS", stateController, new List<string>());
+
+            UserControl page = Shown<UserControl>(plugin.GetFirstDialog());
+            ((ILDVDialog)page).StartDisplay(GARRORIODialogDirection.Forward);
+            Dialogs.Control<ComboBox>(page, "cbxSSRSServerURL").Text = "http://rapportserver/ReportServer";
+            Dialogs.Control<Button>(page, "btnUseChosenServer").PerformClick();
+            Assert.Equal("Kunne ikke opnå forbindelse til SSRS URL", Dialogs.Control<GroupBox>(((IMessageForm)page.FindForm()).DialogMessage, "gbxHeadLine").Text.Trim());
+            Assert.Equal(0, Dialogs.Control<ProgressBar>(page, "pbxSSRSServer").Value);
         }
     }
 }

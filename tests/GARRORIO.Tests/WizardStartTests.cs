@@ -39,7 +39,7 @@ namespace GARRORIO.Tests
             pluginInfos.Remove(ssas);
             ArrayList plugins = logic.InitializeFolderPlugins(pluginInfos, state);
             // The Middle plug-in names the dimensions of the data sets chosen before it.
-            Assert.Equal(new[] { "Standard", "GARRORIO_MiddlePlugin", "WebKonfiguration" }, plugins.Cast<ILDVPlugin>().Select(p => p.PluginInfo.IdentityName));
+            Assert.Equal(new[] { "Standard", "GARRORIO_MiddlePlugin", "SSRS", "WebKonfiguration" }, plugins.Cast<ILDVPlugin>().Select(p => p.PluginInfo.IdentityName));
             ILDVPlugin standard = (ILDVPlugin)plugins[0];
             Assert.Equal("Standard", standard.PluginInfo.IdentityName);
             Assert.Equal(PluginType.DataWareHouse, standard.PluginInfo.PluginType);
