@@ -73,8 +73,11 @@ namespace GARRORIO.Tests
             string output;
             int exitCode = Programs.Run("LorroLor.exe", sqlDir, out output, "/Server:(local)", "/EDVDatabase:EDVKube", "/ErWindowsLogin:True");
             Assert.True(exitCode == 0, output);
-            Programs.Run("LorroLor.exe", sqlDir, out output, "/server:(local)", "/listdatabases");
-            Assert.DoesNotContain("GARRORIOKube", output);
+            using (Server ssas = new Server())
+            {
+                ssas.Connect("(local)");
+                Assert.Null(ssas.Databases.FindByName("GARRORIOKube"));
+            }
 
             // Som wizarden efterlader datamarten: SSAS-pluginen med kubeserver og -database og dens
             // værdier fra SSAS.plugin.config (modellens navn, backupfilen), en dynamisk dimension valgt
@@ -123,8 +126,15 @@ namespace GARRORIO.Tests
             Assert.Equal("Lager,Salg", string.Join(",", kuber.Rows.Cast<DataRow>().Select(r => (string)r[0])));
             server.Disconnect();
 
-            Programs.Run("LorroLor.exe", sqlDir, out output, "/server:(local)", "/listdatabases");
-            Assert.Contains("GARRORIOKube", output);
+            // GARRORIO_SSASUtils' egne tilstande: en backup af kubedatabasen, og en ny kubedatabase fra LorroLors setupfil.
+            Assert.Equal(0, Programs.Run("GARRORIO_SSASUtils.exe", sqlDir, out output, "/server:(local)", "/cubedatabasename:GARRORIOKube", "/backup"));
+            Assert.Single(Directory.GetFiles(Environment.GetEnvironmentVariable("SSAS_STANDIN_DIR"), "backup_GARRORIOKube.abf", SearchOption.AllDirectories));
+            Assert.Equal(0, Programs.Run("GARRORIO_SSASUtils.exe", sqlDir, out output, "/server:(local)", "/xmlfile:SSAS/GARRORIOKube.xml", "/cubedatabasename:GARRORIOKopi"));
+            using (Server ssas = new Server())
+            {
+                ssas.Connect("(local)");
+                Assert.Equal("Lager,Salg", Names<Cube>(ssas.Databases.FindByName("GARRORIOKopi").Cubes, c => c.Name));
+            }
         }
     }
 }

@@ -249,10 +249,6 @@ namespace DorveTix.SSAS
                     }
                     if (connected)
                     {
-                        foreach (Microsoft.AnalysisServices.Database db in svr.Databases)
-                        {
-                            Console.WriteLine(db.Name);
-                        }
                         svr.Disconnect();
                     }
                 }
