@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using GARRORIO.Common;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Framework.Classes.SSAS;
-using GARRORIO.Framework.Grains;
 using GARRORIO.Framework.Interface;
 using DallaVel;
 

@@ -6,7 +6,6 @@ using GARRORIO.Common;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Framework.Classes.SSAS;
 using GARRORIO.Framework.Common;
-using GARRORIO.Framework.Grains;
 using GARRORIO.Framework.Interface;
 using DallaVel;
 

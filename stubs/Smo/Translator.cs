@@ -448,10 +448,6 @@ namespace Microsoft.SqlServer.Management.Smo
                     return "last_insert_rowid()";
                 case "@@ROWCOUNT":
                     return "changes()";
-                case "@@ERROR":
-                    return "0";
-                case "@@SPID":
-                    return "51";
                 case "@@LOCK_TIMEOUT":
                     return _connection.Settings.TryGetValue("LOCK_TIMEOUT", out setting) ? setting : "-1";
                 default:

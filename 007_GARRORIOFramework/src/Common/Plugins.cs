@@ -19,7 +19,6 @@ namespace GARRORIO.Framework.Common
         Initated = Forward,
         Backwards = Backward,
         Previous = Backward,
-        BACKWARD = Backward,
         Reverse = Backward
     }
 
