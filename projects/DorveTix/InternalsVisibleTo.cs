@@ -1,2 +1,2 @@
-// DorveTix.SSRS's rdlHelper uses PriteTec.ParsingUtil (023), which is internal to this assembly.
+// PriteTec.ParsingUtil (internal) is used by DorveTix.SSRS's rdlHelper.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DorveTix.SSRS")]

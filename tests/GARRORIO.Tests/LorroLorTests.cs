@@ -126,7 +126,7 @@ namespace GARRORIO.Tests
             Assert.Equal("Lager,Salg", string.Join(",", kuber.Rows.Cast<DataRow>().Select(r => (string)r[0])));
             server.Disconnect();
 
-            // GARRORIO_SSASUtils' egne tilstande: en backup af kubedatabasen, og en ny kubedatabase fra LorroLors setupfil.
+            // GARRORIO_SSASUtils: backup, og en kubedatabase fra LorroLors setupfil.
             Assert.Equal(0, Programs.Run("GARRORIO_SSASUtils.exe", sqlDir, out output, "/server:(local)", "/cubedatabasename:GARRORIOKube", "/backup"));
             Assert.Single(Directory.GetFiles(Environment.GetEnvironmentVariable("SSAS_STANDIN_DIR"), "backup_GARRORIOKube.abf", SearchOption.AllDirectories));
             Assert.Equal(0, Programs.Run("GARRORIO_SSASUtils.exe", sqlDir, out output, "/server:(local)", "/xmlfile:SSAS/GARRORIOKube.xml", "/cubedatabasename:GARRORIOKopi"));
