@@ -638,9 +638,7 @@ namespace GARRORIO.DataAccess.Common
                     case DayInMonthIndex.Fourth:
                         jobSchedule.FrequencyRelativeIntervals = FrequencyRelativeIntervals.Fourth;
                         break;
-                    // Fifth is stored as Last, and LoadMonthlyEveryFrequency turns Last back into
-                    // Fifth, so the two mappings must stay paired.
-                    case DayInMonthIndex.Fifth:
+                    case DayInMonthIndex.Last:
                         jobSchedule.FrequencyRelativeIntervals = FrequencyRelativeIntervals.Last;
                         break;
                     default:
@@ -948,7 +946,7 @@ namespace GARRORIO.DataAccess.Common
                         jobScheduleInfo.UpdateFrequency.ScheduleUccursMonthlyInfo.EveryDayInMonthIndex = DayInMonthIndex.Fourth;
                         break;
                     case (int)FrequencyRelativeIntervals.Last:
-                        jobScheduleInfo.UpdateFrequency.ScheduleUccursMonthlyInfo.EveryDayInMonthIndex = DayInMonthIndex.Fifth;
+                        jobScheduleInfo.UpdateFrequency.ScheduleUccursMonthlyInfo.EveryDayInMonthIndex = DayInMonthIndex.Last;
                         break;
                     default:
                         // should not execute anyway:

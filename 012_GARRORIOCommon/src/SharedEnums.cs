@@ -99,7 +99,6 @@ namespace GARRORIO.Common
         Third = 2,
         Fourth = 3,
         Last = 4,
-        Fifth = Last,
     }
     public enum InfoType
     {
@@ -122,7 +121,6 @@ namespace GARRORIO.Common
     {
         Minute = 0,
         Hour = 1,
-        Hourly = Hour,
     }
     /// <summary>
     /// The values are spaced apart rather than sequential, so they can be compared by ordering. New
@@ -190,7 +188,6 @@ namespace GARRORIO.Common
         BulkLogged = 0,
         Full = 1,
         Simple = 2,
-        BULK_LOGGED = BulkLogged,
     }
     public enum SQLDMORoleType
     {

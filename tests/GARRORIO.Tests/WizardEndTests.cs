@@ -58,5 +58,36 @@ namespace GARRORIO.Tests
                 Assert.Equal(FrequencyTypes.Weekly, job.JobSchedules.Single().FrequencyTypes);
             }
         }
+
+        [Fact]
+        public void TheSchedulePageListsOnlyRealChoicesAndSavesTheLastWeekdayEveryTwoHours()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            StateController stateController = new StateController(new GARRORIOState());
+            stateController.DataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, true);
+
+            ScheduleDatawarehouseUpdateDialog page = new ScheduleDatawarehouseUpdateDialog(stateController);
+            page.StartDisplay(GARRORIODialogDirection.Forward);
+            Dialogs.Control<RadioButton>(page, "radioOccursMonthly").Checked = true;
+            UserControl monthly = Dialogs.Control<UserControl>(page, "_currentOccursDialog");
+            ComboBox dayInMonth = Dialogs.Control<ComboBox>(monthly, "cbbEvery");
+            ComboBox frequencyUnit = Dialogs.Control<ComboBox>(page, "cbbDayStartEvery");
+            Assert.Equal(new[] { "First", "Second", "Third", "Fourth", "Last" }, dayInMonth.Items.Cast<object>().Select(i => i.ToString()));
+            Assert.Equal(new[] { "Minute", "Hour" }, frequencyUnit.Items.Cast<object>().Select(i => i.ToString()));
+
+            Dialogs.Control<RadioButton>(monthly, "radioEvery").Checked = true;
+            dayInMonth.SelectedIndex = 4;
+            Dialogs.Control<RadioButton>(page, "radioDayStartInterval").Checked = true;
+            Dialogs.Control<NumericUpDown>(page, "nupDayStartEvery").Value = 2;
+            frequencyUnit.SelectedIndex = 1;
+            page.EndDisplay(GARRORIODialogDirection.Forward);
+            ServiceLocator.DataWarehouseInternalPluginConfigLogic().SaveEndConfiguration(null, stateController);
+
+            JobSchedule schedule = new Server("(local)").JobServer.Jobs.Single(j => j.Name == Const.JOB_NAME_PREFIX + "DM1").JobSchedules.Single();
+            Assert.Equal(FrequencyTypes.MonthlyRelative, schedule.FrequencyTypes);
+            Assert.Equal(FrequencyRelativeIntervals.Last, schedule.FrequencyRelativeIntervals);
+            Assert.Equal(FrequencySubDayTypes.Hour, schedule.FrequencySubDayTypes);
+            Assert.Equal(2, schedule.FrequencySubDayInterval);
+        }
     }
 }

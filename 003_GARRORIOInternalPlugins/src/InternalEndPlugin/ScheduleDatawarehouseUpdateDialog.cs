@@ -714,7 +714,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 			{
 				// Hours are capped at 24 and any other unit at 60. For example, switching from 45
 				// minutes to hours clamps the value to 24.
-				if((JobScheduleDailyUpdateFrequency) ((EnumToStringClass)cbbDayStartEvery.SelectedItem).EnumType == JobScheduleDailyUpdateFrequency.Hourly)
+				if((JobScheduleDailyUpdateFrequency) ((EnumToStringClass)cbbDayStartEvery.SelectedItem).EnumType == JobScheduleDailyUpdateFrequency.Hour)
 				{
 					nupDayStartEvery.Maximum = 24;
 				}
@@ -930,7 +930,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 		private void cbbDayStartEvery_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			// Get the Maximum nupDayStartEvery values
-			if((JobScheduleDailyUpdateFrequency) ((EnumToStringClass)cbbDayStartEvery.SelectedItem).EnumType == JobScheduleDailyUpdateFrequency.Hourly)
+			if((JobScheduleDailyUpdateFrequency) ((EnumToStringClass)cbbDayStartEvery.SelectedItem).EnumType == JobScheduleDailyUpdateFrequency.Hour)
 			{
 				nupDayStartEvery.Maximum = 24;
 			}

@@ -112,7 +112,7 @@ namespace GARRORIO.Framework.Classes
       this._quotedIdentifiers = false;
 
       // BULK_LOGGED matches the "massetilføje" default named in the field comment.
-      this._recoveryModel = Recoverymodel.BULK_LOGGED;
+      this._recoveryModel = Recoverymodel.BulkLogged;
       this._compatibilityLevel = Compatibilitylevel.Sql80;
       this._trustWorthy = true;
     }
