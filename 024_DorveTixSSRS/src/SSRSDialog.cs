@@ -364,9 +364,9 @@ namespace DorveTix.SSRS
         {
             bool result = base.ValidateTermination(direction);
             errProvider.SetError(tbxRootFolderName, "");
-            // Only Backward runs these checks: a live report server connection and a non-empty
+            // Only Forward (Next) runs these checks: a live report server connection and a non-empty
             // folder name. Any other direction returns just the base result.
-            if (direction == GARRORIODialogDirection.Backward)
+            if (direction == GARRORIODialogDirection.Forward)
             {
                 if ((reportServiceHelper != null) && (!reportServiceHelper.Connected))
                 {

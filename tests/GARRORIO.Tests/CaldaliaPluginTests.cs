@@ -248,7 +248,15 @@ namespace GARRORIO.Tests
             string url = Dialogs.Control<ComboBox>(page, "cbxSSRSServerURL").Text;
             Assert.Equal("http://" + Environment.MachineName + "/ReportServer", url, true);
             Dialogs.Control<Button>(page, "btnUseChosenServer").PerformClick();
-            Assert.Equal("DM1", Dialogs.Control<TextBox>(page, "tbxRootFolderName").Text);
+            TextBox folderName = Dialogs.Control<TextBox>(page, "tbxRootFolderName");
+            Assert.Equal("DM1", folderName.Text);
+            // Næste med et tomt foldernavn bliver på siden; Tilbage går stadig tilbage.
+            folderName.Text = "";
+            Assert.False(((ILDVDialog)page).ValidateTermination(GARRORIODialogDirection.Forward));
+            Assert.Equal("Der skal angives et foldernavn", Dialogs.Control<ErrorProvider>(page, "errProvider").GetError(folderName));
+            Assert.True(((ILDVDialog)page).ValidateTermination(GARRORIODialogDirection.Backward));
+            folderName.Text = "DM1";
+            Assert.True(((ILDVDialog)page).ValidateTermination(GARRORIODialogDirection.Forward));
             ((ILDVDialog)page).EndDisplay(GARRORIODialogDirection.Forward);
 
             // Anden side: folderen lægges i /Rapporter, valgt i mappetræet.
