@@ -5,6 +5,7 @@ using GARRORIO.Framework.Classes.SSAS;
 using DorveTix.SSAS;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Windows.Forms;
 
@@ -52,6 +53,20 @@ namespace TelraDex
                 if (SQLServer != null && SQLServer.DatabaseDM != null && SQLHelper.CheckHasPlugin(PluginNavn))
                 {
                     CubeConfig = new SSASConfigHelper("SSASCubeModules.xml", StartupPath, ProgramPakkeType);
+                    // The file does not hold the cube choice, so the wizard's choice (ErTilvalgt in
+                    // System_SSASCube) is carried over before the module settings are saved again.
+                    foreach (DataRow kube in SQLServer.DatabaseDM.ExecuteWithResultsAsDataSet(Const.SQL_HENT_LIST_SSAS_CUBE).Tables[0].Rows)
+                    {
+                        Plugin plugin;
+                        Modul modul;
+                        Cube cube;
+                        if (CubeConfig.Config.PluginIndex.TryGetValue((string)kube["PluginNavn"], out plugin)
+                            && plugin.ModulIndex.TryGetValue((string)kube["ModulNavn"], out modul)
+                            && modul.CubeIndex.TryGetValue((string)kube["Navn"], out cube))
+                        {
+                            cube.ErTilvalgt = (bool)kube["ErTilvalgt"];
+                        }
+                    }
                     SQLServer.DatabaseDM.ExecuteImmediate(CubeConfig.Config.ToSQL());
                     // Runs after the module settings are loaded so GetSSASInfo below reads the
                     // refreshed server and package values.

@@ -59,6 +59,23 @@ namespace GARRORIO.Tests
             return string.Join(",", items.Cast<T>().Select(name).OrderBy(x => x));
         }
 
+        /// <summary>Kubevalget som SSAS-pluginens efterbehandling gemmer det: modulfilens kuber i System_SSASCube, de valgte med ErTilvalgt.</summary>
+        private static void VælgKuber(ISQLServer server, params string[] valgte)
+        {
+            GARRORIO.Framework.Classes.SSAS.SSASConfigHelper moduler = new GARRORIO.Framework.Classes.SSAS.SSASConfigHelper("SSASCubeModules.xml", AppDomain.CurrentDomain.BaseDirectory, "SSAS");
+            foreach (GARRORIO.Framework.Classes.SSAS.Cube cube in moduler.Config.PluginList.SelectMany(p => p.ModulList).SelectMany(m => m.CubeList))
+            {
+                cube.ErTilvalgt = valgte.Contains(cube.Name);
+            }
+            server.DatabaseDM.ExecuteImmediate(moduler.Config.ToSQL());
+        }
+
+        private static string ValgteKuber(ISQLServer server)
+        {
+            DataTable kuber = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT Navn FROM dbo.System_SSASCube WHERE ErTilvalgt = 1 ORDER BY Navn").Tables[0];
+            return string.Join(",", kuber.Rows.Cast<DataRow>().Select(r => (string)r[0]));
+        }
+
         [Fact]
         public void LorroLorRestoresTheCubeDatabaseWithTheSetupsCubesDynamicDimensionsAndRoles()
         {
@@ -78,7 +95,7 @@ namespace GARRORIO.Tests
 
             // Som wizarden efterlader datamarten: SSAS-pluginen med kubeserver og -database og dens
             // værdier fra SSAS.plugin.config (modellens navn, backupfilen), en dynamisk dimension valgt
-            // til kuber, en bruger i en rolle; og kubepakkens measure groups.
+            // til kuber, en bruger i en rolle, kuberne valgt på SSAS-siden; og kubepakkens measure groups.
             string sql = Functions.AddSQLParameter(Const.SQL_DM_GEM_PLUGIN_KONFIG, "#PluginIdentityName#", "SSAS Cube");
             sql = Functions.AddSQLParameter(Functions.AddSQLParameter(sql, "#VisningsNavn#", "SSAS Kuber"), "#PluginVersion#", "1.0.0");
             server.DatabaseDM.ExecuteImmediate(Functions.AddSQLParameterBoolean(Functions.AddSQLParameter(sql, "#PluginUdgiverNavn#", ""), "#ErEksterntPlugin#", true));
@@ -98,6 +115,7 @@ namespace GARRORIO.Tests
             server.DatabaseDM.ExecuteImmediate(
                 "INSERT INTO dbo.System_SSASMeasureGroups (Navn, MeasureGroupID, DSVID, PluginNavn) VALUES (N'Salg', N'Salg', N'Fakta_Salg', N'Standard');\n" +
                 "INSERT INTO dbo.System_SSASMeasureGroups (Navn, MeasureGroupID, DSVID, PluginNavn) VALUES (N'Lager', N'Lager', N'Fakta_Lager', N'Standard');");
+            VælgKuber(server, "Salg", "Lager");
             server.Disconnect();
 
             exitCode = Programs.Run("LorroLor.exe", sqlDir, out output, "/Server:(local)", "/EDVDatabase:EDVKube", "/ErWindowsLogin:True");
@@ -121,6 +139,20 @@ namespace GARRORIO.Tests
             server = GARRORIO.ServiceFacade.ServiceLocator.DatabaseServerHelper().GetSQLServer(new SQLServerInfo("(local)"), "EDVKube", "DMKube");
             DataTable kuber = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT SSASCube FROM dbo.System_FrontEnd WHERE FrontEnd = N'SSAS' AND SSASCube <> N'' ORDER BY SSASCube").Tables[0];
             Assert.Equal("Lager,Salg", string.Join(",", kuber.Rows.Cast<DataRow>().Select(r => (string)r[0])));
+            Assert.Equal("Lager,Salg", ValgteKuber(server));
+
+            // Guiden køres igen med kun Salg valgt: kubedatabasen får kun Salg, og valget står stadig i datamarten.
+            VælgKuber(server, "Salg");
+            server.Disconnect();
+            exitCode = Programs.Run("LorroLor.exe", sqlDir, out output, "/Server:(local)", "/EDVDatabase:EDVKube", "/ErWindowsLogin:True");
+            Assert.True(exitCode == 0, output);
+            using (Server ssas = new Server())
+            {
+                ssas.Connect("(local)");
+                Assert.Equal("Salg", Names<Cube>(ssas.Databases.FindByName("GARRORIOKube").Cubes, c => c.Name));
+            }
+            server = GARRORIO.ServiceFacade.ServiceLocator.DatabaseServerHelper().GetSQLServer(new SQLServerInfo("(local)"), "EDVKube", "DMKube");
+            Assert.Equal("Salg", ValgteKuber(server));
             server.Disconnect();
 
             Programs.Run("LorroLor.exe", sqlDir, out output, "/server:(local)", "/listdatabases");
