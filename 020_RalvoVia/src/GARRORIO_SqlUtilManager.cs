@@ -196,6 +196,9 @@ namespace RalvoVia
             int ret = base.EndUp();
             try
             {
+                // A Setup that failed before it read the packages leaves no statuses to save.
+                if (ProgramPakkeList == null) { return ret; }
+
                 //Fejl i eksekvering
                 if (ProgramPakkeList.Exists(x => x.StatusUdfoert < 0))
                 {

@@ -127,6 +127,30 @@ namespace GARRORIO.Tests
         }
 
         [Fact]
+        public void FendaVoLorroLorAndPriviLinPrintWhySetupCouldNotConnectAndExitWithMinus2()
+        {
+            // Serveren lukker ikke brugeren ind: Setup får ingen forbindelse til EDV'en, som når den
+            // ikke findes (der dog først efter Setup's 25 forsøg, 10 sekunder imellem).
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDVLukket", "DMLukket");
+            server.DatabaseEDV.ExecuteImmediate("DROP LOGIN [" + Environment.UserDomainName + "\\" + Environment.UserName + "]");
+            string standInDir = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_DIR");
+            foreach (string program in new string[] { "FendaVo", "LorroLor", "PriviLin" })
+            {
+                string output;
+                int exitCode = Programs.Run(program + ".exe", standInDir, out output, "/Server:(local)", "/EDVDatabase:EDVLukket", "/ErWindowsLogin:True");
+                Assert.True((exitCode & 0xFF) == 254, program + ": " + output);
+                Assert.Contains("FEJL i Setup(): Login failed for user", output);
+            }
+            foreach (string file in Directory.GetFiles(OutFolder, "*AppLog_*.txt"))
+            {
+                if (File.ReadAllText(file).Contains("FEJL i Setup(): Login failed for user"))
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+
+        [Fact]
         public void FendaVoRollsBackAFailingPackageAndReportsIt()
         {
             ISQLServer server = NewDataWarehouseWithSqlPackages("EDVFendaFejl", "DMFendaFejl", "INSERT INTO dbo.FindesIkke (Navn) VALUES (N'x');");

@@ -220,10 +220,10 @@ namespace GARRORIO.Framework.Classes
             catch (Exception e)
             {
                 retVal = -2;
-                // Setup errors go straight into the log list at level -1, bypassing WriteMessage,
-                // so they carry the default log state rather than "FEJL".
-                PPLogList.Add(new ProgramPakkerLog(ThisProgramName, LogBatchNr, "FEJL i Setup(): " + e.Message, -1));
-                if (e.InnerException != null) PPLogList.Add(new ProgramPakkerLog(ThisProgramName, LogBatchNr, "FEJL i Setup().inerEx: " + e.InnerException.ToString(), -1));
+                // Setup errors go straight into the log list at level -1, bypassing WriteMessage;
+                // the error lines carry the state "FEJL", so the status text shows why Setup failed.
+                PPLogList.Add(new ProgramPakkerLog(ThisProgramName, LogBatchNr, "FEJL i Setup(): " + e.Message, -1, cLogTilstandFejl));
+                if (e.InnerException != null) PPLogList.Add(new ProgramPakkerLog(ThisProgramName, LogBatchNr, "FEJL i Setup().inerEx: " + e.InnerException.ToString(), -1, cLogTilstandFejl));
                 PPLogList.Add(new ProgramPakkerLog(ThisProgramName, LogBatchNr, "Anvendelse:", -1));
                 // ApplicationArguments is set at the start of the try block, so it is non-null
                 // here unless the U constructor itself threw.
@@ -260,10 +260,11 @@ namespace GARRORIO.Framework.Classes
         {
             Int32 retVal = 10;
 
-            if (ApplicationArguments != null)
+            if (ApplicationArguments != null && SQLHelper != null)
             {
                 // Reconnects to the EDV database without a datamart before saving the log, because
-                // the log is written to the EDV.
+                // the log is written to the EDV. Without a connection from Setup there is none to
+                // make again, and the log is only shown.
                 this.SQLHelper = new SQLHelper(
                                       ApplicationArguments.ServerName, ApplicationArguments.Login, ApplicationArguments.Password,
                                       ApplicationArguments.EDVDatabaseName, "",
