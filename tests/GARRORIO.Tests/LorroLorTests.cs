@@ -60,7 +60,7 @@ namespace GARRORIO.Tests
         }
 
         /// <summary>Kubevalget som SSAS-pluginens efterbehandling gemmer det: modulfilens kuber i System_SSASCube, de valgte med ErTilvalgt.</summary>
-        private static void VælgKuber(ISQLServer server, params string[] valgte)
+        private static void VaelgKuber(ISQLServer server, params string[] valgte)
         {
             GARRORIO.Framework.Classes.SSAS.SSASConfigHelper moduler = new GARRORIO.Framework.Classes.SSAS.SSASConfigHelper("SSASCubeModules.xml", AppDomain.CurrentDomain.BaseDirectory, "SSAS");
             foreach (GARRORIO.Framework.Classes.SSAS.Cube cube in moduler.Config.PluginList.SelectMany(p => p.ModulList).SelectMany(m => m.CubeList))
@@ -118,7 +118,7 @@ namespace GARRORIO.Tests
             server.DatabaseDM.ExecuteImmediate(
                 "INSERT INTO dbo.System_SSASMeasureGroups (Navn, MeasureGroupID, DSVID, PluginNavn) VALUES (N'Salg', N'Salg', N'Fakta_Salg', N'Standard');\n" +
                 "INSERT INTO dbo.System_SSASMeasureGroups (Navn, MeasureGroupID, DSVID, PluginNavn) VALUES (N'Lager', N'Lager', N'Fakta_Lager', N'Standard');");
-            VælgKuber(server, "Salg", "Lager");
+            VaelgKuber(server, "Salg", "Lager");
             server.Disconnect();
 
             exitCode = Programs.Run("LorroLor.exe", sqlDir, out output, "/Server:(local)", "/EDVDatabase:EDVKube", "/ErWindowsLogin:True");
@@ -145,7 +145,7 @@ namespace GARRORIO.Tests
             Assert.Equal("Lager,Salg", ValgteKuber(server));
 
             // Guiden køres igen med kun Salg valgt: kubedatabasen får kun Salg, og valget står stadig i datamarten.
-            VælgKuber(server, "Salg");
+            VaelgKuber(server, "Salg");
             server.Disconnect();
             exitCode = Programs.Run("LorroLor.exe", sqlDir, out output, "/Server:(local)", "/EDVDatabase:EDVKube", "/ErWindowsLogin:True");
             Assert.True(exitCode == 0, output);
@@ -158,14 +158,14 @@ namespace GARRORIO.Tests
             Assert.Equal("Salg", ValgteKuber(server));
             server.Disconnect();
 
-            // GARRORIO_SSASUtils: backup, og en kubedatabase fra LorroLors setupfil.
+            // GARRORIO_SSASUtils: backup, og en kubedatabase fra LorroLors setupfil (den sidste kørsels kube).
             Assert.Equal(0, Programs.Run("GARRORIO_SSASUtils.exe", sqlDir, out output, "/server:(local)", "/cubedatabasename:GARRORIOKube", "/backup"));
             Assert.Single(Directory.GetFiles(Environment.GetEnvironmentVariable("SSAS_STANDIN_DIR"), "backup_GARRORIOKube.abf", SearchOption.AllDirectories));
             Assert.Equal(0, Programs.Run("GARRORIO_SSASUtils.exe", sqlDir, out output, "/server:(local)", "/xmlfile:SSAS/GARRORIOKube.xml", "/cubedatabasename:GARRORIOKopi"));
             using (Server ssas = new Server())
             {
                 ssas.Connect("(local)");
-                Assert.Equal("Lager,Salg", Names<Cube>(ssas.Databases.FindByName("GARRORIOKopi").Cubes, c => c.Name));
+                Assert.Equal("Salg", Names<Cube>(ssas.Databases.FindByName("GARRORIOKopi").Cubes, c => c.Name));
             }
         }
     }
