@@ -18,6 +18,7 @@ public class ControlDataGridColumn : DataGridColumnStyle {
 	private Rectangle _controlBounds;
 
 	private bool _isEditing;
+	private CurrencyManager _source;
 
     /// <summary>
     /// Joins checked items when saving and splits the stored value when editing; both sides must
@@ -206,6 +207,12 @@ public class ControlDataGridColumn : DataGridColumnStyle {
     }
 
 	protected override void Abort(int rowNum) {
+		// Mono's DataGrid ends an edit in a read-only grid with Abort where .NET's commits it (the
+		// grid's ReadOnly does not cover this column's own control), so under Mono it commits here.
+		if (_isEditing && !ReadOnly && DataGridTableStyle.DataGrid.ReadOnly && Type.GetType("Mono.Runtime") != null) {
+			Commit(_source, rowNum);
+			return;
+		}
 		_isEditing = false;
 		Invalidate();
 	}
@@ -241,6 +248,7 @@ public class ControlDataGridColumn : DataGridColumnStyle {
 	protected override void Edit(CurrencyManager source, int rowNum, Rectangle bounds, bool readOnly, string instantText, bool cellIsVisible) {
 
 		_cellBounds = bounds;
+		_source = source;
 
         if (cellIsVisible)
         {

@@ -1,10 +1,13 @@
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using GARRORIO.Common;
+using GARRORIO.Domain.InfoClasses;
 using GARRORIO.Domain.StateController;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Framework.Common;
 using GARRORIO.Framework.Interface;
+using GARRORIO.InternalPlugins.Common;
 using GARRORIO.InternalPlugins.InternalEndPlugin;
 using GARRORIO.ServiceFacade;
 using Microsoft.SqlServer.Management.Smo;
@@ -57,6 +60,53 @@ namespace GARRORIO.Tests
                 Job job = new Server("(local)").JobServer.Jobs.Single(j => j.Name == Const.JOB_NAME_PREFIX + database);
                 Assert.Equal(FrequencyTypes.Weekly, job.JobSchedules.Single().FrequencyTypes);
             }
+        }
+
+        [Fact]
+        public void RolesPickedForEachUserInTheUserGridAreSavedInTheDatamart()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            StateController stateController = new StateController(new GARRORIOState());
+            stateController.DataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, true);
+            // The Standard and SSAS cube plug-ins chosen: their modules' default roles are the grid's roles.
+            ChosenPluginInfos chosenPluginInfos = new ChosenPluginInfos();
+            foreach (ILDVPluginInfo pluginInfo in ServiceLocator.PluginManagerLogic().InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName))
+            {
+                if (pluginInfo.IdentityName == "Standard" || pluginInfo.IdentityName == "SSAS Cube")
+                    chosenPluginInfos.ChosenPluginInfosAll.Add(pluginInfo);
+            }
+            stateController.ChosenPluginInfos = chosenPluginInfos;
+            UsersInfo usersInfo = new UsersInfo();
+            foreach (string name in new[] { "anna", "bo" })
+            {
+                usersInfo.Users.Add(new DataWarehouseUserInfo(name, @"VM\" + name, DatawareHouseUserType.WindowsUser));
+            }
+            stateController.UsersInfo = usersInfo;
+
+            UserSetupDialog_new page = new UserSetupDialog_new(stateController);
+            using (Form form = new Form())
+            {
+                form.Controls.Add(page);
+                form.Show();
+                page.StartDisplay(GARRORIODialogDirection.Forward);
+                DataGrid grid = Dialogs.Control<DataGrid>(page, "dgChosenUsers");
+                ControlDataGridColumn roles = (ControlDataGridColumn)grid.TableStyles[0].GridColumnStyles["Roller"];
+                // Each user's Roller cell in turn, its roles ticked in the cell's list; the next cell ends the edit.
+                string[][] userRoles = { new[] { "Standardbruger", "Kubebruger" }, new[] { "Kubebruger" } };
+                for (int row = 0; row < userRoles.Length; row++)
+                {
+                    grid.CurrentCell = new DataGridCell(row, 2);
+                    CheckedListBox list = ((TextBoxCheckedListBoxOpen)roles.Control).GetUserCheckedListBoxForm.GetCheckedListBox;
+                    for (int i = 0; i < list.Items.Count; i++)
+                        list.SetItemChecked(i, userRoles[row].Contains(list.Items[i].ToString()));
+                }
+                grid.CurrentCell = new DataGridCell(0, 0);
+                page.EndDisplay(GARRORIODialogDirection.Forward);
+            }
+            ServiceLocator.DataWarehouseInternalPluginConfigLogic().SaveConfiguration(null, stateController);
+
+            DataTable saved = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT B.[Login], R.RolleNavn FROM dbo.System_BrugerRoller AS BR INNER JOIN dbo.System_Brugere AS B ON B.BrugerID = BR.BrugerID INNER JOIN dbo.System_Roller AS R ON R.RolleID = BR.RolleID ORDER BY B.[Login], R.RolleNavn").Tables[0];
+            Assert.Equal(new[] { @"VM\anna dv_Kubebruger", @"VM\anna dv_Standardbruger", @"VM\bo dv_Kubebruger" }, saved.Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1]));
         }
     }
 }
