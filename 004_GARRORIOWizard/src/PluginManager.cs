@@ -1412,6 +1412,9 @@ namespace GARRORIO.Wizard
 			this.dialogMessage1.Name = "dialogMessage1";
 			this.dialogMessage1.Size = new System.Drawing.Size(313, 231);
 			this.dialogMessage1.TabIndex = 1;
+			// Hidden like pnlMessage, so ShowMessage's Visible = true changes it and raises VisibleChanged,
+			// which shows pnlMessage (Mono raises it only on a change of the control's own setting).
+			this.dialogMessage1.Visible = false;
 			this.dialogMessage1.VisibleChanged += new System.EventHandler(this.dialogMessage1_VisibleChanged);
 			// 
 			// PluginManager
