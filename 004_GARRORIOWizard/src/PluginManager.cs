@@ -79,6 +79,9 @@ namespace GARRORIO.Wizard
 			_stateController = new StateController(new Framework.Classes.GARRORIOState());
 
 			btnCancel.Text = Configuration.CancelButtonTitle;
+			// CancelButton gave btnCancel DialogResult.Cancel; Mono closes a modal form as soon as a
+			// button sets its result, before btnCancel_Click has asked, so it sets none.
+			btnCancel.DialogResult = DialogResult.None;
 			btnNext.Text = Configuration.NextButtonTitle;
 			btnPrevious.Text = Configuration.PreviousButtonTitle;
 
@@ -773,7 +776,9 @@ namespace GARRORIO.Wizard
 			DialogResult = dialogResult;
 			Close();
 			Console.Out.Close();
-			Application.Exit();
+			// As in WizardEngine.PluginManager_Closed: under Mono ShowDialog ends by itself.
+			if (Type.GetType("Mono.Runtime") == null)
+				Application.Exit();
 		}
 
 		/// <summary>
@@ -1127,9 +1132,9 @@ namespace GARRORIO.Wizard
 
 		private void btnCancel_Click(object sender, System.EventArgs e)
 		{
-			// The designer gives btnCancel DialogResult.Cancel, which would close the form on
-			// click; None keeps it open if the user declines. The try and finally run only when
-			// the user confirms.
+			// btnCancel sets no DialogResult of its own (the constructor takes off the Cancel that
+			// CancelButton gives it); None keeps the form open if the user declines. The try and
+			// finally run only when the user confirms.
 			this.DialogResult = DialogResult.None;
 			if (MessageBox.Show("Er du sikker på at du vil afbryde installationen?", "Afbryd installation",
 		MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)

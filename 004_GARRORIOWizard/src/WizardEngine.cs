@@ -292,7 +292,11 @@ namespace GARRORIO.Wizard
             // output is written to the file.
             Application.DoEvents();
             Console.Out.Close();
-            Application.Exit();
+            // Mono raises Closed while the click that set the result is still handled, and the
+            // DoEvents after it takes the quit message that Exit posts to the disposed form, so
+            // ShowDialog never returns; under Mono the dialog's own loop ends once it is closed.
+            if (Type.GetType("Mono.Runtime") == null)
+                Application.Exit();
         }
 
 
