@@ -258,6 +258,7 @@ namespace GARRORIO.DataAccess.Common
                                             sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#PluginNavn#", pluginName);
                                             sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#ServerNavn#", serverName);
                                             sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#KildeDatasaetNavn#", datasetName);
+                                            sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#KildeDatasaetVersion#", dataSetInfo.DataSetSourceVersion);
                                             sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#KildeDatabaseNavn#", databaseName);
                                             sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#IsDiscarded#", (isJunkedDimension == "N") ? "0" : "1");
                                             sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#PC_Count#", parentChildCount);
@@ -273,6 +274,7 @@ namespace GARRORIO.DataAccess.Common
                                                 sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#PluginNavn#", pluginName);
                                                 sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#ServerNavn#", serverName);
                                                 sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#KildeDatasaetNavn#", datasetName);
+                                                sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#KildeDatasaetVersion#", dataSetInfo.DataSetSourceVersion);
                                                 sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#KildeDatabaseNavn#", databaseName);
                                                 sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#IsDiscarded#", "1");
                                                 sqlDimensionMapping = AddSQLParameter(sqlDimensionMapping, "#PC_Count#", parentChildCount);
@@ -674,6 +676,7 @@ namespace GARRORIO.DataAccess.Common
                     IDataSourceSetInfo dataSourceSet = new DataSourceSetInfo();
 
                     string strDatasaetNavn = Functions.GetHashTableValueAsString(dataSetSourcesRow, "DatasaetNavn");
+                    string strDatasaetVersion = Functions.GetHashTableValueAsString(dataSetSourcesRow, "DatasaetVersion");
                     int intDatasaetID = Functions.GetHashTableValueAsInt(dataSetSourcesRow, "DatasaetID");
                     string strDatabasenavn = Functions.GetHashTableValueAsString(dataSetSourcesRow, "DatabaseNavn");
                     string strServernavn = Functions.GetHashTableValueAsString(dataSetSourcesRow, "ServerNavn");
@@ -708,6 +711,7 @@ namespace GARRORIO.DataAccess.Common
 
                     dataSourceSet.DataSetSourceID = intDatasaetID;
                     dataSourceSet.DataSetSourceName = strDatasaetNavn;
+                    dataSourceSet.DataSetSourceVersion = strDatasaetVersion;
                     dataSourceSet.DatabaseName = strDatabasenavn;
                     // A stored "(local)" is expanded to the connected server's name, the reverse
                     // of the substitution made when mappings are saved.

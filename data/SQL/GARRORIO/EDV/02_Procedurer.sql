@@ -8,6 +8,7 @@ CREATE PROCEDURE dbo.System_GemDimensionsMapning
     @ServerNavn nvarchar(256),
     @DatabaseNavn nvarchar(128),
     @DatasaetNavn nvarchar(256),
+    @DatasaetVersion nvarchar(50),
     @OriginalDimensionsNavn nvarchar(256),
     @NytDimensionsNavn nvarchar(256),
     @ErKasseret bit,
@@ -34,9 +35,12 @@ BEGIN
         INSERT INTO dbo.System_KildeDatabaser (ServerID, DatabaseNavn) VALUES (@ServerID, @DatabaseNavn)
     SELECT @KildeDatabaseID = KildeDatabaseID FROM dbo.System_KildeDatabaser WHERE ServerID = @ServerID AND DatabaseNavn = @DatabaseNavn
 
-    IF NOT EXISTS (SELECT 1 FROM dbo.System_KildeDatasaets WHERE PluginID = @PluginID AND KildeDatabaseID = @KildeDatabaseID AND DatasaetNavn = @DatasaetNavn)
+    IF EXISTS (SELECT 1 FROM dbo.System_KildeDatasaets WHERE PluginID = @PluginID AND KildeDatabaseID = @KildeDatabaseID AND DatasaetNavn = @DatasaetNavn)
+        UPDATE dbo.System_KildeDatasaets SET DatasaetVersion = @DatasaetVersion
+        WHERE PluginID = @PluginID AND KildeDatabaseID = @KildeDatabaseID AND DatasaetNavn = @DatasaetNavn
+    ELSE
         INSERT INTO dbo.System_KildeDatasaets (PluginID, KildeDatabaseID, DatasaetNavn, DatasaetVersion, DatasaetKode)
-        VALUES (@PluginID, @KildeDatabaseID, @DatasaetNavn, N'', N'')
+        VALUES (@PluginID, @KildeDatabaseID, @DatasaetNavn, @DatasaetVersion, N'')
     SELECT @KildeDatasaetID = KildeDatasaetID FROM dbo.System_KildeDatasaets
     WHERE PluginID = @PluginID AND KildeDatabaseID = @KildeDatabaseID AND DatasaetNavn = @DatasaetNavn
 

@@ -1,0 +1,53 @@
+using System.Collections;
+using GARRORIO.Domain.InfoClasses;
+using GARRORIO.Domain.StateController;
+using GARRORIO.Framework.Classes;
+using GARRORIO.Framework.Interface;
+using GARRORIO.ServiceFacade;
+using GARRORIO.Wizard;
+using Xunit;
+
+namespace GARRORIO.Tests
+{
+    /// <summary>Guiden kørt igen på et datavarehus, som den har lavet.</summary>
+    public class UpdateTests
+    {
+        [Fact]
+        public void DataSetVersionsAreKeptInTheEdvAndTheDatamartByANewInstallAndAnUpdate()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            StateController stateController = new StateController(new GARRORIOState());
+            stateController.DataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, true);
+            stateController.UsersInfo = new UsersInfo();
+            // Et datasæt i version 1.0 med en navngivet dimension, som Standard- og Middle-siderne giver det.
+            GARRORIOPluginInfo standard = new GARRORIOPluginInfo();
+            standard.IdentityName = "Standard";
+            standard.ChosenDataSetSourcesInfos = new ChosenDataSetSourcesInfos();
+            DataSourceSetInfo dataSet = new DataSourceSetInfo();
+            dataSet.SQLServerInfo = server.SQLServerInfo;
+            dataSet.DatabaseName = "Kilde";
+            dataSet.DataSetSourceName = "Regnskab";
+            dataSet.DataSetSourceVersion = "1.0";
+            dataSet.DataSetSourceDimensionSet.DimmensionSet.Add("Konto", new Hashtable { { "Code", "Konto" }, { "PC_Count", "0" }, { "NewName", "Konto" } });
+            standard.ChosenDataSetSourcesInfos.DataSetSources.Add(dataSet);
+            IChosenPluginInfos chosenPluginInfos = new ChosenPluginInfos();
+            chosenPluginInfos.ChosenPluginInfosAll.Add(standard);
+            stateController.ChosenPluginInfos = chosenPluginInfos;
+            ServiceLocator.DataWarehouseInternalPluginConfigLogic().SaveConfiguration(null, stateController);
+
+            // Næste kørsel læser pluginens datasæt fra datamarten og gemmer dem igen.
+            StateController update = new StateController(new GARRORIOState());
+            update.DataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, false);
+            update.ChosenPluginInfos = new ChosenPluginInfos();
+            PluginManager pluginManager = new PluginManager();
+            pluginManager.Plugins.Add(new TestPlugin(new GARRORIOPluginInfo { IdentityName = "Standard" }, null));
+            ServiceLocator.DataWarehouseInternalPluginConfigLogic().LoadConfiguration(pluginManager, update, null);
+            ServiceLocator.DataWarehouseInternalPluginConfigLogic().SaveConfiguration(null, update);
+
+            foreach (ISQLDatabase database in new[] { server.DatabaseEDV, server.DatabaseDM })
+            {
+                Assert.Equal("1.0", ((Hashtable)database.ExecuteWithResults("SELECT DatasaetVersion FROM dbo.System_KildeDatasaets")[0])["DatasaetVersion"]);
+            }
+        }
+    }
+}
