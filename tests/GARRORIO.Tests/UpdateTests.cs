@@ -1,8 +1,13 @@
 using System.Collections;
+using System.Linq;
+using System.Windows.Forms;
+using GARRORIO.Common;
 using GARRORIO.Domain.InfoClasses;
 using GARRORIO.Domain.StateController;
 using GARRORIO.Framework.Classes;
+using GARRORIO.Framework.Common;
 using GARRORIO.Framework.Interface;
+using GARRORIO.InternalPlugins.InternalStartPlugin;
 using GARRORIO.ServiceFacade;
 using GARRORIO.Wizard;
 using Xunit;
@@ -48,6 +53,47 @@ namespace GARRORIO.Tests
             {
                 Assert.Equal("1.0", ((Hashtable)database.ExecuteWithResults("SELECT DatasaetVersion FROM dbo.System_KildeDatasaets")[0])["DatasaetVersion"]);
             }
+        }
+
+        /// <summary>Guidens plugins fra plugin-mappen (uden SSAS-kubepluginen, som kun laves, hvor guiden kører).</summary>
+        private static PluginManager FolderPlugins(GARRORIOState state)
+        {
+            ArrayList pluginInfos = ServiceLocator.PluginManagerLogic().InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName);
+            pluginInfos.Remove(pluginInfos.Cast<GARRORIOPluginInfo>().Single(p => p.IdentityName == "SSAS Cube"));
+            PluginManager pluginManager = new PluginManager();
+            pluginManager.Plugins.AddRange(ServiceLocator.PluginManagerLogic().InitializeFolderPlugins(pluginInfos, state));
+            return pluginManager;
+        }
+
+        [Fact]
+        public void TheWebConfigurationPluginInstalledInTheFirstRunIsCheckedOnThePluginPageOfTheNext()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            GARRORIOState state = new GARRORIOState();
+            StateController stateController = new StateController(state);
+            stateController.DataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, true);
+            stateController.UsersInfo = new UsersInfo();
+            // Første kørsel: pluginen valgt med sit modul, som pluginsiden giver det, og gemt af guidens slutplugin.
+            GARRORIOPluginInfo web = (FolderPlugins(state).Plugins.Cast<ILDVPlugin>().Single(p => p.PluginInfo.IdentityName == "WebKonfiguration")).PluginInfo;
+            web.ChosenPluginModulesInfos.Add(Assert.Single(web.PluginModuleInfos));
+            IChosenPluginInfos chosenPluginInfos = new ChosenPluginInfos();
+            chosenPluginInfos.ChosenPluginInfosAll.Add(web);
+            stateController.ChosenPluginInfos = chosenPluginInfos;
+            ServiceLocator.DataWarehouseInternalPluginConfigLogic().SaveConfiguration(null, stateController);
+
+            // Næste kørsel: konfigurationen fra datamarten, så pluginsiden.
+            GARRORIOState next = new GARRORIOState();
+            StateController update = new StateController(next);
+            update.SQLServerInfo = server.SQLServerInfo;
+            update.DataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, false);
+            update.ChosenPluginInfos = new ChosenPluginInfos();
+            PluginManager pluginManager = FolderPlugins(next);
+            ServiceLocator.DataWarehouseInternalPluginConfigLogic().LoadConfiguration(pluginManager, update, null);
+            ChoosePluginsDialog page = new ChoosePluginsDialog(update);
+            page.SetPluginManager(pluginManager);
+            page.StartDisplay(GARRORIODialogDirection.Forward);
+            TreeNode node = Dialogs.Control<TreeView>(page, "treeViewPluginsAndModules").Nodes.Cast<TreeNode>().Single(n => n.Text == "Web konfiguration");
+            Assert.True(node.Checked);
         }
     }
 }
