@@ -1,7 +1,10 @@
+using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using GARRORIO.Common;
+using GARRORIO.Common.Automation;
 using GARRORIO.Domain.InfoClasses;
 using GARRORIO.Domain.StateController;
 using GARRORIO.Framework.Classes;
@@ -94,6 +97,15 @@ namespace GARRORIO.Tests
             page.StartDisplay(GARRORIODialogDirection.Forward);
             TreeNode node = Dialogs.Control<TreeView>(page, "treeViewPluginsAndModules").Nodes.Cast<TreeNode>().Single(n => n.Text == "Web konfiguration");
             Assert.True(node.Checked);
+        }
+
+        [Fact]
+        public void TheShippedFullAutomationGoesThroughThePagesOfTheMiddleAndWebConfigurationPlugins()
+        {
+            // Som guiden læser filen for -auto full / -mode Full (Automation-mappen ved siden af programmet).
+            AutomationConfig full = new AutomationConfigHelper("AutomationConfigFull.xml", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Automation"), "").AutomationConfig;
+            Assert.NotNull(full.GetDialogConfig("GARRORIO_MiddlePlugin", "DimensionMappingDialog"));
+            Assert.NotNull(full.GetDialogConfig("WebKonfiguration", "WebKonfigurationDialog"));
         }
     }
 }
