@@ -100,12 +100,22 @@ namespace GARRORIO.Tests
         }
 
         [Fact]
-        public void TheShippedFullAutomationGoesThroughThePagesOfTheMiddleAndWebConfigurationPlugins()
+        public void TheShippedAutomationFilesGoThroughTheUpdatePagesAndSsrsAndSsasModesPostProcessOnlyTheirPlugin()
         {
-            // Som guiden læser filen for -auto full / -mode Full (Automation-mappen ved siden af programmet).
-            AutomationConfig full = new AutomationConfigHelper("AutomationConfigFull.xml", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Automation"), "").AutomationConfig;
+            // Som guiden læser filen for -auto / -mode (Automation-mappen ved siden af programmet).
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Automation");
+            AutomationConfig full = new AutomationConfigHelper("AutomationConfig" + PluginMode.Full + ".xml", folder, "").AutomationConfig;
             Assert.NotNull(full.GetDialogConfig("GARRORIO_MiddlePlugin", "DimensionMappingDialog"));
             Assert.NotNull(full.GetDialogConfig("WebKonfiguration", "WebKonfigurationDialog"));
+
+            string[] plugins = { "Internal Start", "NS", "SLS", "Standard", "GARRORIO_MiddlePlugin", "SSAS Cube", "SSRS", "WebKonfiguration", "Internal End" };
+            foreach (PluginMode mode in new[] { PluginMode.SSRS, PluginMode.SSAS })
+            {
+                AutomationConfig config = new AutomationConfigHelper("AutomationConfig" + mode + ".xml", folder, "").AutomationConfig;
+                Assert.Equal(new[] { mode == PluginMode.SSRS ? "SSRS" : "SSAS Cube" }, plugins.Where(config.PostProcessPlugin));
+                Assert.NotNull(config.GetDialogConfig("SSAS Cube", "SSASDialog"));
+                Assert.NotNull(config.GetDialogConfig("SSRS", "SSRSDialog"));
+            }
         }
     }
 }
