@@ -60,10 +60,11 @@ namespace GARRORIO.DataAccess.Common
 				if (HasOnGoingUpdateProcess(transactionDataWarehouseInfo) == false)
 				{
 					string strSql = Const.SQL_UPDATE_FLAG;
-					// The flag statement is built here but not executed, so the stored flag value
-					// is not changed by this method.
+					// The flag is set inside the transaction; its row stays locked until the
+					// transaction ends, so other wizards find the database in use.
 					strSql = AddSQLParameter(strSql, "#Flag#", "opdatering_igang");
 					strSql = AddSQLParameter(strSql, "#Vaerdi#", "1");
+					sqlServer.DatabaseEDV.ExecuteImmediate(strSql);
 				}
 				else
 				{

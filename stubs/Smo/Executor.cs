@@ -235,7 +235,12 @@ namespace Microsoft.SqlServer.Management.Smo
 
         private DataTable RunSql(Translation translation)
         {
-            using (SqliteCommand command = new SqliteCommand(translation.Sql, Connection))
+            return RowLocks.Run(_connection, _database, Connection, translation.Sql, sql => RunSql(sql, translation));
+        }
+
+        private DataTable RunSql(string sql, Translation translation)
+        {
+            using (SqliteCommand command = new SqliteCommand(sql, Connection))
             {
                 command.CommandTimeout = _connection.LockTimeoutSeconds;
                 foreach (KeyValuePair<string, object> parameter in translation.Parameters)

@@ -1,6 +1,7 @@
 // Stand-in for SQL Server / SMO (not Microsoft's library), written for this project: the connection
 // of a Server. It checks the login against the stand-in's logins, runs scripts through the T-SQL
-// executor, and holds one SQLite connection per database while a transaction is open.
+// executor, and holds one SQLite connection per database while a transaction is open (its rows are
+// held by RowLocks).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -20,6 +21,12 @@ namespace Microsoft.SqlServer.Management.Common
         private readonly Dictionary<string, SqliteConnection> _open = new Dictionary<string, SqliteConnection>(StringComparer.OrdinalIgnoreCase);
         private int _tranCount;
         private bool _isOpen;
+
+        static ServerConnection()
+        {
+            SqliteFunction.RegisterFunction(typeof(RowLocks.FreeFunction));
+            SqliteFunction.RegisterFunction(typeof(RowLocks.ReadFunction));
+        }
 
         internal ServerConnection(Server server)
         {
@@ -71,6 +78,19 @@ namespace Microsoft.SqlServer.Management.Common
             get { return _tranCount; }
         }
 
+        /// <summary>The open transaction's name in the row locks; null outside a transaction.</summary>
+        internal string TransactionOwner { get; private set; }
+
+        /// <summary>True after SET TRANSACTION ISOLATION LEVEL READ UNCOMMITTED: reads do not wait for locked rows.</summary>
+        internal bool ReadsUncommitted
+        {
+            get
+            {
+                string level;
+                return Settings.TryGetValue("TRANSACTION", out level) && level.ToUpperInvariant().Contains("READ UNCOMMITTED");
+            }
+        }
+
         /// <summary>Logs in: the login must be one of the server's, with its password if it has one.</summary>
         public void Connect()
         {
@@ -88,10 +108,7 @@ namespace Microsoft.SqlServer.Management.Common
         {
             if (_tranCount == 0)
             {
-                foreach (SqliteConnection connection in _open.Values)
-                {
-                    Exec(connection, "BEGIN");
-                }
+                TransactionOwner = Guid.NewGuid().ToString("N");
             }
             _tranCount++;
         }
@@ -106,7 +123,7 @@ namespace Microsoft.SqlServer.Management.Common
             _tranCount--;
             if (_tranCount == 0)
             {
-                EndTransaction("COMMIT");
+                EndTransaction(true);
             }
         }
 
@@ -118,7 +135,7 @@ namespace Microsoft.SqlServer.Management.Common
                 throw new InvalidOperationException("The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION.");
             }
             _tranCount = 0;
-            EndTransaction("ROLLBACK");
+            EndTransaction(false);
         }
 
         /// <summary>True when the current login is in the role (sysadmin is in all).</summary>
@@ -160,16 +177,12 @@ namespace Microsoft.SqlServer.Management.Common
             connection = new SqliteConnection("Data Source=" + path);
             connection.Open();
             Exec(connection, "PRAGMA foreign_keys=ON; PRAGMA busy_timeout=" + LockTimeout);
-            if (_tranCount > 0)
-            {
-                Exec(connection, "BEGIN");
-            }
             _open[database] = connection;
             return connection;
         }
 
-        /// <summary>Milliseconds a statement waits for a locked database: SET LOCK_TIMEOUT, else 10 s.</summary>
-        private int LockTimeout
+        /// <summary>Milliseconds a statement waits for a locked database or row: SET LOCK_TIMEOUT, else 10 s.</summary>
+        internal int LockTimeout
         {
             get
             {
@@ -206,25 +219,16 @@ namespace Microsoft.SqlServer.Management.Common
             }
         }
 
-        private void EndTransaction(string command)
+        private void EndTransaction(bool commit)
         {
             try
             {
-                foreach (SqliteConnection connection in _open.Values)
-                {
-                    try
-                    {
-                        Exec(connection, command);
-                    }
-                    catch (SqliteException) when (command == "ROLLBACK")
-                    {
-                        // SQLite has already rolled this one back after an error.
-                    }
-                }
+                CloseAll();
             }
             finally
             {
-                CloseAll();
+                RowLocks.End(_server.Name, TransactionOwner, commit);
+                TransactionOwner = null;
             }
         }
 

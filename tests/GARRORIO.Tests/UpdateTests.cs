@@ -5,11 +5,13 @@ using System.Linq;
 using System.Windows.Forms;
 using GARRORIO.Common;
 using GARRORIO.Common.Automation;
+using GARRORIO.Common.Exceptions;
 using GARRORIO.Domain.InfoClasses;
 using GARRORIO.Domain.StateController;
 using GARRORIO.Framework.Classes;
 using GARRORIO.Framework.Common;
 using GARRORIO.Framework.Interface;
+using GARRORIO.Interfaces.BusinessLogic;
 using GARRORIO.InternalPlugins.InternalStartPlugin;
 using GARRORIO.ServiceFacade;
 using GARRORIO.Wizard;
@@ -59,6 +61,24 @@ namespace GARRORIO.Tests
         }
 
         /// <summary>Guidens plugins fra plugin-mappen (uden SSAS-kubepluginen, som kun laves, hvor guiden kører).</summary>
+        [Fact]
+        public void AnUpdateInProgressKeepsASecondWizardOutAndLeavesTheFlagFreeWhenItEnds()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            IUpdateProcessLogic updates = ServiceLocator.UpdateProcessLogic();
+            // Den første guide vælger datavarehuset og begynder sin opdatering (CheckUpdateTransaction Resume).
+            ISQLServer first = updates.BeginUpdateTransaction(null, ProjectSqlTests.ChosenDataWarehouse(server, false));
+
+            // En anden guide på samme datavarehus afvises, mens den første kører.
+            Assert.Throws<GUIException>(() => updates.BeginUpdateTransaction(null, ProjectSqlTests.ChosenDataWarehouse(server, false)));
+
+            // Den første slutter (Annuller); så kan den næste begynde, og flaget står på 0.
+            updates.RollbackUpdateTransaction(first);
+            ISQLServer next = updates.BeginUpdateTransaction(null, ProjectSqlTests.ChosenDataWarehouse(server, false));
+            updates.RollbackUpdateTransaction(next);
+            Assert.Equal("0", ((Hashtable)server.DatabaseEDV.ExecuteWithResults(Const.SQL_HENT_FLAG.Replace("#Flag#", "opdatering_igang"))[0])["FlagVarcharVaerdi"]);
+        }
+
         private static PluginManager FolderPlugins(GARRORIOState state)
         {
             ArrayList pluginInfos = ServiceLocator.PluginManagerLogic().InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName);

@@ -56,9 +56,14 @@ CREATE TABLE dbo.System_ProgramPakkerLog (
 )
 GO
 
--- Flag som wizarden laeser, foer nogen har skrevet dem.
+-- Flag som wizarden laeser, foer nogen har skrevet dem. 'opdatering_igang' laeses uden at vente paa den
+-- opdatering, der holder raekken til sin transaktion slutter (den, som koerer dette script).
+SET TRANSACTION ISOLATION LEVEL READ UNCOMMITTED
+GO
 IF NOT EXISTS (SELECT 1 FROM dbo.System_Flag WHERE FlagNavn = N'opdatering_igang')
     INSERT INTO dbo.System_Flag (FlagNavn, FlagVarcharVaerdi, FlagBitVaerdi) VALUES (N'opdatering_igang', N'0', 0)
+GO
+SET TRANSACTION ISOLATION LEVEL READ COMMITTED
 GO
 IF NOT EXISTS (SELECT 1 FROM dbo.System_Flag WHERE FlagNavn = N'NSVersion')
     INSERT INTO dbo.System_Flag (FlagNavn, FlagVarcharVaerdi, FlagBitVaerdi) VALUES (N'NSVersion', N'', 0)

@@ -3,7 +3,7 @@
 IF OBJECT_ID('dbo.System_Flag') IS NULL
 CREATE TABLE dbo.System_Flag (
     FlagID int IDENTITY(1,1) PRIMARY KEY,
-    FlagNavn nvarchar(128) NOT NULL,
+    FlagNavn nvarchar(128) NOT NULL UNIQUE,
     FlagVarcharVaerdi nvarchar(4000) NOT NULL DEFAULT '',
     FlagBitVaerdi bit NOT NULL DEFAULT 0
 )
