@@ -4,7 +4,7 @@
 // LEFT, RIGHT, SUBSTRING, ERROR_MESSAGE(), table variables, string "+" (by the declared types of literals,
 // variables and columns), IDENTITY columns and CREATE TABLE / INDEX noise; OBJECT_ID, HAS_DBACCESS,
 // SERVERPROPERTY, DB_NAME, DATABASEPROPERTYEX (collation) and OBJECTPROPERTY are answered from the stand-in's state, sysobjects /
-// sysdatabases / syscurconfigs / sys.databases / sys.configurations and the state views (syslogins,
+// sysdatabases / syscurconfigs / sys.databases / sys.configurations / sys.indexes and the state views (syslogins,
 // sysservers, sysusers, msdb's syscategories, sysjobschedules, sysschedules) are filled as temporary
 // tables; msdb.dbo.agent_datetime is computed.
 using System;
@@ -324,6 +324,10 @@ namespace Microsoft.SqlServer.Management.Smo
             {
                 return name.ToLowerInvariant();
             }
+            if (sys && upper == "INDEXES")
+            {
+                return "indexes";
+            }
             if (sys && upper == "DM_SERVER_SERVICES")
             {
                 return "dm_server_services";
@@ -597,7 +601,7 @@ namespace Microsoft.SqlServer.Management.Smo
         /// <summary>Fills a temporary table for a system view and gives its name.</summary>
         private string Materialize(string view, string database)
         {
-            bool perDatabase = view == "sysobjects" || view == "sysusers";
+            bool perDatabase = view == "sysobjects" || view == "sysusers" || view == "indexes";
             string table = Quote(perDatabase && !string.Equals(database, _database, StringComparison.OrdinalIgnoreCase) ? view + "$" + database : view);
             List<object[]> rows = new List<object[]>();
             string columns;
@@ -605,6 +609,18 @@ namespace Microsoft.SqlServer.Management.Smo
             {
                 columns = "id INTEGER, object_id INTEGER, name TEXT, xtype TEXT, type TEXT, uid INTEGER, parent_obj INTEGER";
                 rows.AddRange(Objects(database).Select(o => new object[] { ObjectId(database, o.Key), ObjectId(database, o.Key), o.Key, o.Value, o.Value, 1, 0 }));
+            }
+            else if (view == "indexes")
+            {
+                columns = "object_id INTEGER, name TEXT, is_unique INTEGER";
+                using (SqliteCommand command = new SqliteCommand("SELECT tbl_name, name, sql FROM " + Quote(Attach(database)) + ".sqlite_master WHERE type = 'index' AND sql IS NOT NULL", Connection))
+                using (SqliteDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        rows.Add(new object[] { ObjectId(database, reader.GetString(0)), reader.GetString(1), reader.GetString(2).StartsWith("CREATE UNIQUE", StringComparison.OrdinalIgnoreCase) ? 1 : 0 });
+                    }
+                }
             }
             else if (view == "sysdatabases")
             {

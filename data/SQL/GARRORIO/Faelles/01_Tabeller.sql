@@ -3,10 +3,14 @@
 IF OBJECT_ID('dbo.System_Flag') IS NULL
 CREATE TABLE dbo.System_Flag (
     FlagID int IDENTITY(1,1) PRIMARY KEY,
-    FlagNavn nvarchar(128) NOT NULL UNIQUE,
+    FlagNavn nvarchar(128) NOT NULL,
     FlagVarcharVaerdi nvarchar(4000) NOT NULL DEFAULT '',
     FlagBitVaerdi bit NOT NULL DEFAULT 0
 )
+GO
+-- Et flag slaas op paa sit navn, saa et opslag kun roerer sin egen raekke (ogsaa i en aeldre database).
+IF NOT EXISTS (SELECT 1 FROM sys.indexes WHERE object_id = OBJECT_ID('dbo.System_Flag') AND name = N'UQ_System_Flag_FlagNavn')
+    CREATE UNIQUE INDEX UQ_System_Flag_FlagNavn ON dbo.System_Flag (FlagNavn)
 GO
 
 IF OBJECT_ID('dbo.System_DatavarehusTyper') IS NULL
