@@ -33,6 +33,7 @@ namespace Microsoft.SqlServer.Management.Smo
         private static readonly ConditionalWeakTable<SqliteConnection, HashSet<string>> Prepared = new ConditionalWeakTable<SqliteConnection, HashSet<string>>();
         private static readonly Regex WriteTarget = new Regex(@"^\s*(INSERT\s+(OR\s+\w+\s+)?INTO|REPLACE\s+INTO|UPDATE(\s+OR\s+\w+)?|DELETE\s+FROM)\s+(?<name>""(?:[^""]|"""")+""|\w+)(?!\s*\.|[\w""])", RegexOptions.IgnoreCase);
         private static readonly Regex Creation = new Regex(@"^\s*CREATE\s+(UNIQUE\s+)?(?<kind>TABLE|VIEW|INDEX|TRIGGER)\s+(IF\s+NOT\s+EXISTS\s+)?(?<name>""(?:[^""]|"""")+""|\w+)(?!\s*\.|[\w""])", RegexOptions.IgnoreCase);
+        private const string UndoTable = "CREATE TEMP TABLE IF NOT EXISTS standin_undo (seq INTEGER PRIMARY KEY, tbl TEXT, rid INTEGER, sql TEXT)";
         private static readonly Regex SchemaChange = new Regex(@"^\s*(ALTER|DROP)\s", RegexOptions.IgnoreCase);
 
         /// <summary>standin_free(table, rowid): 0 (and the statement is blocked) when another transaction holds the row.</summary>
@@ -78,7 +79,8 @@ namespace Microsoft.SqlServer.Management.Smo
             Match create = Creation.Match(sql);
             bool created = owner != null && create.Success && !Exists(sqlite, Unquote(create.Groups["name"].Value));
             HashSet<string> prepared = Prepared.GetOrCreateValue(sqlite);
-            if (SchemaChange.IsMatch(sql))
+            bool schemaChange = SchemaChange.IsMatch(sql);
+            if (schemaChange)
             {
                 Reset(sqlite, prepared);
             }
@@ -86,7 +88,7 @@ namespace Microsoft.SqlServer.Management.Smo
             while (true)
             {
                 HashSet<string> others = Others(server, database, owner);
-                if (!SchemaChange.IsMatch(sql))
+                if (!schemaChange)
                 {
                     foreach (string table in others.Select(k => k.Substring(0, k.IndexOf('\n'))).Distinct())
                     {
@@ -135,8 +137,8 @@ namespace Microsoft.SqlServer.Management.Smo
                 {
                     if (created)
                     {
-                        Exec(sqlite, "CREATE TEMP TABLE IF NOT EXISTS standin_undo (seq INTEGER PRIMARY KEY, tbl TEXT, rid INTEGER, sql TEXT); INSERT INTO temp.standin_undo (sql) VALUES ('DROP "
-                            + create.Groups["kind"].Value.ToUpperInvariant() + " IF EXISTS main." + Quote(Unquote(create.Groups["name"].Value)).Replace("'", "''") + "')");
+                        Exec(sqlite, UndoTable + "; INSERT INTO temp.standin_undo (sql) VALUES ('DROP "
+                            + create.Groups["kind"].Value.ToUpperInvariant() + " IF EXISTS main." + Executor.Quote(Unquote(create.Groups["name"].Value)).Replace("'", "''") + "')");
                     }
                     Flush(server, database, owner, sqlite, prepared.Count > 0 || created);
                     return result;
@@ -319,7 +321,7 @@ namespace Microsoft.SqlServer.Management.Smo
             if (!prepared.Contains("table\n" + key))
             {
                 prepared.Add("table\n" + key);
-                Exec(sqlite, "CREATE TEMP TABLE IF NOT EXISTS standin_undo (seq INTEGER PRIMARY KEY, tbl TEXT, rid INTEGER, sql TEXT)");
+                Exec(sqlite, UndoTable);
                 List<string> columns = new List<string>();
                 using (SqliteCommand command = new SqliteCommand("SELECT name FROM pragma_table_info(@table, 'main')", sqlite))
                 {
@@ -336,24 +338,24 @@ namespace Microsoft.SqlServer.Management.Smo
                 {
                     return;
                 }
-                string name = Quote(table);
+                string name = Executor.Quote(table);
                 string literal = "'" + table.Replace("'", "''") + "'";
                 string check = "SELECT RAISE(ABORT, 'Row locked by another transaction.') WHERE NOT standin_free(" + literal + ", old.rowid); ";
                 string note = "INSERT INTO standin_undo (tbl, rid, sql) VALUES (" + literal + ", {0}.rowid, {1}); ";
-                string set = string.Join(" || ', ' || ", columns.Select(c => "'" + Quote(c).Replace("'", "''") + " = ' || quote(old." + Quote(c) + ")"));
-                string values = string.Join(" || ', ' || ", columns.Select(c => "quote(old." + Quote(c) + ")"));
+                string set = string.Join(" || ', ' || ", columns.Select(c => "'" + Executor.Quote(c).Replace("'", "''") + " = ' || quote(old." + Executor.Quote(c) + ")"));
+                string values = string.Join(" || ', ' || ", columns.Select(c => "quote(old." + Executor.Quote(c) + ")"));
                 string main = ("main." + name).Replace("'", "''");
-                Exec(sqlite, "CREATE TEMP TRIGGER " + Quote("standin_u_" + table) + " BEFORE UPDATE ON main." + name + " BEGIN " + check
+                Exec(sqlite, "CREATE TEMP TRIGGER " + Executor.Quote("standin_u_" + table) + " BEFORE UPDATE ON main." + name + " BEGIN " + check
                     + string.Format(note, "old", "'UPDATE " + main + " SET ' || " + set + " || ' WHERE rowid = ' || old.rowid") + "END; "
-                    + "CREATE TEMP TRIGGER " + Quote("standin_d_" + table) + " BEFORE DELETE ON main." + name + " BEGIN " + check
-                    + string.Format(note, "old", "'INSERT INTO " + main + " (rowid, " + string.Join(", ", columns.Select(Quote)).Replace("'", "''") + ") VALUES (' || old.rowid || ', ' || " + values + " || ')'") + "END; "
-                    + "CREATE TEMP TRIGGER " + Quote("standin_i_" + table) + " AFTER INSERT ON main." + name + " BEGIN "
+                    + "CREATE TEMP TRIGGER " + Executor.Quote("standin_d_" + table) + " BEFORE DELETE ON main." + name + " BEGIN " + check
+                    + string.Format(note, "old", "'INSERT INTO " + main + " (rowid, " + string.Join(", ", columns.Select(Executor.Quote)).Replace("'", "''") + ") VALUES (' || old.rowid || ', ' || " + values + " || ')'") + "END; "
+                    + "CREATE TEMP TRIGGER " + Executor.Quote("standin_i_" + table) + " AFTER INSERT ON main." + name + " BEGIN "
                     + string.Format(note, "new", "'DELETE FROM " + main + " WHERE rowid = ' || new.rowid") + "END");
             }
             if (view && !prepared.Contains("view\n" + key) && Exists(sqlite, table))
             {
                 prepared.Add("view\n" + key);
-                Exec(sqlite, "CREATE TEMP VIEW " + Quote(table) + " AS SELECT * FROM main." + Quote(table) + " WHERE standin_read('" + table.Replace("'", "''") + "', rowid)");
+                Exec(sqlite, "CREATE TEMP VIEW " + Executor.Quote(table) + " AS SELECT * FROM main." + Executor.Quote(table) + " WHERE standin_read('" + table.Replace("'", "''") + "', rowid)");
             }
         }
 
@@ -364,8 +366,8 @@ namespace Microsoft.SqlServer.Management.Smo
             {
                 string table = entry.Substring(entry.IndexOf('\n') + 1);
                 Exec(sqlite, entry.StartsWith("view\n", StringComparison.Ordinal)
-                    ? "DROP VIEW IF EXISTS temp." + Quote(table)
-                    : "DROP TRIGGER IF EXISTS temp." + Quote("standin_u_" + table) + "; DROP TRIGGER IF EXISTS temp." + Quote("standin_d_" + table) + "; DROP TRIGGER IF EXISTS temp." + Quote("standin_i_" + table));
+                    ? "DROP VIEW IF EXISTS temp." + Executor.Quote(table)
+                    : "DROP TRIGGER IF EXISTS temp." + Executor.Quote("standin_u_" + table) + "; DROP TRIGGER IF EXISTS temp." + Executor.Quote("standin_d_" + table) + "; DROP TRIGGER IF EXISTS temp." + Executor.Quote("standin_i_" + table));
             }
             prepared.Clear();
         }
@@ -409,11 +411,6 @@ namespace Microsoft.SqlServer.Management.Smo
         private static string Key(string table, long rowid)
         {
             return table.ToLowerInvariant() + "\n" + rowid;
-        }
-
-        private static string Quote(string name)
-        {
-            return "\"" + name.Replace("\"", "\"\"") + "\"";
         }
 
         private static string Unquote(string name)

@@ -340,7 +340,7 @@ namespace Microsoft.SqlServer.Management.Smo
             return part == null ? "" : part.Kind == TokenKind.Identifier ? Quote(part.Value) : part.Text;
         }
 
-        private static string Quote(string name)
+        internal static string Quote(string name)
         {
             return "\"" + name.Replace("\"", "\"\"") + "\"";
         }
