@@ -124,15 +124,15 @@ namespace GARRORIO.Tests
         {
             // Som guiden læser filen for -auto / -mode (Automation-mappen ved siden af programmet).
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Automation");
-            AutomationConfig full = new AutomationConfigHelper("AutomationConfig" + PluginMode.Full + ".xml", folder, "").AutomationConfig;
-            Assert.NotNull(full.GetDialogConfig("GARRORIO_MiddlePlugin", "DimensionMappingDialog"));
-            Assert.NotNull(full.GetDialogConfig("WebKonfiguration", "WebKonfigurationDialog"));
-
             string[] plugins = { "Internal Start", "NS", "SLS", "Standard", "GARRORIO_MiddlePlugin", "SSAS Cube", "SSRS", "WebKonfiguration", "Internal End" };
-            foreach (PluginMode mode in new[] { PluginMode.SSRS, PluginMode.SSAS })
+            foreach (PluginMode mode in new[] { PluginMode.Full, PluginMode.SSRS, PluginMode.SSAS })
             {
+                // Full efterbehandler alle plugins, SSRS og SSAS kun deres egen; alle gennemløber de samme plugins.
                 AutomationConfig config = new AutomationConfigHelper("AutomationConfig" + mode + ".xml", folder, "").AutomationConfig;
-                Assert.Equal(new[] { mode == PluginMode.SSRS ? "SSRS" : "SSAS Cube" }, plugins.Where(config.PostProcessPlugin));
+                Assert.Equal(plugins, config.pluginList.Select(p => p.id));
+                Assert.Equal(mode == PluginMode.Full ? plugins : new[] { mode == PluginMode.SSRS ? "SSRS" : "SSAS Cube" }, plugins.Where(config.PostProcessPlugin));
+                Assert.NotNull(config.GetDialogConfig("GARRORIO_MiddlePlugin", "DimensionMappingDialog"));
+                Assert.NotNull(config.GetDialogConfig("WebKonfiguration", "WebKonfigurationDialog"));
                 Assert.NotNull(config.GetDialogConfig("SSAS Cube", "SSASDialog"));
                 Assert.NotNull(config.GetDialogConfig("SSRS", "SSRSDialog"));
             }
