@@ -60,7 +60,6 @@ namespace GARRORIO.Tests
             }
         }
 
-        /// <summary>Guidens plugins fra plugin-mappen (uden SSAS-kubepluginen, som kun laves, hvor guiden kører).</summary>
         [Fact]
         public void AnUpdateInProgressKeepsASecondWizardOutAndLeavesTheFlagFreeWhenItEnds()
         {
@@ -79,6 +78,7 @@ namespace GARRORIO.Tests
             Assert.Equal("0", ((Hashtable)server.DatabaseEDV.ExecuteWithResults(Const.SQL_HENT_FLAG.Replace("#Flag#", "opdatering_igang"))[0])["FlagVarcharVaerdi"]);
         }
 
+        /// <summary>Guidens plugins fra plugin-mappen (uden SSAS-kubepluginen, som kun laves, hvor guiden kører).</summary>
         private static PluginManager FolderPlugins(GARRORIOState state)
         {
             ArrayList pluginInfos = ServiceLocator.PluginManagerLogic().InitializeFolderPluginInfos(Configuration.PluginFolderName, Configuration.PluginSchemaFolderName);
