@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using GARRORIO.Common;
 using GARRORIO.Common.Exceptions;
@@ -75,7 +76,7 @@ namespace GARRORIO.DataAccess.Common
                     // * 0.10 = 20MB. The division uses 100.0, so integer division does not
                     // truncate small percentages to 0.
                     strSQL += @"(
-						NAME = "+ fileInfo.FileName.Substring(0, fileInfo.FileName.LastIndexOf(".")) + ", FILENAME = '" + fileInfo.FullLocation.Replace("'", "''") + "', SIZE = " + fileInfo.InitialSize + ", FILEGROWTH = " + fileInfo.InitialSize * (fileInfo.FileGrowth / 100.0) + @"MB), ";
+						NAME = "+ fileInfo.FileName.Substring(0, fileInfo.FileName.LastIndexOf(".")) + ", FILENAME = '" + fileInfo.FullLocation.Replace("'", "''") + "', SIZE = " + fileInfo.InitialSize + ", FILEGROWTH = " + (((long)fileInfo.InitialSize * fileInfo.FileGrowth + 99) / 100).ToString(CultureInfo.InvariantCulture) + @"MB), ";
                 }
             }
 
@@ -93,7 +94,7 @@ namespace GARRORIO.DataAccess.Common
                         if (fileInfo.FileGroupName == s)
                         {
                             strSQL += @"(
-								NAME = " + fileInfo.FileName.ToString().Substring(0, fileInfo.FileName.ToString().LastIndexOf(".")) + ", FILENAME = '" + fileInfo.FullLocation.ToString().Replace("'", "''") + "', SIZE = " + fileInfo.InitialSize + ", FILEGROWTH = " + fileInfo.InitialSize * (fileInfo.FileGrowth / 100.0) + @"MB), ";
+								NAME = " + fileInfo.FileName.ToString().Substring(0, fileInfo.FileName.ToString().LastIndexOf(".")) + ", FILENAME = '" + fileInfo.FullLocation.ToString().Replace("'", "''") + "', SIZE = " + fileInfo.InitialSize + ", FILEGROWTH = " + (((long)fileInfo.InitialSize * fileInfo.FileGrowth + 99) / 100).ToString(CultureInfo.InvariantCulture) + @"MB), ";
                         }
                     }
                 }
@@ -112,7 +113,7 @@ namespace GARRORIO.DataAccess.Common
             foreach (GARRORIO.Framework.Classes.DatabaseFileInfo fileInfo in createDatabaseInfo.LogFileCollection)
             {
                 strSQL += @"(
-						NAME = " + fileInfo.FileName.ToString().Substring(0, fileInfo.FileName.ToString().LastIndexOf(".")) + ", FILENAME = '" + fileInfo.FullLocation.ToString().Replace("'", "''") + "', SIZE = " + fileInfo.InitialSize + ", FILEGROWTH = " + fileInfo.InitialSize * (fileInfo.FileGrowth / 100.0) + @"MB), ";
+						NAME = " + fileInfo.FileName.ToString().Substring(0, fileInfo.FileName.ToString().LastIndexOf(".")) + ", FILENAME = '" + fileInfo.FullLocation.ToString().Replace("'", "''") + "', SIZE = " + fileInfo.InitialSize + ", FILEGROWTH = " + (((long)fileInfo.InitialSize * fileInfo.FileGrowth + 99) / 100).ToString(CultureInfo.InvariantCulture) + @"MB), ";
             }
             // This removes the trailing comma after the last log file spec.
             strSQL = strSQL.TrimEnd(new[] { ' ' });
