@@ -95,6 +95,7 @@ namespace GARRORIO.DataAccess.Common
                 {
                     // create new SQL Agent job
                     Job job = GetJob(database, jobName);
+                    bool isNewJob = (job == null);
                     // GetJob returns null when no job on the server has this exact name, and that
                     // null is what marks a first save.
                     if (job == null)
@@ -126,8 +127,9 @@ namespace GARRORIO.DataAccess.Common
                     }
                     catch (Exception ex)
                     {
-                        // drop SQL Server job
-                        job.Drop();
+                        // drop SQL Server job when it was created by this call
+                        if (isNewJob)
+                            job.Drop();
                         throw ex;
                     }
                 }
@@ -314,6 +316,7 @@ namespace GARRORIO.DataAccess.Common
             {
                 // find the right job to schedule
                 JobSchedule jobSchedule = this.GetJobSchedule(job);
+                bool isNewSchedule = (jobSchedule == null);
 
                 // create new scheduling
                 if (jobSchedule == null)
@@ -353,8 +356,9 @@ namespace GARRORIO.DataAccess.Common
                 }
                 catch (Exception ex)
                 {
-                    // drop scheduling
-                    jobSchedule.Drop();
+                    // drop scheduling when it was created by this call
+                    if (isNewSchedule)
+                        jobSchedule.Drop();
                     throw;
                 }
             }
@@ -1012,7 +1016,7 @@ namespace GARRORIO.DataAccess.Common
 
                 if (jobSchedule.FrequencyTypes == FrequencyTypes.OneTime)
                 {
-                    jobScheduleInfo.UpdateFrequency.ScheduleUccursOnceInfo.UpdateDateTime = FormatScheduleToDate(jobSchedule.ActiveStartDate);
+                    jobScheduleInfo.UpdateFrequency.ScheduleUccursOnceInfo.UpdateDateTime = FormatScheduleToDate(jobSchedule.ActiveStartDate).Add(jobSchedule.ActiveStartTimeOfDay);
                 }
                 else
                 {
