@@ -119,6 +119,7 @@ namespace GARRORIO.DataAccess.Common
 				while(indexPlus>0 && indexPlus<newInfo.LoginName.LastIndexOf('\\'))
 				{
 					newInfo.LoginName = newInfo.LoginName.Remove(0, indexPlus+1);
+					indexPlus = newInfo.LoginName.IndexOf('\\') ;
 				}
 
 				result.Add(newInfo);
