@@ -265,13 +265,13 @@ namespace DallaVel
         }
 
         /// <summary>
-        /// Runs only when both config paths end in "xml". The DM check has no Math.Max guard, so a
-        /// DM path shorter than four characters makes IndexOf throw.
+        /// Runs only when both config paths end in "xml". Both checks clamp the start index at zero,
+        /// so a path shorter than four characters is skipped.
         /// </summary>
         protected virtual void PrepareDatawarehouse(Boolean executeEDVScript, Boolean executeDMScript, Boolean doPostUpdate)
         {
             //only run if a plugin xml file for config.
-            if (_pluginInfo.PluginConfigDMXMLFileLocation != null && _pluginInfo.PluginConfigDMXMLFileLocation.IndexOf("xml", _pluginInfo.PluginConfigDMXMLFileLocation.Length - 4) > -1
+            if (_pluginInfo.PluginConfigDMXMLFileLocation != null && _pluginInfo.PluginConfigDMXMLFileLocation.IndexOf("xml", Math.Max(0, _pluginInfo.PluginConfigDMXMLFileLocation.Length - 4)) > -1
                 && _pluginInfo.PluginConfigEDVXMLFileLocation != null && _pluginInfo.PluginConfigEDVXMLFileLocation.IndexOf("xml", Math.Max(0, _pluginInfo.PluginConfigEDVXMLFileLocation.Length - 4)) > -1)
             {
                 ISQLServer dbServer = _SQLserver;
