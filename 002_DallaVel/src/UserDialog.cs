@@ -263,7 +263,7 @@ namespace DallaVel
                 {
                     System.Data.DataColumn column = new System.Data.DataColumn();
                     // A DBNull value carries no real type, so such a column is typed as object.
-                    if (enumerator.Value.GetType().Name != typeof(DBNull).Name)
+                    if (enumerator.Value != null && enumerator.Value.GetType().Name != typeof(DBNull).Name)
                     {
                         column.DataType = enumerator.Value.GetType();
                     }
@@ -290,7 +290,7 @@ namespace DallaVel
                     if (!dataTable.Columns.Contains(ColumnName))
                     {
                         System.Data.DataColumn dc = new System.Data.DataColumn();
-                        dc.DataType = tempInfo.PropertyType;
+                        dc.DataType = Nullable.GetUnderlyingType(tempInfo.PropertyType) ?? tempInfo.PropertyType;
                         dc.ColumnName = ColumnName;
                         dataTable.Columns.Add(dc);
                     }
