@@ -77,7 +77,7 @@ namespace GARRORIO.InternalPlugins.Common
             try
             {
                 Functions.SetWaitCursor(this);
-                if (Validate())
+                if (Validate() && !_tblRoles.HasErrors)
                 {
                     GetBoundData();
                     DialogResult = DialogResult.OK;
