@@ -295,9 +295,11 @@ namespace GARRORIO.InternalPlugins.Common
 
 				if(dgChosenSQLUsers.CurrentRowIndex != -1)
 				{
-					IDataWarehouseUserInfo userInfo = GetChosenUser(dgChosenSQLUsers.CurrentRowIndex);
+					System.Data.DataTable chosenTable = dgChosenSQLUsers.DataSource as System.Data.DataTable;
+					int rowIndex = chosenTable.Rows.IndexOf(chosenTable.DefaultView[dgChosenSQLUsers.CurrentRowIndex].Row);
+					IDataWarehouseUserInfo userInfo = GetChosenUser(rowIndex);
 
-					RemoveDataGridUser(_allLoadedUsersInfo.Users, userInfo, (dgChosenSQLUsers.DataSource as System.Data.DataTable), dgChosenSQLUsers.CurrentRowIndex);
+					RemoveDataGridUser(_allLoadedUsersInfo.Users, userInfo, chosenTable, rowIndex);
 					// The login goes back to the available list only if the server still reports
 					// it. Logins the server does not list stay out.
 					if (GetUser(_userLogic.GetSQLUsers(_stateController.DataWarehouseInfo), userInfo.LoginName) != null)
