@@ -289,9 +289,10 @@ namespace GARRORIO.InternalPlugins.Common
 		{
 			this.RemoveUser(lstUser, userToRemove);
 			DataSet dataSet = ((DataSet)dataGrid.DataSource);
-			// Assumes the grid is bound to a DataSet whose first table's rows line up with the
-			// grid rows, and that CurrentRowIndex still points at the moved row.
-			dataSet.Tables[0].Rows.RemoveAt(dataGrid.CurrentRowIndex);
+			// Assumes the grid is bound to a table of the DataSet, and that CurrentRowIndex still
+			// points at the moved row in the grid's view.
+			CurrencyManager cm = (CurrencyManager)dataGrid.BindingContext[dataGrid.DataSource, dataGrid.DataMember];
+			dataSet.Tables[0].Rows.Remove(((DataRowView)cm.List[dataGrid.CurrentRowIndex]).Row);
 		}
 
 		private void RemoveUser(IList lstUser, IDataWarehouseUserInfo userToRemove)
@@ -316,7 +317,8 @@ namespace GARRORIO.InternalPlugins.Common
 		private IDataWarehouseUserInfo GetDataGridUser(DataGrid dataGrid, int index)
 		{
 			DataSet dataSet = (DataSet)dataGrid.DataSource;
-			DataRow dr = dataSet.Tables[0].Rows[index];
+			CurrencyManager cm = (CurrencyManager)dataGrid.BindingContext[dataGrid.DataSource, dataGrid.DataMember];
+			DataRow dr = ((DataRowView)cm.List[index]).Row;
 			// These column names exist only because SetDataGridUsers renames them; both places
 			// must change together. The returned object is newly built from the row and carries
 			// only type, login and name.
