@@ -150,7 +150,7 @@ namespace GARRORIO.InternalPlugins.Common.CreateDatabase
                         // as Configuration.HardVersion and its hotfix is not newer. For example,
                         // with HardVersion "4.2.7" an EDV at "4.2.5" or "4.2.7" is listed, but
                         // "4.2.8" or "4.3.1" is not.
-                        if (hardcodedVersion.Substring(0, hardcodedVersion.LastIndexOf(".")) == versionOnEDV.Substring(0, hardcodedVersion.LastIndexOf(".")) && hardcodedHotfix.CompareTo(HFEDV) >= 0)
+                        if (versionOnEDV == hardcodedMajorMinor + "." + HFEDV && (hardcodedHotfix.Length > HFEDV.Length || (hardcodedHotfix.Length == HFEDV.Length && string.CompareOrdinal(hardcodedHotfix, HFEDV) >= 0)))
                         {
 
 
@@ -1204,7 +1204,7 @@ namespace GARRORIO.InternalPlugins.Common.CreateDatabase
             string strError = null;
 
             // Valider med edv
-            if (cbbChooseEDV.SelectedIndex == 0)
+            if (this.rbxNewEDV.Checked)
             {
                 isValidForm = Validate(this.databaseFileEDVDataFileControl, this.databaseFileEDVLogFileControl, out strError);
 
