@@ -556,9 +556,8 @@ namespace GARRORIO.InternalPlugins.Common.CreateDatabase
             switch ((DatabaseFileColumns)dataColumn.Ordinal)
             {
                 case DatabaseFileColumns.LogicalName:
-                    // DBNull would throw InvalidCastException here; the bare catch swallows it and
-                    // the value counts as valid.
-                    string logicalName = (string)objValueToCheck;
+                    // DBNull becomes null here and is reported as an invalid file name.
+                    string logicalName = objValueToCheck as string;
                     try
                     {
                         CheckFileName(logicalName);
@@ -595,7 +594,7 @@ namespace GARRORIO.InternalPlugins.Common.CreateDatabase
                     }
                     break;
                 case DatabaseFileColumns.Location:
-                    string location = (string)objValueToCheck;
+                    string location = objValueToCheck as string;
                     try
                     {
                         CheckFileName(location);
