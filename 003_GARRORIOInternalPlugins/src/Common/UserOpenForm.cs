@@ -13,7 +13,6 @@ namespace GARRORIO.InternalPlugins.Common
 
 		public UserOpenForm() {
 			InitializeComponent();
-            MessageBox.Show("UserOpenForm constructor initialized!");
             // The dialog is created once and reused on every click.
             _userCheckedListBoxForm = new UserCheckedListBoxForm();
         }
