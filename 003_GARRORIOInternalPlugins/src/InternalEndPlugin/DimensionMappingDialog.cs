@@ -602,6 +602,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 		    // keys keep the first name read.
 		    if (!lDataWarehouseInfo.CreateNewEDV)
 		    {
+                    _OldNameList.Clear();
                     ISQLServer _CurrentTargetSQLServerObject =
                         ServiceLocator.DatabaseServerHelper().GetSQLServer(_stateController.SQLServerInfo, lDataWarehouseInfo.SelectedEDVName,
                         lDataWarehouseInfo.SelectedDatamartName);
