@@ -22,6 +22,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
         private System.Windows.Forms.ProgressBar progressBar;
         private IStateController _stateController;
         private bool _runPostProcess;
+        private bool _postProcessing;
         private System.Windows.Forms.Label label_Heading;
         private System.Windows.Forms.Label lblStatusText;
         private System.Windows.Forms.TreeView tvxEvents;
@@ -159,7 +160,7 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 
         public bool ValidateTermination(GARRORIODialogDirection direction)
         {
-            return true;
+            return !_postProcessing;
         }
 
         #endregion
@@ -179,8 +180,16 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 
                 // Lets the page paint before the long, blocking processing call runs on the UI
                 // thread.
-                Application.DoEvents();
-                _pluginManager.PostprocessPlugins();
+                _postProcessing = true;
+                try
+                {
+                    Application.DoEvents();
+                    _pluginManager.PostprocessPlugins();
+                }
+                finally
+                {
+                    _postProcessing = false;
+                }
                 // Forces the bar full even if fewer steps were reported, for instance after a
                 // failure.
                 progressBar.Value = progressBar.Maximum;
