@@ -249,9 +249,9 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin.ScheduleControls
 				// UseDay is true whenever the "Hver" option is not checked.
 				_jobScheduleUccursMonthlyInfo.UseDay = !radioEvery.Checked;
 
-				// Both enum values are written only when a weekday name is selected. Otherwise the
-				// info keeps its earlier EveryWeekDay and EveryDayInMonthIndex.
-				if(cbbEveryDayNames.SelectedItem !=null)
+				// Both enum values are written only when a weekday name and an "every" item are
+				// selected. Otherwise the info keeps its earlier EveryWeekDay and EveryDayInMonthIndex.
+				if(cbbEveryDayNames.SelectedItem !=null && cbbEvery.SelectedItem != null)
 				{
 					_jobScheduleUccursMonthlyInfo.EveryWeekDay = (DayInMonth) ((cbbEveryDayNames.SelectedItem as EnumToStringClass).EnumType);
 					_jobScheduleUccursMonthlyInfo.EveryDayInMonthIndex = (DayInMonthIndex) ((cbbEvery.SelectedItem as EnumToStringClass).EnumType);
