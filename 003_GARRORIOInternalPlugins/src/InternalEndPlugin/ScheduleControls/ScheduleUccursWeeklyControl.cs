@@ -266,15 +266,14 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin.ScheduleControls
 
 			Hashtable weekDays = _jobScheduleUccursWeeklyInfo.WeekDays;
 
-			// Boxes are only set to checked here, never unchecked. A day missing from the table
-			// keeps whatever state its box already had.
-			if(weekDays.Contains(WeekDays.Mandag))  chkMonday.Checked = true;
-			if(weekDays.Contains(WeekDays.Tirsdag)) chkTuesday.Checked = true;
-			if(weekDays.Contains(WeekDays.Onsdag))  chkWednesday.Checked = true;
-			if(weekDays.Contains(WeekDays.Torsdag)) chkThursday.Checked = true;
-			if(weekDays.Contains(WeekDays.Fredag))  chkFriday.Checked = true;
-			if(weekDays.Contains(WeekDays.Lørdag))  chkSaturday.Checked = true;
-			if(weekDays.Contains(WeekDays.Søndag))  chkSunday.Checked = true;
+			// Each box is set to match the table. A day missing from the table is unchecked.
+			chkMonday.Checked = weekDays.Contains(WeekDays.Mandag);
+			chkTuesday.Checked = weekDays.Contains(WeekDays.Tirsdag);
+			chkWednesday.Checked = weekDays.Contains(WeekDays.Onsdag);
+			chkThursday.Checked = weekDays.Contains(WeekDays.Torsdag);
+			chkFriday.Checked = weekDays.Contains(WeekDays.Fredag);
+			chkSaturday.Checked = weekDays.Contains(WeekDays.Lørdag);
+			chkSunday.Checked = weekDays.Contains(WeekDays.Søndag);
 		}
 	}
 }
