@@ -515,8 +515,8 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
             // When neither the EDV nor the datamart is newly created and both jobs already exist,
             // the page is shown read-only. Any edits would not reach the existing jobs on the
             // server.
-            if (!this._stateController.DataWarehouseInfo.CreateNewEDV && !this._stateController.DataWarehouseInfo.CreateNewDatamart && this._stateController.JobDMScheduleInfo.Exists
-                && this._stateController.JobEDVScheduleInfo.Exists)
+            if (!this._stateController.DataWarehouseInfo.CreateNewEDV && !this._stateController.DataWarehouseInfo.CreateNewDatamart && _jobDMScheduleInfo.Exists
+                && _jobEDVScheduleInfo.Exists)
             {
                 lblStatusTekst2.Text = "Vær opmærksom på, at kørselskalenderen for EDV og datamart ikke rettes.";
                 lblStatusTekst1.Text = "Job skal rettes manuelt på SQL serveren.";
