@@ -1234,16 +1234,17 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
         }
 
         /// <summary>
-        /// Dictionary.Add throws ArgumentException on a repeated login, so fromList must hold each
-        /// login only once. Chosen users are removed by login, and toList is cleared and refilled,
-        /// so whatever it held before is replaced.
+        /// Entries already in toList are kept, and fromList entries of userType are added when
+        /// their login is not yet present. Dictionary.Add throws ArgumentException on a repeated
+        /// login, so toList must hold each login only once. Chosen users are removed by login, and
+        /// toList is cleared and refilled with the result.
         /// </summary>
         private void AddNotSelectedUserTypeUsersToListFromList(IList toList, IList fromList, DatawareHouseUserType userType)
         {
             
             Dictionary<string, IDataWarehouseUserInfo> theUsersToAdd = new Dictionary<string, IDataWarehouseUserInfo>();
 
-            foreach (IDataWarehouseUserInfo user in fromList)
+            foreach (IDataWarehouseUserInfo user in toList)
             {
                 theUsersToAdd.Add(user.LoginName, user);
             }
