@@ -928,7 +928,7 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
 				item.SubItems.Add("V" + hardVersionAndHotFixVersion);
 
 				// initialItem may point at a row that is never added (a "Nej" row); selecting it
-				// is guarded only by initialItem != null, not by membership in the list.
+				// is guarded by its membership in the list.
 				if (!dataWarehouseInfo.CreateNewDatamart)
 				{
 					if (dataMart.Name.ToUpper() == dataWarehouseInfo.DataWarehouseDMName.ToUpper())
@@ -957,7 +957,7 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
 					radioButton_ChooseDataWarehouse.Enabled = true;
 					radioButton_ChooseDataWarehouse.Checked = true;
 
-					if (initialItem != null)
+					if (initialItem != null && initialItem.ListView == listView_DataWarehouses)
 					{
 						initialItem.Selected = true;
 						initialItem.Focused = true;
