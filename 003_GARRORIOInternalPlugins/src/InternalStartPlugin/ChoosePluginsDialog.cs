@@ -161,6 +161,7 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
 
                     // The plugin's box is made to agree with its modules: any checked module
                     // checks the plugin, and no checked module unchecks it.
+                    runAfterCheckEventflag = false;
                     switch (SelectedSubNodes(pluginTreeNode))
                     {
                         case AmmountOfSubNodesSelected.All:
@@ -187,6 +188,7 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
                             pluginTreeNode.ForeColor = System.Drawing.Color.Black;
                             break;
                     }
+                    runAfterCheckEventflag = true;
                 }
             }
         }
