@@ -76,6 +76,13 @@ namespace GARRORIO.Tests
             Assert.True(page.ValidateTermination(GARRORIODialogDirection.Initated));
             Assert.Equal("Serverforbindelse ok!", message.Text);
             Assert.Equal("Danish_Greenlandic_100_CS_AS", Dialogs.Control<Label>(page, "lblCollationInfo").Text);
+
+            // En gemt server vælges på listen, uanset store og små bogstaver.
+            StateController saved = new StateController(new GARRORIOState());
+            saved.SQLServerInfo = new SQLServerInfo("(LOCAL)");
+            MainSQLServerDialog again = new MainSQLServerDialog(saved);
+            again.StartDisplay(GARRORIODialogDirection.Forward);
+            Assert.Equal("(local)", Dialogs.Control<ComboBox>(again, "cbbSQLServer").Text);
         }
 
         [Fact]

@@ -774,18 +774,24 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
             ISQLServerInfo serverInfo = _stateController.SQLServerInfo;
             if (serverInfo != null)
             {
-				// The saved name is added only when no item matches it exactly, fully upper-cased
-				// or fully lower-cased; a mixed-case variant of a listed name is still added as a
-				// second entry.
-				if (!(cbbSQLServer.Items.Contains(serverInfo.ServerName)
-					|| cbbSQLServer.Items.Contains(serverInfo.ServerName.ToUpper())
-					|| cbbSQLServer.Items.Contains(serverInfo.ServerName.ToLower())))
+				// The saved name is added only when no item matches it ignoring case.
+				object matchingItem = null;
+				foreach (object item in cbbSQLServer.Items)
+				{
+					if (String.Equals(item.ToString(), serverInfo.ServerName, StringComparison.OrdinalIgnoreCase))
+					{
+						matchingItem = item;
+						break;
+					}
+				}
+				if (matchingItem == null)
                 {
 					cbbSQLServer.Items.Add(serverInfo.ServerName);
+					matchingItem = serverInfo.ServerName;
 				}
-				// SelectedItem is set to the stored name, which only matches an item with the same
-				// case, and this fires the handlers that set _instanceName.
-				cbbSQLServer.SelectedItem = serverInfo.ServerName;
+				// SelectedItem is set to the matching item, and this fires the handlers that set
+				// _instanceName.
+				cbbSQLServer.SelectedItem = matchingItem;
                 textBox_UserName.Text = serverInfo.LoginName;
                 textBox_PassWord.Text = serverInfo.LoginPassword;
                 if (serverInfo.IntegratedSecurity)
@@ -870,13 +876,15 @@ namespace GARRORIO.InternalPlugins.InternalStartPlugin
             AppSettingV2000MinMiddleVerNum = int.Parse(ConfigurationManager.AppSettings.Get("MSSQLMinMiddleVersion"));
             AppSettingV2000MinPartVerNum = int.Parse(ConfigurationManager.AppSettings.Get("MSSQLMinMinorVersion"));
 
-            // The version is accepted when the major number is above the configured minimum, or
-            // when major and middle equal the minimum and the minor number is at least the
-            // minimum. Example with minimum 10.50.1600: 10.50.2500 and 11.0.0 pass; 10.0.5000 and
-            // 10.51.0 fail, because a higher middle number with an equal major is not accepted.
+            // The version is accepted when the major number is above the configured minimum, when
+            // the major equals the minimum and the middle is above it, or when major and middle
+            // equal the minimum and the minor number is at least the minimum. Example with minimum
+            // 10.50.1600: 10.50.2500, 10.51.0 and 11.0.0 pass; 10.0.5000 fails.
             if (((server.ServerMajorVersion == AppSettingV2000MinMajorVerNum)
                     && (server.ServerMiddleVersion == AppSettingV2000MinMiddleVerNum)
                     && (server.ServerMinorVersion >= AppSettingV2000MinPartVerNum))
+                    || ((server.ServerMajorVersion == AppSettingV2000MinMajorVerNum)
+                    && (server.ServerMiddleVersion > AppSettingV2000MinMiddleVerNum))
                     || (server.ServerMajorVersion > AppSettingV2000MinMajorVerNum))
             {
                 returnValue = true;
