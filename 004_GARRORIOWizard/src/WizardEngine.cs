@@ -130,9 +130,15 @@ namespace GARRORIO.Wizard
         {
 
             // Information to make troubleshooting easier. 
+            try
+            {
             File.AppendAllText(@"c:\principalTest.txt", System.Environment.NewLine);
             File.AppendAllText(@"c:\principalTest.txt", " * * * * * * * *  * * * * * * * *  Start  * * * * * * * *  * * * * * * * * "); 
             File.AppendAllText(@"c:\principalTest.txt", System.Environment.NewLine);
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
 
             string path =  @"c:\principalTest.txt";
 
@@ -153,12 +159,18 @@ namespace GARRORIO.Wizard
             Console.WriteLine("WellKnownSidType BuiltinAdministratorsSid  {0}? {1}.", sid.Value, principal.IsInRole(sid));
 
             // Write log of permissions and roles
+            try
+            {
             File.AppendAllText(path, string.Format("{0} belongs to: ",
                                     principal.Identity.Name));
             File.AppendAllText(path, System.Environment.NewLine);
             File.AppendAllText(path, string.Format("*** {0}? {1}. ", 
                                                    "IsInRole(('Administrator')", principal.IsInRole(WindowsBuiltInRole.Administrator) ));
             File.AppendAllText(path, System.Environment.NewLine);
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
 
             // Return verdict
             return principal.IsInRole(WindowsBuiltInRole.Administrator);
