@@ -69,8 +69,10 @@ namespace GARRORIO.IxraVia.NS
 			{
 				// Uses the state copy. If it is null, the link setup throws and the error is
 				// recorded.
-				_pluginInfo = PluginInfoCopyFromState;
-				sqlServer.LinkServerSetup(_pluginInfo.ChosenDataSetSourcesInfos.DataSetSources, PluginInfo);
+				var stateCopy = PluginInfoCopyFromState;
+				if (stateCopy != null)
+					_pluginInfo = stateCopy;
+				sqlServer.LinkServerSetup(stateCopy.ChosenDataSetSourcesInfos.DataSetSources, PluginInfo);
 			}
 			catch (Exception ex)
 			{
