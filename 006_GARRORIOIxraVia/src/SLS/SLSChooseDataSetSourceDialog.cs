@@ -120,6 +120,11 @@ namespace GARRORIO.IxraVia.SLS
 
             if (IsSameSLSSource(existingSource, dataSetSourceInfo))
             {
+                if (!IsSLSSourceChosen(dataSetSourceInfo))
+                {
+                    return true;
+                }
+
                 Functions.ShowMessageBox(
                     this,
                     "Denne løngruppe er allerede tilføjet.",
@@ -239,6 +244,19 @@ namespace GARRORIO.IxraVia.SLS
             }
 
             return matchCount;
+        }
+
+        private bool IsSLSSourceChosen(IDataSourceSetInfo candidate)
+        {
+            foreach (IDataSourceSetInfo chosenSource in _chosenDataSetSourceInfo.DataSetSources)
+            {
+                if (IsSameSLSSource(chosenSource, candidate))
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         private bool IsSameSLSSource(IDataSourceSetInfo existingSource, IDataSourceSetInfo candidate)
