@@ -602,7 +602,7 @@ namespace GARRORIO.Framework.Classes
             string DefaultLog = ((Hashtable)htResult[0])["DefaultLog"].ToString();
                         
             int dataResult = int.Parse(((Hashtable)htResult[0])["DataResult"].ToString());
-            int.Parse(((Hashtable)htResult[0])["LogResult"].ToString());
+            int logResult = int.Parse(((Hashtable)htResult[0])["LogResult"].ToString());
 
 
              foreach (FileGroup grp in masterDB.FileGroups)
@@ -652,7 +652,7 @@ namespace GARRORIO.Framework.Classes
                         }
                         if (fileType == DatabaseFileType.Log)
                         {
-                            if (dataResult != 0 || DefaultData == null || DefaultData.Trim() == "")
+                            if (logResult != 0 || DefaultLog == null || DefaultLog.Trim() == "")
                             {
                                 FileName = Path.Combine(fileOnlyPath, databaseName);
                             }
@@ -907,10 +907,10 @@ namespace GARRORIO.Framework.Classes
                     disconnectOnFinish = true;
                 }
 
-                if (this.DatabaseMaster != null)
+                if (ConvertRoleNameToFixedServerRolesEnum(roleName) != FixedServerRoles.None)
                 {
                     // Checks a fixed server role. Role names not listed in
-                    // ConvertRoleNameToFixedServerRolesEnum are checked as None.
+                    // ConvertRoleNameToFixedServerRolesEnum are checked as database roles on master.
                     returnValue = _smoServer.ConnectionContext.IsInFixedServerRole(ConvertRoleNameToFixedServerRolesEnum(roleName));
                 }
                 else
@@ -1203,7 +1203,7 @@ namespace GARRORIO.Framework.Classes
 
             Hashtable ht = server.DatabaseMaster.ExecuteWithResults(sql);
 
-            int userFound = GARRORIO.Common.Functions.GetHashTableValueAsInt(ht, "Result");
+            int userFound = GARRORIO.Common.Functions.GetHashTableValueAsInt((Hashtable)ht[0], "Result");
 
             // True when the query reports a Result greater than 0.
             return (userFound > 0);
