@@ -152,7 +152,7 @@ namespace GARRORIO.Framework.Classes
             // indsæt egenskaber som indlejrede klasser
             foreach (PropertyInfo prop in pi)
             {
-                if (!prop.PropertyType.IsPublic || !prop.CanRead || !prop.CanWrite) { break; }
+                if (!prop.PropertyType.IsPublic || !prop.CanRead || !prop.CanWrite) { continue; }
                 // Each nested property runs its own query with item as parent. A list of 50 rows
                 // with one nested property costs 50 extra queries.
                 if (!Row.Table.Columns.Contains(prop.Name))
