@@ -27,9 +27,9 @@ namespace GARRORIO.Framework.Classes.SSAS
         [XmlIgnore]
         public List<Modul> ModulList
         {
-            // Has no null check. The List constructor throws ArgumentNullException when the plugin
-            // has no Modul elements. The setter stores a copy as an array.
-            get { return new List<Modul>(Modul); }
+            // Returns an empty list when the plugin has no Modul elements. The setter stores a copy
+            // as an array.
+            get { return Modul == null ? new List<Modul>() : new List<Modul>(Modul); }
             set { Modul = value.ToArray(); }
         }
         [XmlIgnore]
