@@ -77,7 +77,8 @@ namespace GARRORIO.Framework.Classes.SSAS
         public PluginCubeList ReturnNewestConfig(SSASConfigHelper anotherConfig)
         {
             // The first cube present in both configs with a different Version decides the result;
-            // equal versions are skipped. Versions are compared as strings, so "2.0" beats "1.5".
+            // equal versions are skipped. Versions are compared part by part, numerically where both
+            // parts are numbers, so "2.0" beats "1.5" and "1.10" beats "1.9".
             // If no common cube differs, this Config is returned.
             PluginCubeList result = Config;
 
@@ -86,17 +87,35 @@ namespace GARRORIO.Framework.Classes.SSAS
 
             foreach (KeyValuePair<string, Cube> kv in thisCubeIndex)
             {
-                if ((anothercubeIndex.ContainsKey(kv.Key)) && (string.Compare(kv.Value.Version, anothercubeIndex[kv.Key].Version) < 0))
+                if ((anothercubeIndex.ContainsKey(kv.Key)) && (CompareVersions(kv.Value.Version, anothercubeIndex[kv.Key].Version) < 0))
                 {
                     result = anotherConfig.Config;
                     break;
                 }
-                else if ((anothercubeIndex.ContainsKey(kv.Key)) && (string.Compare(kv.Value.Version, anothercubeIndex[kv.Key].Version) > 0))
+                else if ((anothercubeIndex.ContainsKey(kv.Key)) && (CompareVersions(kv.Value.Version, anothercubeIndex[kv.Key].Version) > 0))
                 {
                     break;
                 }
             }
             return result;
+        }
+
+        public static int CompareVersions(string a, string b)
+        {
+            string[] pa = (a ?? "").Split('.');
+            string[] pb = (b ?? "").Split('.');
+            for (int i = 0; i < System.Math.Max(pa.Length, pb.Length); i++)
+            {
+                string x = i < pa.Length ? pa[i] : "0";
+                string y = i < pb.Length ? pb[i] : "0";
+                long nx, ny;
+                int c = (long.TryParse(x, out nx) && long.TryParse(y, out ny)) ? nx.CompareTo(ny) : string.Compare(x, y);
+                if (c != 0)
+                {
+                    return c;
+                }
+            }
+            return 0;
         }
 
         /// <summary>
