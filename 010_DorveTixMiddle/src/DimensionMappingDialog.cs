@@ -537,6 +537,10 @@ namespace DorveTix.Middle
                                                 ((Hashtable)dataSetSource.DataSetSourceDimensionSet.DimmensionSet[dimEntry.Key]).Add(cNewName, updatedName);
                                             }
                                         }
+                                        else
+                                        {
+                                            ((Hashtable)dataSetSource.DataSetSourceDimensionSet.DimmensionSet[dimEntry.Key]).Remove(cNewName);
+                                        }
                                     }
                                     else
                                     {
