@@ -40,7 +40,7 @@ namespace GARRORIO.BusinessLogic.Common
 					if (!transactionServer.IsInTransaction || !transactionServer.IsConnected())
 					{
 						transactionServer.Disconnect();
-						transactionServer = DoCreateUpdateTransaction(transactionServer, transactionDataWarehouseInfo);
+						transactionServer = DoCreateUpdateTransaction(transactionDataWarehouseInfo);
 					}
 					else
 					{
