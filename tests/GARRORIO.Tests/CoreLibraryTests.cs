@@ -56,10 +56,12 @@ namespace GARRORIO.Tests
             WritePluginConfig(folder, "A", "", "B");
             WritePluginConfig(folder, "B", "", "NS");
             WritePluginConfig(folder, "GARRORIO_MiddlePlugin", "");
+            // C afhænger af et plugin, der ikke findes (en stavefejl), og kan ikke placeres.
+            WritePluginConfig(folder, "C", "", "Mangler");
             File.WriteAllText(Path.Combine(folder, "ugyldig.plugin.config"), "<plugin title=\"mangler class\" />");
 
             ArrayList infos = ServiceLocator.PluginManagerLogic().InitializeFolderPluginInfos(folder, "Setup");
-            Assert.Equal(3, infos.Count);
+            Assert.Equal(4, infos.Count);
             GARRORIOPluginInfo a = (GARRORIOPluginInfo)infos[0];
             Assert.Equal("blå", a["Farve"]);
             Assert.Contains("Farve", a.NonPersistableInfo);
@@ -71,7 +73,7 @@ namespace GARRORIO.Tests
             {
                 order += plugin.PluginInfo.IdentityName + " ";
             }
-            // The middle plugin first, then each plugin after the ones it depends on.
+            // The middle plugin first, then each plugin after the ones it depends on; C stays out.
             Assert.Equal("GARRORIO_MiddlePlugin B A ", order);
             Directory.Delete(folder, true);
         }

@@ -103,9 +103,9 @@ namespace GARRORIO.BusinessLogic.Plugin
             //Ellers skal der fortsættes i løkken derefter
             int i = 0;
             // Takes the first queued plugin whose dependencies are all marked true, then rescans
-            // from the head. i is never checked against Count, so if no remaining plugin can be
-            // placed, pluginsAll[i] throws ArgumentOutOfRangeException.
-            while(pluginsAll.Count>0)
+            // from the head. The scan ends when no remaining plugin can be placed, leaving
+            // those plugins out of the result.
+            while(i < pluginsAll.Count)
             {
                 ILDVPlugin plugin = pluginsAll[i] as ILDVPlugin;
                 i++;
