@@ -75,7 +75,10 @@ using System.Xml.Schema;
             foreach (Plugin p in pluginList)
             {
                 foreach (DictionaryEntry d in p.InitConfig())
+                {
+                    ((Dialog)d.Value).used = false;
                     dialogIndex.Add(d.Key, d.Value);
+                }
                 pluginIndex.Add(p.id, p);
             }
         }
@@ -88,9 +91,6 @@ using System.Xml.Schema;
                 " " +
                 "\r\n{\r\n  ";
             string allConfig = "";
-            // This resets dialogIndex to an empty table and nothing refills it here. After
-            // ToScript runs, GetDialogConfig finds nothing until InitConfig is called again.
-            dialogIndex = new Hashtable();
             foreach (Plugin p in pluginList)
             {
                 // Plugins are joined with "; " and a newline. No separator goes before the first
