@@ -155,7 +155,7 @@ namespace GARRORIO.Common
           btnMessage2.Visible = true;
           btnMessage2.Text = "&Prøv igen";
           btnMessage3.Visible = true;
-          btnMessage3.Text = "&Afbryd";
+          btnMessage3.Text = "&Fortryd";
           break;
       }
 
