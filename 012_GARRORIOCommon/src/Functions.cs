@@ -540,8 +540,11 @@ namespace GARRORIO.Common
         {
             if (typeof(Form).IsAssignableFrom(control.GetType()))
             {
-                var f = (IMessageForm)control.Parent.FindForm();
-                f.DialogMessage.ShowMessage(message, title, icon, MessageBoxButtons.OK, false);
+                var f = (control.Parent != null ? control.Parent.FindForm() : (Form)control) as IMessageForm;
+                if (f != null)
+                    f.DialogMessage.ShowMessage(message, title, icon, MessageBoxButtons.OK, false);
+                else
+                    MessageBox.Show(message, title, MessageBoxButtons.OK, icon);
             }
             else
             {
@@ -568,8 +571,11 @@ namespace GARRORIO.Common
         {
             if (control is Form)
             {
-                var f = (IMessageForm)control.Parent.FindForm();
-                f.DialogMessage.ShowMessage(message, title, MessageBoxButtons.OK, setFocus);
+                var f = (control.Parent != null ? control.Parent.FindForm() : (Form)control) as IMessageForm;
+                if (f != null)
+                    f.DialogMessage.ShowMessage(message, title, MessageBoxButtons.OK, setFocus);
+                else
+                    MessageBox.Show(message, title);
             }
             else
             {
