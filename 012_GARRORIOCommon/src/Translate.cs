@@ -245,7 +245,7 @@ namespace GARRORIO.Common
       {
         // Each level is shown as "Database compatibility level" followed by the number in its
         // member name, so _80 gives "Database compatibility level 80". Levels other than these
-        // four throw.
+        // five throw.
         case Compatibilitylevel._60:
           retVal = "Database compatibility level 60";
           break;
@@ -257,6 +257,9 @@ namespace GARRORIO.Common
           break;
         case Compatibilitylevel._80:
           retVal = "Database compatibility level 80";
+          break;
+        case Compatibilitylevel._90:
+          retVal = "Database compatibility level 90";
           break;
         default:
           throw new SystemException("Kunne ikke oversætte følgende fra jobScheduleDailyUpdateFrequencyType enum: " + compatibilitylevel.ToString());
