@@ -33,14 +33,14 @@ namespace GARRORIO.Domain.Common
 
 
         /// <summary>
-        /// identityname is overwritten with an empty string, so this overload always leaves
-        /// IdentityName empty, and ToString returns it. displayname is left null.
+        /// identityname is kept, so IdentityName and ToString return the supplied name.
+        /// displayname is left null.
         /// </summary>
         public GARRORIOPluginModuleInfo(string identityname, IList defaultRoles)
         {
             _identityname = identityname;
 
-            _identityname = "";
+            _displayname = null;
             _filename = null;
             _defaultChosen = false;
             _alwaysChosen = false;
@@ -192,8 +192,7 @@ namespace GARRORIO.Domain.Common
         #region Roles
 
         /// <summary>
-        /// The setter writes Roles, not the defaults. DefaultRoles keeps the list passed to the
-        /// constructor.
+        /// The setter writes the defaults, not Roles.
         /// </summary>
         public IList DefaultRoles
         {
@@ -203,7 +202,7 @@ namespace GARRORIO.Domain.Common
             }
             set
             {
-                _lstRoles = value;
+                _lstDefaultRoles = value;
             }
         }
 
