@@ -168,7 +168,7 @@ namespace DorveTix.Middle
                                     }
 
                                     // Names saved earlier go to MappedName and never overwrite
-                                    // NewName. Unlocked excluded dimensions get no NewName update.
+                                    // NewName. Unlocked excluded dimensions have NewName removed.
                                     if (!_OldNameList.ContainsKey(cKey))
                                     {
                                         if (cIsJunkFromDico != "Y")
@@ -183,6 +183,11 @@ namespace DorveTix.Middle
                                             {
                                                 (((Hashtable)(cDataSetSourcesInfo.DataSetSourceDimensionSet.DimmensionSet[dimension.Key])))[cNewName] = cNamePerDataSetFromDico;
                                             }
+                                        }
+                                        else
+                                        {
+                                            (((Hashtable)(cDataSetSourcesInfo.DataSetSourceDimensionSet.DimmensionSet[dimension.Key])))
+                                                .Remove(cNewName);
                                         }
                                     }
                                     else
