@@ -84,9 +84,11 @@ namespace DorveTix.SSRS
         public void addChildFolder(string childFolderName)
         {
             ArrayList tmpFolderList = new ArrayList(this.folderList);
+            Folder root = getRootFolder();
             Folder childFolder = new Folder();
             childFolder.name = childFolderName;
-            childFolder.path = "\\" + childFolder.name;
+            childFolder.path = childFolder.name;
+            childFolder.fullpath = root.fullpath + "\\" + childFolder.path;
             childFolder.pluginModuleList = new Module[0];
             childFolder.reportList = new Report[0];
             childFolder.desc = "";
@@ -94,7 +96,17 @@ namespace DorveTix.SSRS
             childFolder.dataSourceList =  (DataSource[])this.dataSourceList.Clone();
             tmpFolderList.Add(childFolder);
             folderList = (Folder[])tmpFolderList.ToArray(typeof(Folder));
-            this.FolderIndex.Add(childFolder.path, childFolder);
+            root.folderList = folderList;
+            this.FolderIndex.Add(childFolder.fullpath, childFolder);
+        }
+
+        private Folder getRootFolder()
+        {
+            foreach (Folder folder in this.FolderIndex.Values)
+            {
+                if (folder != null && folder.dataSourceList == this.dataSourceList) return folder;
+            }
+            return null;
         }
 
 
@@ -145,6 +157,7 @@ namespace DorveTix.SSRS
                                 // removing it, so the key list being iterated is not disturbed;
                                 // the nulls are dropped in the rebuild below.
                                 parent.removeChildFolder(folder, this.FolderIndex);
+                                if (parent.dataSourceList == this.dataSourceList) this.folderList = parent.folderList;
                             }
                         }
                     }
@@ -425,11 +438,24 @@ namespace DorveTix.SSRS
         {
             name = newName;
             folderIndex.Remove(this.fullpath);
-            // Only the last segment is meant to change, but Replace acts on every matching segment
-            // in the full path. Child folders keep their old full paths and index keys.
-            this.fullpath = this.fullpath.Replace(Path.DirectorySeparatorChar + "" + this.path, Path.DirectorySeparatorChar + "" + newName);
+            // Only the last segment changes; child folders get new full paths and index keys.
+            string oldSegment = "\\" + this.path;
+            if (this.fullpath.EndsWith(oldSegment)) this.fullpath = this.fullpath.Substring(0, this.fullpath.Length - oldSegment.Length) + "\\" + newName;
             this.path = this.name;
             folderIndex.Add(this.fullpath, this);
+            updateChildPaths(folderIndex);
+        }
+
+        private void updateChildPaths(Hashtable folderIndex)
+        {
+            if (folderList == null) return;
+            foreach (Folder child in folderList)
+            {
+                folderIndex.Remove(child.fullpath);
+                child.fullpath = this.fullpath + "\\" + child.path;
+                folderIndex.Add(child.fullpath, child);
+                child.updateChildPaths(folderIndex);
+            }
         }
         /// <summary>
         /// Dynamically add a child folder into the configuration; used in 
