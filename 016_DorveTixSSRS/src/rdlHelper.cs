@@ -1096,7 +1096,7 @@ namespace DorveTix.SSRS
                 while (SQL.Length > 5 && SQL.Substring(5).ToUpper().IndexOf("UNION") > -1)
                 {
 
-                    string post = SQL.Substring(0, SQL.ToUpper().IndexOf("UNION"));
+                    string post = SQL.Substring(0, SQL.Substring(5).ToUpper().IndexOf("UNION") + 5);
                     SQL = SQL.Substring(post.Length);
                     // ret starts as null; string concatenation treats it as empty.
                     ret += ParsingUtil.ReplaceDynamicSelect(post, _DynDim, _currentDynDims);
@@ -1362,14 +1362,14 @@ namespace DorveTix.SSRS
                     XmlNode CommandText = dataSet.SelectSingleNode("./nm:Query/nm:CommandText", _xn);
                     // LDVOLAP datasets get the MDX rewrite; every other source gets the SQL
                     // rewrite. Empty command text is left alone.
-                    if (DataSourceName.InnerText != "" && DataSourceName.InnerText == "LDVOLAP")
+                    if (DataSourceName != null && DataSourceName.InnerText != "" && DataSourceName.InnerText == "LDVOLAP")
                     {
                         if (CommandText.InnerText.Trim() != "")
                         {
                             CommandText.InnerText = ReplaceMDX(CommandText.InnerText, rapportID, rapportVersion);
                         }
                     }
-                    else if (CommandText.InnerText.Trim() != "")
+                    else if (CommandText != null && CommandText.InnerText.Trim() != "")
                     {
 
                         CommandText.InnerText = ReplaceSQL(CommandText.InnerText, rapportID, rapportVersion);
@@ -1592,13 +1592,13 @@ namespace DorveTix.SSRS
                 }
 
                 //kolonne hierarchi
-                if (tableNode.SelectSingleNode(".//nm:TablixColumnHierarchy", _xn) != null)
+                XmlNode columnHierarchy = tableNode.SelectSingleNode(".//nm:TablixColumnHierarchy", _xn);
+                if (columnHierarchy != null)
                 {
                     foreach (string currentDynDim in _currentDynDims)
                     {
-                        // Members are looked up under the row hierarchy found above. When that is
-                        // null this call throws.
-                        foreach (XmlNode tablixMemberWithGroup in rowHierarchy.SelectNodes("./nm:TablixMembers/nm:TablixMember/nm:Group[contains(@Name ,'DynDim')]", _xn))
+                        // Members are looked up under the column hierarchy found here.
+                        foreach (XmlNode tablixMemberWithGroup in columnHierarchy.SelectNodes("./nm:TablixMembers/nm:TablixMember/nm:Group[contains(@Name ,'DynDim')]", _xn))
                         {
                             if (tablixMemberWithGroup.InnerXml.Contains(_DynDim))
                             {
