@@ -113,6 +113,10 @@ namespace GARRORIO.Tests
             Assert.Contains("Datamart=DMSolte", pakke["StatusBeskrivelse"].ToString());
             Assert.NotEqual(0, server.DatabaseEDV.ExecuteWithResultsAsDataSet("SELECT LogID FROM dbo.System_ProgramPakkerLog WHERE LogBatchNr = '" + logBatchNr + "'").Tables[0].Rows.Count);
             server.Disconnect();
+
+            // Et flag uden værdi midt i argumenterne er sat.
+            exitCode = RunSolteVel(Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_DIR"), out output, "/Server:(local)", "/ErWindowsLogin", "/EDVDatabase:EDVSolte");
+            Assert.True(exitCode == 0, output);
         }
 
         [Fact]

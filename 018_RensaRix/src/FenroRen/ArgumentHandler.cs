@@ -130,7 +130,7 @@ namespace FenroRen
                 }
                 else if (argValue.Length == 1)
                 {
-                    argName = argValue[0];
+                    argName = argValue[0].Trim();
                     value = string.Empty;
                 }
                 // Dictionary.Add throws on a repeated argument name, but names differing only in
