@@ -1221,7 +1221,7 @@ namespace GARRORIO.Framework.Classes
 			validate = this.AddSQLParameter(validate, "#DatabaseNavn#", dataSetSourceData.DatabaseName);
 			validate = this.AddSQLParameter(validate, "#UserName#", linkUserLoginName);
 			// The count is read from the Result column of the validation query's result.
-			return (Functions.GetHashTableValueAsInt(server.DatabaseMaster.ExecuteWithResults(validate), "Result") > 0);
+			return (Functions.GetHashTableValueAsInt(server.DatabaseMaster.ExecuteWithResults(validate)[0] as Hashtable, "Result") > 0);
 		}
 
 		/// <summary>
