@@ -92,8 +92,8 @@ namespace GARRORIO.Framework.Classes {
 				}
 			}
 			// Second pass loads nested class properties through their own factory with this item
-			// as parent. A non-public or read-only property ends the loop, so properties after it
-			// are never loaded.
+			// as parent. A non-public or read-only property is skipped, and the loop goes on with
+			// the properties after it.
 			foreach (PropertyInfo prop in props) {
 				if (prop.PropertyType.IsPublic && prop.CanRead && prop.CanWrite) {
 					// A string property is also a class, so a string property with no matching
@@ -118,7 +118,7 @@ namespace GARRORIO.Framework.Classes {
 					}
 				}
 				else {
-					break;
+					continue;
 				}
 			}
 			// Every public generic field, for example a List such as ModulList, is filled through
@@ -316,12 +316,12 @@ namespace GARRORIO.Framework.Classes {
 			foreach (T item in list) {
 				var p1 = typeof (T).GetProperty(keyProperty);
 				var p2 = typeof (T).GetProperty(valueProperty);
-				// A null value property also throws here. The duplicate message reports the value,
+				// A null value property gives an empty value. The duplicate message reports the value,
 				// not the duplicate key.
 				if (typeof (string).IsAssignableFrom(p1.GetValue(item, null).GetType())) {
 					string p1Value = (string) p1.GetValue(item, null);
 					string p2Value = string.Empty;
-					if (typeof (string).IsAssignableFrom(p2.GetValue(item, null).GetType())) {
+					if (p2.GetValue(item, null) is string) {
 						p2Value = (string) p2.GetValue(item, null);
 					}
 					if (result.ContainsKey(p1Value) == false) {
@@ -345,7 +345,7 @@ namespace GARRORIO.Framework.Classes {
 						                                                  + " Key propertytypen har typen "
 						                                                  + p1.GetValue(item, null).GetType()?.ToString()
 						                                                  + " og Value propertytypen har typen "
-						                                                  + p2.GetValue(item, null).GetType()?.ToString());
+						                                                  + p2.GetValue(item, null)?.GetType()?.ToString());
 				}
 			}
 			return result;
