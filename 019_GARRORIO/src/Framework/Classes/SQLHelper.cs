@@ -23,10 +23,11 @@ namespace GARRORIO.Framework.Classes {
             try {
                 //Dimensions laves validleringen skal anvendte plugins så der laves logik på choosenModuleIndex objektet, som returneres tilbage til hvem der bruger det
                 foreach (var plugin in GetPluginList()) {
-
+                    if (!legalPlugins.Contains(plugin.PluginNavn))
+                        continue;
 
                     foreach (var modul in plugin.ModulList) {
-                        // Adds every module of every plugin, whether or not it is in legalPlugins,
+                        // Adds every module of every plugin in legalPlugins
                         // as "plugin#module".
                         choosenModuleIndex.Add(plugin.PluginNavn + "#" + modul.ModulNavn);
                     }
@@ -345,7 +346,7 @@ namespace GARRORIO.Framework.Classes {
         public SQLHelper(string serverName, string loginName, string loginPassword,string DatabaseNameEDV, string DatabaseNameDM,
                          Dictionary<string, string> typeQueryDictionary) {
             IDatabaseServerHelper serverHelper = new SQL2000ServerHelper();
-            ISQLServerInfo info = new SQLServerInfo(serverName);
+            ISQLServerInfo info = String.IsNullOrEmpty(loginName) ? new SQLServerInfo(serverName) : new SQLServerInfo(serverName, loginName, loginPassword);
             this.Server = serverHelper.GetSQLServer(info, DatabaseNameEDV, DatabaseNameDM);
             this.TypeQueryDictionary = typeQueryDictionary;
             Cashe = new Dictionary<string, object>();
