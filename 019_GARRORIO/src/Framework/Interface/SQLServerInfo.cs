@@ -99,9 +99,11 @@ namespace GARRORIO.Framework.Interface
         public override bool Equals(object obj)
         {
             ISQLServerInfo item = obj as ISQLServerInfo;
+            if (item == null)
+                return false;
             // Server and login names compare case-insensitively but the password compares exactly.
-            // obj must implement ISQLServerInfo and its string properties must be non-null,
-            // because item is not checked for null.
+            // An obj that does not implement ISQLServerInfo is never equal; the string properties
+            // must be non-null, because they are not checked for null.
             return ServerName.ToUpper() == item.ServerName.ToUpper() && IntegratedSecurity == item.IntegratedSecurity && LoginName.ToUpper() == item.LoginName.ToUpper() && LoginPassword == item.LoginPassword;
         }
 
