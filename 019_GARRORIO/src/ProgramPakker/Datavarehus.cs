@@ -142,7 +142,7 @@ namespace GARRORIO.ProgramPakker
         #region Constructors (1) 
 
         public DatavarehusCollection() : base() { }
-        public DatavarehusCollection(IList<Datavarehus> initialList) : base() { }
+        public DatavarehusCollection(IList<Datavarehus> initialList) : base(new List<Datavarehus>(initialList)) { }
 
         #endregion Constructors 
 
