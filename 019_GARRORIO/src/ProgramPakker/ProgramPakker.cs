@@ -448,7 +448,7 @@ namespace GARRORIO.ProgramPakker
         #region Constructors (1) 
 
         public ProgramPakkerCollection() : base() { }
-        public ProgramPakkerCollection(IList<ProgramPakker> initialList) : base() { }
+        public ProgramPakkerCollection(IList<ProgramPakker> initialList) : base(new List<ProgramPakker>(initialList)) { }
 
         #endregion Constructors 
 
@@ -683,7 +683,7 @@ namespace GARRORIO.ProgramPakker
         #region Constructors (1) 
 
         public ProgramPakkerLogCollection() : base() { }
-        public ProgramPakkerLogCollection(IList<ProgramPakkerLog> initialList) : base() { }
+        public ProgramPakkerLogCollection(IList<ProgramPakkerLog> initialList) : base(new List<ProgramPakkerLog>(initialList)) { }
 
         #endregion Constructors 
 
