@@ -285,7 +285,7 @@ namespace RalvoVia
                 //Batch Transaction started
                 db.Server.BeginTransaction(transactionName);
 
-                this.ExecutePluginConfigXMLFile(xmlFileLocation, ExecutionMode.Update, db);
+                this.ExecutePluginConfigXMLFile(xmlFileLocation, executionMode, db);
 
                 //Commit
                 Message(1, "Commiting trans=" + transactionName);
