@@ -94,10 +94,10 @@ namespace DorveTix.SSAS
                     else
                     {
                         ssasCube = ssasModul.CubeIndex[((string)cube["Navn"])];
-                        // Ordinal string comparison, not numeric: "2.10.0" sorts below "2.9.0".
+                        // Versions are compared part by part as numbers: "2.10.0" sorts above "2.9.0".
                         // When the data mart version is equal or newer, its description,
                         // perspectives and selection win.
-                        if (string.Compare(ssasCube.Version, (string)cube["Version"]) <= 0)
+                        if (SSASConfigHelper.CompareVersions(ssasCube.Version, (string)cube["Version"]) <= 0)
                         {
 
                             ssasCube.Desc = (string)cube["Beskrivelse"];
