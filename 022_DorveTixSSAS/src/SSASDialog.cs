@@ -298,7 +298,7 @@ namespace DorveTix.SSAS
                     ok = false;
                     errProvider.SetError(cbxAccept, "Du skal angive, at du accepterer at den gamle kubedatabase bliver overskrevet");
                 }
-                if (this.CubeServerState == ServerState.Unknown)
+                if (this.CubeServerState == ServerState.Unknown || this.CubeServerState == ServerState.ServerDown)
                 {
                     ok = false;
                     errProvider.SetError(btnUseChosenServer, "Du skal trykke på brug valgte server.");
@@ -365,11 +365,11 @@ namespace DorveTix.SSAS
             {
                 errProvider.SetError(btnUseChosenServer, ex.Message);
                 ok = false;
+                CubeServerState = ServerState.ServerDown;
             }
-            // The count is never negative, so this always runs: even after a failed query the
-            // state becomes ServerUp, with an empty list. The ok flag alone then keeps the group
-            // disabled.
-            if (l.Count >= 0)
+            // Only a successful query marks the server as up; after a failed query the state is
+            // ServerDown and the ok flag keeps the group disabled.
+            if (ok)
             {
                 cbxDSODatabases.Items.AddRange(l.ToArray());
                 CubeServerState = ServerState.ServerUp;
