@@ -198,7 +198,7 @@ namespace DorveTix.SSAS
 
         protected override void BindData()
         {
-            var count = ConfigHelper.Config.DimensionList.Count;
+            var count = ConfigHelper.Config.DimensionList == null ? 0 : ConfigHelper.Config.DimensionList.Count;
 
             // BindData can run more than once, so tabs from the previous pass are taken out before
             // new ones are built; otherwise each pass would add a duplicate set.
