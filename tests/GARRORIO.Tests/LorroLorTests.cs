@@ -32,7 +32,7 @@ namespace GARRORIO.Tests
                 {
                     DataTable fakta = dsv.Schema.Tables.Add("Fakta_" + navn);
                     fakta.Columns.Add("Beloeb", typeof(decimal));
-                    fakta.ExtendedProperties.Add("QueryDefinition", "SELECT Beloeb FROM dbo.Fakta_" + navn);
+                    fakta.ExtendedProperties.Add("QueryDefinition", "SELECT Beloeb from dbo.Fakta_" + navn);
                     db.Dimensions.Add("Dim_Tid" + navn);
                 }
                 foreach (string navn in new string[] { "Salg", "Lager", "Budget" })
@@ -134,6 +134,7 @@ namespace GARRORIO.Tests
                 Assert.Equal("Salgsoversigt", Names<Perspective>(kube.Cubes.FindByName("Salg").Perspectives, p => p.Name));
                 Assert.Equal("Dim_Omraade,Dim_OmraadeIDKode,Dim_TidLager,Dim_TidSalg", Names<Dimension>(kube.Dimensions, d => d.ID));
                 Assert.NotNull(kube.Cubes.FindByName("Salg").Dimensions.FindByName("Dim_Omraade"));
+                Assert.Equal("SELECT Beloeb , [OmraadeID] from dbo.Fakta_Salg", kube.DataSourceViews[0].Schema.Tables["Fakta_Salg"].ExtendedProperties["QueryDefinition"]);
                 Assert.Equal("DMKube", kube.DataSources[0].Name);
                 Role rolle = kube.Roles.FindByName("dv_Kubebruger");
                 Assert.Equal(@"DOMAENE\Kube", rolle.Members.Cast<RoleMember>().Single().Name);

@@ -129,8 +129,8 @@ namespace DorveTix.SSAS
                     verboseWriteLine(ex.Message);
                 }
 
-                // A connection that was not established is tried once more before giving up
-                // without building anything.
+                // A connection that was not established is tried once more; a second failure is
+                // thrown to the caller.
                 if (svr.ConnectionInfo == null)
                 {
                     try
@@ -140,6 +140,7 @@ namespace DorveTix.SSAS
                     catch (Exception ex)
                     {
                         verboseWriteLine(ex.Message);
+                        throw;
                     }
                 }
 
@@ -189,7 +190,7 @@ namespace DorveTix.SSAS
                     }
 
                     // A connection that was not established is tried once more. If both attempts
-                    // fail, the method still returns 0.
+                    // fail, the method returns -1.
                     if (svr.ConnectionInfo == null)
                     {
                         try
@@ -211,6 +212,10 @@ namespace DorveTix.SSAS
                             ProcessDatabase(svr);
                         }
                         svr.Disconnect();
+                    }
+                    else
+                    {
+                        return -1;
                     }
                 }
                 return 0;
@@ -273,7 +278,7 @@ namespace DorveTix.SSAS
             bool ret = false;
             foreach (string argument in args)
             {
-                string[] split = argument.Split(new char[] { ':' });
+                string[] split = argument.Split(new char[] { ':' }, 2);
                 switch (split[0].ToLower())
                 {
                     case "/hex":
@@ -525,11 +530,12 @@ namespace DorveTix.SSAS
             string newSQL = SQL;
             if (!string.IsNullOrEmpty(newSQL))
             {
-                // This inserts the ID column just before the first "FROM", which must be upper
+                // This inserts the ID column just before the first "FROM", in any letter
                 // case. For example, "SELECT a FROM t" with dimName "Land" becomes "SELECT a ,
                 // [LandID] FROM t". An empty SQL string is returned unchanged.
-                string aSel = newSQL.Substring(0, SQL.IndexOf("FROM"));
-                string aFrom = newSQL.Substring(SQL.IndexOf("FROM"));
+                int fromIndex = System.Text.RegularExpressions.Regex.Match(SQL, @"\bFROM\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Index;
+                string aSel = newSQL.Substring(0, fromIndex);
+                string aFrom = newSQL.Substring(fromIndex);
                 newSQL = aSel + ", [" + dimName + "ID] " + aFrom;
             }
             return newSQL;
@@ -1430,8 +1436,6 @@ WHERE ErAnvendt = 1");
                         cp.Process = theGARRORIOCubeAccessItem.Process == "Y";
                     }
 
-                    cp.Update();
-
                     //Giv læseadgang til alle dimensioner og deres attributter.
                     verboseWriteLine("Sætter \"ReadAccess allowed\" på dimensionerne og dimension attibute permissions for rollen.");
                     // Read access is granted on every database dimension, including the generated
@@ -1446,6 +1450,8 @@ WHERE ErAnvendt = 1");
                             cdp.AttributePermissions.Add(dimAttribute.ID);
                         }
                     }
+
+                    cp.Update();
                 }
             }
         }
@@ -1482,7 +1488,7 @@ WHERE ErAnvendt = 1");
         /// </summary>
         private void ModifyActions(Microsoft.AnalysisServices.Cube cube)
         {
-            string strVersion = this.cubeVersionList[cube.Name].ToString();
+            string strVersion = this.cubeVersionList[cube.ID].ToString();
             Microsoft.AnalysisServices.Action action = null;
             if (cube != null)
             {
@@ -1511,7 +1517,7 @@ WHERE ErAnvendt = 1");
                 string[] strACreplace = ((Microsoft.AnalysisServices.StandardAction)action).Expression.Split('?');
                 //Her sættes rapportserverens URL og path fra XML setup filen.
                 strACreplace[0] = strACreplace[0].Replace("http://localhost/Reportserver", ReportServerURL);
-                strACreplace[1] = strACreplace[1].Replace("%2fReportFolder", ReportServerPath);
+                strACreplace[1] = strACreplace[1].Replace("%2fReportFolder", ReportServerPath).Replace("%2fRapportFolder", ReportServerPath);
                 ((Microsoft.AnalysisServices.StandardAction)action).Expression = string.Join("?", strACreplace);
             }
             else
