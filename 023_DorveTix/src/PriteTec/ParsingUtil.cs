@@ -149,7 +149,7 @@ namespace PriteTec
                 // escaped first so they do not split.
                 string BoxedWord = BoxWord(Word,"[","]");
                 string[] strLookupArray = System.Text.RegularExpressions.Regex.Split(EscapeWord(Line, Word, Delimiter, Code), @"(\s{1,}" + BoxedWord + @"\s{1,})");
-                string strWord = Word;
+                string strWord = " " + Word + " ";
                 foreach (string strLookupWord in strLookupArray)
                 {
                     if (Word.ToLower() == strLookupWord.Trim().ToLower())
@@ -239,7 +239,7 @@ namespace PriteTec
                     // Parameters keep their "@" and are not bracketed. Other occurrences are
                     // wrapped in [ ], and then runs of brackets collapse to one pair.
                     ExpandedSQL = Regex.Replace(ExpandedSQL, "[@]" + _PrmTrgt, "@" + _Column);
-                    ExpandedSQL = Regex.Replace(ExpandedSQL, _PrmTrgt, "[" + _Column + "]");
+                    ExpandedSQL = Regex.Replace(ExpandedSQL, @"(?<![\wæøåÆØÅ])" + _PrmTrgt, "[" + _Column + "]");
                     _PrmTrgt = "[\\[]+" + _Column.Replace ("_","[_]") + "[\\]]+";
                     ExpandedSQL = Regex.Replace(ExpandedSQL, _PrmTrgt, "["+ _Column + "]");
                 }
@@ -449,8 +449,8 @@ namespace PriteTec
         /// </summary>
         public static string ReplaceDynamicInserts(string SQL, string DynamicReplacementMark, ArrayList ReplacementList)
         {
-            // The split is on lowercase "insert" only, because Regex.Split is case-sensitive by
-            // default. In each marked piece, the column list up to the first ")" is repeated once
+            // The split on "insert" ignores case. In each marked piece, the column list up to the
+            // first ")" is repeated once
             // per replacement, with "INSERT" before every copy after the first. The rest follows
             // the last copy.
             string retval = null;
@@ -459,7 +459,7 @@ namespace PriteTec
                 //rewrite inserts
 
                 // get column list
-                string[] insertLines = System.Text.RegularExpressions.Regex.Split(SQL, "insert");
+                string[] insertLines = System.Text.RegularExpressions.Regex.Split(SQL, "insert", RegexOptions.IgnoreCase);
                 for (int i = 0; i < insertLines.Length; i++)
                 {
                     string boxed = BoxExpandedSQL(insertLines[i], DynamicReplacementMark);
