@@ -88,6 +88,15 @@ namespace DorveTix.SSRS
 			Folder folder = new Folder();
 			folder.name = childFolderName;
 			folder.path = @"\" + folder.name;
+			string rootPath = null;
+			foreach (string key in FolderIndex.Keys)
+			{
+				if (rootPath == null || key.Length < rootPath.Length)
+				{
+					rootPath = key;
+				}
+			}
+			folder.fullpath = rootPath + @"\" + folder.name;
 			folder.pluginModuleList = new Module[0];
 			folder.reportList = new Report[0];
 			folder.desc = "";
@@ -95,7 +104,8 @@ namespace DorveTix.SSRS
 			folder.dataSourceList = (DataSource[])dataSourceList.Clone();
 			folders.Add(folder);
 			folderList = (Folder[])folders.ToArray(typeof(Folder));
-			FolderIndex.Add(folder.path, folder);
+			((Folder)FolderIndex[rootPath]).folderList = folderList;
+			FolderIndex.Add(folder.fullpath, folder);
 		}
 
 		/// <summary>
