@@ -227,15 +227,16 @@ namespace DorveTix.SSRS
                 {
                     ExceptionLogging.Log(exp);
                     this.PluginManager_PluginMessage((int)GARRORIO.Framework.Interface.MessageType.Error, exp.Message);
-                    // The error is logged, shown and rolled back, but not rethrown. The outer
-                    // block therefore still goes on to mark the run as succeeded.
+                    // The error is logged, shown and rolled back, but not rethrown. It is
+                    // recorded in the result, so the run is reported as failed.
                     SQLServer.RollbackTransaction(FrontEndID);
+                    _postProcessResult.Exceptions.Add(exp);
+                    _postProcessResult.RunSucceeded = false;
                 }
 
                 this.PluginManager_PluginMessage((int)GARRORIO.Framework.Interface.MessageType.Info, this._pluginInfo.DisplayName + "::Postprocess " + DateTime.Now.ToString());                
 
                 this.PluginManager_PluginMessage((int)GARRORIO.Framework.Interface.MessageType.Info, this._pluginInfo.DisplayName + "::Postprocess færdig " + DateTime.Now.ToString());
-                _postProcessResult.RunSucceeded = true;
             }
             catch (Exception exp)
             {

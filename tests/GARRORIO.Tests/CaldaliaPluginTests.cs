@@ -273,7 +273,10 @@ namespace GARRORIO.Tests
             ((ILDVDialog)page).EndDisplay(GARRORIODialogDirection.Forward);
 
             plugin.SQLServer = server;
-            Assert.True(plugin.PostProcess().RunSucceeded, string.Join("\n", messages));
+            // Logoet gemmes over kodens egen SqlConnection, som ikke har nogen server her: kun det trin fejler, og det meldes.
+            GARRORIOPluginPostProcessResult result = plugin.PostProcess();
+            Assert.False(result.RunSucceeded);
+            Assert.Contains("SaveLogoInDB", ((Exception)Assert.Single(result.Exceptions)).StackTrace);
             DataRow frontEnd = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT FrontEndServer, FrontEndFolder FROM dbo.System_FrontEnd WHERE FrontEnd = 'SSRS'").Tables[0].Rows.Cast<DataRow>().Single();
             Assert.Equal(url + "|/Rapporter/DM1", frontEnd[0] + "|" + frontEnd[1]);
             Assert.Equal("/Rapporter/DM1", server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT Vaerdi FROM dbo.System_SSRSInfo WHERE Noegle = 'FrontEndFolder'").Tables[0].Rows[0][0]);
