@@ -31,12 +31,16 @@ namespace PriviLin
 
           foreach (string datamartWithReports in ssrsUtils.DatamartWithReportsList)
           {
-            // Only the result of the last data mart survives the loop, so an earlier failure is
-            // overwritten by a later success.
-            result = ssrsUtils.SetupDatamart(datamartWithReports);
-            if (result > 0)
+            // A negative result is kept once seen, so an earlier failure is not overwritten by a
+            // later success.
+            int datamartResult = ssrsUtils.SetupDatamart(datamartWithReports);
+            if (datamartResult > 0)
             {
-              result = ssrsUtils.Run();
+              datamartResult = ssrsUtils.Run();
+            }
+            if (result >= 0)
+            {
+              result = datamartResult;
             }
           }
         }
