@@ -2472,9 +2472,8 @@ namespace DorveTix.SSRS
         public Warning[] CopyReport(string oldName, string newName, string oldPath, string newPath)
         {
             Byte[] reportDefinition = null;
-            // The arguments are passed into ReadReport(path, name) with the name first, so oldName
-            // takes the folder position.
-            reportDefinition = ReadReport(oldName, oldPath);
+            // The arguments are passed into ReadReport(path, name) with the folder first.
+            reportDefinition = ReadReport(oldPath, oldName);
             return WriteReport(reportDefinition, newName, newPath, "", "True");
         }
 
@@ -2653,7 +2652,7 @@ namespace DorveTix.SSRS
             string newPath = strPath.Substring(0, strPath.LastIndexOf(rootName) - 1);
             newPath = (!newPath.StartsWith("/") ? "/" : "") + newPath;
             // Missing parents are created first through recursion, from the top down.
-            if (!CheckFolderExist(newPath))
+            if (newPath != Root && !CheckFolderExist(newPath))
                 CreateFolderPath(newPath, description, hidden);
             CreateFolder(rootName, description, hidden, newPath);
         }
@@ -2693,14 +2692,17 @@ namespace DorveTix.SSRS
             {
                 System.Console.WriteLine(e.Detail.OuterXml);
                 ExceptionLogging.Log(e);
+                throw;
             }
             catch (System.Net.WebException e)
             {
                 ExceptionLogging.Log(e);
+                throw;
             }
             catch (Exception e)
             {
                 ExceptionLogging.Log(e);
+                throw;
             }
 
             //When the report is downloaded
