@@ -373,9 +373,9 @@ namespace ZenraRel
         {
             _dbHelper = new SQL2000ServerHelper();
 
-            // The login name and password are not passed on here, unlike in the three-argument
-            // constructor.
-            _serverInfo = new SQLServerInfo(serverName);
+            // The login name and password are passed on here when given, as in the three-argument
+            // constructor; a Windows login gives none.
+            _serverInfo = String.IsNullOrEmpty(loginName) ? new SQLServerInfo(serverName) : new SQLServerInfo(serverName, loginName, loginPassword);
             _server = _dbHelper.GetSQLServer(_serverInfo, DatabaseNameEDV, DatabaseNameDM);
         }
 
@@ -435,9 +435,9 @@ namespace ZenraRel
             }
             else
             {
-                // When the package is missing, the exception is created but not thrown, so the
-                // call returns without doing anything.
+                // When the package is missing, an exception is thrown to the caller.
                 Exception ex = new Exception("Kunne ikke finde rapport pakken: " + fullfileName);
+                throw ex;
             }
         }
         private void Unzip(string fullfileName, string unzipFolder)
@@ -478,9 +478,10 @@ namespace ZenraRel
             }
             catch (Exception unz)
             {
-                // Errors while opening the archive are wrapped but not thrown, so the caller is
-                // not told that extraction failed.
-                Exception ex = new Exception("Fejl i forbindelse med unzipning: " + unz.Message);
+                // Errors while opening the archive are wrapped and thrown, so the caller is
+                // told that extraction failed.
+                Exception ex = new Exception("Fejl i forbindelse med unzipning: " + unz.Message, unz);
+                throw ex;
             }
         }
     }
