@@ -68,9 +68,9 @@ namespace FenroRen
         }
         else if (parts.Length == 1) // EXAMPLE: /filter
         {
-          // A key given without ':' keeps any trailing space from the join, so it does not match
-          // the name in lookups.
-          tmpArgKey = parts[0];
+          // Whitespace left by the join of args is trimmed from a key given without ':', so it
+          // matches the name in lookups.
+          tmpArgKey = parts[0].Trim();
           tmpArgValue = String.Empty;
         }
 
