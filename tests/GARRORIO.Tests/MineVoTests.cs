@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -37,13 +39,20 @@ namespace GARRORIO.Tests
             File.WriteAllText(Path.Combine(root, "data", "under", "dybere", "b.sql"), "SELECT 1");
             string output;
 
-            Assert.Equal(0, Run(root, out output, "/mode:zip", "/zipfile:pakke.zip", "/sourcedir:data", "/filter:*"));
+            Assert.Equal(0, Run(root, out output, "/mode:zip", "/zipfile:pakke.zip", "/sourcedir:data", "/filter:*", "/recurse"));
             Directory.CreateDirectory(Path.Combine(root, "ud"));
             File.Move(Path.Combine(root, "pakke.zip"), Path.Combine(root, "ud", "pakke.zip"));
             Assert.Equal(0, Run(root, out output, "/mode:unzip", "/zipfile:pakke.zip", "/targetdir:ud", "/filter:*"));
 
             Assert.Equal("første fil", File.ReadAllText(Path.Combine(root, "ud", "data", "a.txt")));
             Assert.Equal("SELECT 1", File.ReadAllText(Path.Combine(root, "ud", "data", "under", "dybere", "b.sql")));
+
+            // Uden /recurse pakkes kun mappens egne filer, der passer til filteret.
+            Assert.Equal(0, Run(root, out output, "/mode:zip", "/zipfile:txt.zip", "/sourcedir:data", "/filter:*.txt"));
+            using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(root, "txt.zip")))
+            {
+                Assert.Equal(new[] { "data/a.txt" }, zip.Entries.Select(e => e.FullName));
+            }
             Directory.Delete(root, true);
         }
 

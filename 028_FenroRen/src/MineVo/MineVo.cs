@@ -94,9 +94,18 @@ namespace MineVo
                     // ProgramMode is not null here because validation rejected an empty mode.
                     if (ProgramMode.ToLower().Equals("zip"))
                     {
-                      // FileFilter and Recurse are required or read but not passed on; the whole
-                      // source folder is packed, including its base folder name.
-                      ZipFile.CreateFromDirectory(SourceDirectory, ZipFileName, CompressionLevel.Optimal, true);
+                      // Only files matching FileFilter are packed, from subfolders only with
+                      // Recurse; entry names keep the base folder name.
+                      string sourceRoot = Path.GetFullPath(SourceDirectory).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                      string baseName = Path.GetFileName(sourceRoot);
+                      using (ZipArchive zipArchive = ZipFile.Open(ZipFileName, ZipArchiveMode.Create))
+                      {
+                          foreach (string file in Directory.GetFiles(sourceRoot, FileFilter, Recurse ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
+                          {
+                              string entryName = baseName + "/" + file.Substring(sourceRoot.Length + 1).Replace(Path.DirectorySeparatorChar, '/');
+                              zipArchive.CreateEntryFromFile(file, entryName, CompressionLevel.Optimal);
+                          }
+                      }
                     }
                     else if (ProgramMode.ToLower().Equals("unzip"))
                     {
