@@ -216,7 +216,7 @@ namespace GARRORIO.Common
                 while (enumerator.MoveNext())
                 {
                     DataColumn dataColumn = new DataColumn();
-                    if (enumerator.Value.GetType().Name != typeof(DBNull).Name)
+                    if (enumerator.Value != null && enumerator.Value.GetType().Name != typeof(DBNull).Name)
                     {
                         dataColumn.DataType = enumerator.Value.GetType();
                     }
@@ -240,7 +240,7 @@ namespace GARRORIO.Common
                     if (!dataTable.Columns.Contains(name))
                     {
                         DataColumn column1 = new DataColumn();
-                        column1.DataType = info.PropertyType;
+                        column1.DataType = Nullable.GetUnderlyingType(info.PropertyType) ?? info.PropertyType;
                         column1.ColumnName = name;
                         dataTable.Columns.Add(column1);
                     }
