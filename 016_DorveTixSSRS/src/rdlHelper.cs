@@ -1278,7 +1278,7 @@ namespace DorveTix.SSRS
         {
             XmlNode DS = _doc.SelectSingleNode("/nm:Report/nm:DataSets", _xn);
             XmlNode DataSourceName = DS.SelectSingleNode("./nm:DataSet[(@Name='" + datasetName + "')]", _xn).SelectSingleNode("./nm:Query/nm:DataSourceName", _xn);
-            if (DataSourceName.InnerText != "" && DataSourceName.InnerText == "LDVOLAP")
+            if (DataSourceName != null && DataSourceName.InnerText != "" && DataSourceName.InnerText == "LDVOLAP")
             {
                 return true;
             }
