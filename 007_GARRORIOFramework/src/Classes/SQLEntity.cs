@@ -421,9 +421,8 @@ namespace GARRORIO.Framework.Classes
 
                     string o = string.Empty;
 
-                    // A value that is not a string is stored as an empty string. A null value
-                    // throws NullReferenceException.
-                    if (typeof(string).IsAssignableFrom(u.GetValue(li, null).GetType()))
+                    // A value that is not a string, or a null value, is stored as an empty string.
+                    if (u.GetValue(li, null) is string)
                     {
                         o = (string)u.GetValue(li, null);
                     }
@@ -442,7 +441,7 @@ namespace GARRORIO.Framework.Classes
                     throw new GARRORIO.Common.Exceptions.FormatException("Den valgte key property " + keyProperty + " passer ikke med typen System.string" +
                         " eller key property " + valueProperty + " passer ikke med typen System.string." +
                         " Key propertytypen har typen " + p.GetValue(li, null).GetType() + "" +
-                        " og Value propertytypen har typen " + u.GetValue(li, null).GetType());
+                        " og Value propertytypen har typen " + u.GetValue(li, null)?.GetType());
                 }
             }
             return result;
