@@ -975,6 +975,8 @@ namespace DorveTix.Middle
 
             if (!dataWarehouse.CreateNewEDV)
             {
+                _OldNameList.Clear();
+                _OldJunkList.Clear();
                 DataSetSourceHelper dssSourceHelper = new DataSetSourceHelper(dataWarehouse.ServerInfo);
 
                 ISQLServer dbServer = dssSourceHelper.DBServer;
