@@ -1532,10 +1532,10 @@ namespace GARRORIO.InternalPlugins.Common.CreateDatabase
 
         private void GetBoundDataEDVDatabaseOptions()
         {
-            // This needs a selected EnumToStringClass in the EDV combo. Only BindEDVData puts one
-            // there, and only Load calls BindEDVData, so the combo has to be bound by Load before
-            // this runs.
-            this._dataWarehouseInfo.CreateEDVInfo.DatabaseOptions.RecoveryModel = (Recoverymodel)((comboBox_EDVRecoveryModel.SelectedItem as EnumToStringClass).EnumType);
+            // Only BindEDVData puts the EnumToStringClass items in the EDV combo, and only Load calls
+            // BindEDVData. Text typed in the combo selects no item and keeps the recovery model.
+            if (comboBox_EDVRecoveryModel.SelectedItem != null)
+                this._dataWarehouseInfo.CreateEDVInfo.DatabaseOptions.RecoveryModel = (Recoverymodel)((comboBox_EDVRecoveryModel.SelectedItem as EnumToStringClass).EnumType);
             this._dataWarehouseInfo.CreateEDVInfo.DatabaseOptions.AnsiNullDefaults = this.checkBox_EDVANSI.Checked;
             this._dataWarehouseInfo.CreateEDVInfo.DatabaseOptions.AutoClose = this.checkBox_EDVAutoClose.Checked;
             this._dataWarehouseInfo.CreateEDVInfo.DatabaseOptions.AutoCreateStatistics = this.checkBox_EDVAutoCreateStatistics.Checked;
@@ -1560,7 +1560,8 @@ namespace GARRORIO.InternalPlugins.Common.CreateDatabase
 
         private void GetBoundDataDatabaseOptions()
         {
-            this._dataWarehouseInfo.CreateDatamartInfo.DatabaseOptions.RecoveryModel = (Recoverymodel)((comboBox_RecoveryModel.SelectedItem as EnumToStringClass).EnumType);
+            if (comboBox_RecoveryModel.SelectedItem != null)
+                this._dataWarehouseInfo.CreateDatamartInfo.DatabaseOptions.RecoveryModel = (Recoverymodel)((comboBox_RecoveryModel.SelectedItem as EnumToStringClass).EnumType);
             this._dataWarehouseInfo.CreateDatamartInfo.DatabaseOptions.AnsiNullDefaults = this.checkBox_ANSI.Checked;
             this._dataWarehouseInfo.CreateDatamartInfo.DatabaseOptions.AutoClose = this.checkBox_AutoClose.Checked;
             this._dataWarehouseInfo.CreateDatamartInfo.DatabaseOptions.AutoCreateStatistics = this.checkBox_AutoCreateStatistics.Checked;
