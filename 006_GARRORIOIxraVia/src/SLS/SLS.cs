@@ -60,11 +60,13 @@ namespace GARRORIO.IxraVia.SLS
             {
                 // Reloaded from state so values set by the dialog, including the
                 // source-replacement keys, are used here.
-                _pluginInfo = _stateController.ChosenPluginInfos.GetSpecificPluginInfo(_pluginInfo.IdentityName) as GARRORIOPluginInfo;
+                var stateCopy = _stateController.ChosenPluginInfos.GetSpecificPluginInfo(_pluginInfo.IdentityName) as GARRORIOPluginInfo;
+                if (stateCopy != null)
+                    _pluginInfo = stateCopy;
 
                 // A value of "1" means the link setup for a source replacement is already done.
                 // LinkServerSetup is skipped and the flag is cleared so it does not carry over.
-                if (_pluginInfo.ConstainsKey(SourceReplacementLinkSetupCompleteKey) && _pluginInfo[SourceReplacementLinkSetupCompleteKey] == "1")
+                if (stateCopy.ConstainsKey(SourceReplacementLinkSetupCompleteKey) && _pluginInfo[SourceReplacementLinkSetupCompleteKey] == "1")
                 {
                     _pluginInfo[SourceReplacementLinkSetupCompleteKey] = string.Empty;
                 }
