@@ -22,9 +22,8 @@ namespace GARRORIO.Framework.Classes.SSAS
 
         public List<Modul> GetModuleList(Plugin p)
         {
-            // Enumerable.ToList throws ArgumentNullException when the plugin has no Modul
-            // elements.
-            return p.Modul.ToList();
+            // A plugin without Modul elements gives an empty list, as Plugin.ModulList does.
+            return p.ModulList;
         }
 
         /// <summary>
