@@ -1,2 +1,2 @@
-// PriviLin's ZenraRel.SSRSUtils uses ZenraRel.SQLHelper (026 SSRSHelper.cs), which is internal to this assembly.
+// PriviLin's ZenraRel.SSRSUtils uses ZenraRel.SQLHelper (ZenraRel/SSRSHelper.cs), which is internal to this assembly.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("PriviLin")]

@@ -80,7 +80,7 @@ namespace GARRORIO.Tests
             System.Collections.Generic.SortedSet<string> keys = new System.Collections.Generic.SortedSet<string>();
             foreach (string file in Directory.GetFiles(root, "*.cs", SearchOption.AllDirectories))
             {
-                if (!file.Contains(Path.DirectorySeparatorChar + "tests" + Path.DirectorySeparatorChar) && !file.EndsWith(".2.cs"))
+                if (!file.Contains(Path.DirectorySeparatorChar + "tests" + Path.DirectorySeparatorChar) && !file.EndsWith(".Older.cs"))
                 {
                     foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(file), @"Const\.(SQL_\w+)"))
                     {
