@@ -1,7 +1,11 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using System.Xml;
 using DorveTix.SSRS;
 using GARRORIO.Common;
 using GARRORIO.Framework.Interface;
@@ -78,6 +82,25 @@ namespace GARRORIO.Tests
                 Assert.Contains("<DataSourceReference>/GARRORIO/DMRapport/Datakilder/GARRORIO-DMRapport</DataSourceReference>", rdl);
                 Assert.Contains(">" + rapport + "</Value>", rdl);
             }
+        }
+
+        [Fact]
+        public void TheRdlHelperExpandsADynamicDimensionInEveryBranchOfAUnion()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(Programs.OutFolder, "..", "tests", "GARRORIO.Tests", "PriviLin", "Salg2008.rdl"));
+            XmlNamespaceManager xn = new XmlNamespaceManager(doc.NameTable);
+            xn.AddNamespace("nm", doc.DocumentElement.NamespaceURI);
+            XmlNode commandText = doc.SelectSingleNode("//nm:CommandText", xn);
+            commandText.InnerText = "SELECT a.DynDim FROM dbo.A a UNION SELECT b.DynDim FROM dbo.B b UNION SELECT c.DynDim FROM dbo.C c";
+            IrdlHelper helper = rdlHelper.GetHelper(doc, new Hashtable { { "Standard", new ArrayList { "Afdeling" } } }, new Hashtable(), "", "\r\n[mainBlock]\r\n", "", "");
+            helper.ReportProgressEvent += delegate (decimal procent) { };
+            helper.ReportProgressMessageEvent += delegate (decimal procent, string besked) { };
+
+            // Tre SELECT-blokke med UNION imellem: hver blok får dimensionen, og udskiftningen slutter.
+            Assert.True(Task.Run(() => helper.DynamicReplace(new ArrayList { "Standard" }, "Salg2008", "Salg2008", "1.0.0", "/GARRORIO")).Wait(20000));
+            Assert.DoesNotContain("DynDim", commandText.InnerText);
+            Assert.Equal(3, Regex.Matches(commandText.InnerText, "SELECT").Count);
         }
 
         [Fact]
