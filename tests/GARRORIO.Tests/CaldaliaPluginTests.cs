@@ -158,6 +158,21 @@ namespace GARRORIO.Tests
             Assert.True(((ILDVDialog)page).ValidateTermination(GARRORIODialogDirection.Forward));
             ((ILDVDialog)page).EndDisplay(GARRORIODialogDirection.Forward);
 
+            // Afdeling fravælges efter at have fået navn; siden kan forlades igen, når den vises på ny, og Afdeling vælges tilbage.
+            ((ILDVDialog)page).StartDisplay(GARRORIODialogDirection.Backward);
+            Func<string, ListViewItem> map = code => maps.Items.Cast<ListViewItem>().Single(i => i.SubItems[2].Text == code);
+            map("Afdeling").Selected = true;
+            Dialogs.Control<Button>(page, "btnJunkToogle").PerformClick();
+            ((ILDVDialog)page).EndDisplay(GARRORIODialogDirection.Forward);
+            ((ILDVDialog)page).StartDisplay(GARRORIODialogDirection.Forward);
+            Assert.True(((ILDVDialog)page).ValidateTermination(GARRORIODialogDirection.Forward));
+            maps.SelectedItems.Clear();
+            map("Afdeling").Selected = true;
+            Dialogs.Control<Button>(page, "btnJunkToogle").PerformClick();
+            Dialogs.Control<Button>(page, "btnCopyName").PerformClick();
+            Assert.True(((ILDVDialog)page).ValidateTermination(GARRORIODialogDirection.Forward));
+            ((ILDVDialog)page).EndDisplay(GARRORIODialogDirection.Forward);
+
             // Guidens slutplugin gemmer de valgte plugins med mapningen (her uden brugere); Middle pluginets efterbehandling følger.
             stateController.UsersInfo = new UsersInfo();
             ServiceLocator.DataWarehouseInternalPluginConfigLogic().SaveConfiguration(null, stateController);
