@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
@@ -60,6 +61,27 @@ namespace GARRORIO.Tests
                 Job job = new Server("(local)").JobServer.Jobs.Single(j => j.Name == Const.JOB_NAME_PREFIX + database);
                 Assert.Equal(FrequencyTypes.Weekly, job.JobSchedules.Single().FrequencyTypes);
             }
+        }
+
+        [Fact]
+        public void AOneTimeRunKeepsItsTimeOfDayWhenItsScheduleIsReadBack()
+        {
+            ISQLServer server = ProjectSqlTests.NewDataWarehouse("EDV1", "DM1");
+            StateController stateController = new StateController(new GARRORIOState());
+            DataWarehouseInfo dataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, true);
+            stateController.DataWarehouseInfo = dataWarehouseInfo;
+
+            ScheduleDatawarehouseUpdateDialog page = new ScheduleDatawarehouseUpdateDialog(stateController);
+            page.StartDisplay(GARRORIODialogDirection.Forward);
+            Dialogs.Control<RadioButton>(page, "radioOccursOnce").Checked = true;
+            UserControl once = Dialogs.Control<UserControl>(page, "_currentOccursDialog");
+            Dialogs.Control<DateTimePicker>(once, "dateDurationStartTime").Value = DateTime.Today.AddHours(14.5);
+            page.EndDisplay(GARRORIODialogDirection.Forward);
+            ServiceLocator.DataWarehouseInternalPluginConfigLogic().SaveEndConfiguration(null, stateController);
+
+            // Som næste kørsel af guiden læser den gemte plan (LoadConfiguration).
+            GARRORIO.Interfaces.Info.JobSchedule.IJobScheduleInfo saved = ((GARRORIO.BusinessLogic.Common.DataWarehouseInternalPluginConfigLogic)ServiceLocator.DataWarehouseInternalPluginConfigLogic()).LoadDMJobScheduleInfo(server, dataWarehouseInfo);
+            Assert.Equal(new TimeSpan(14, 30, 0), saved.UpdateFrequency.ScheduleUccursOnceInfo.UpdateDateTime.TimeOfDay);
         }
 
         [Fact]
