@@ -148,7 +148,7 @@ namespace GARRORIO.Wizard
                     return;
                 case GARRORIO.Common.Automation.ControlActionType.addTextSelection:
                 case GARRORIO.Common.Automation.ControlActionType.addTextSelectionOnly:
-                    foreach (DataRow dataRow in ((DataSet)control.DataSource).Tables[0].Rows)
+                    foreach (DataRow dataRow in (control.DataSource as DataTable ?? ((DataSet)control.DataSource).Tables[0]).Rows)
                     {
                         index++;
                         // There is no break here, so when several rows match, the last matching
@@ -306,7 +306,7 @@ namespace GARRORIO.Wizard
           int startValue = int.Parse(tempValue[0]);
           int stopValue = int.Parse(tempValue[1]);
           value = rnd.Next(startValue, stopValue).ToString();
-        } else {
+        } else if (!Regex.IsMatch(value, "^\\d+$")) {
           HandleError("Fejl i kald af setproperty på "+type.Name+": "+control.Name);
         }
         // Only plain digit strings are assigned, so a negative random result is not set.
@@ -657,7 +657,8 @@ namespace GARRORIO.Wizard
 				Control match = MatchControl(control, ((GARRORIO.Common.Automation.Dialog)group).name);
 				foreach (object auto in ((GARRORIO.Common.Automation.Dialog)group).ActionList)
 				{
-					PerformAction(dialog, match, auto);
+					result=PerformAction(dialog, match, auto);
+					if (result!=0) break;
 				}
 			} else if (typeof(GARRORIO.Common.Automation.MatchCond).IsAssignableFrom(type)) {
 				if (type.GetProperty("propertyName")!=null) {
