@@ -173,12 +173,6 @@ namespace DallaVel
                         // Trim throws on a null value. Values loaded by LoadInfoConfiguration are
                         // never null, but values set elsewhere may be.
                         string val = _pluginInfo[key].Trim();
-                        // Quotes are doubled and CRLF is split into char(13) + char(10) pieces
-                        // because the value is pasted into SQL text. For example, a'b followed by
-                        // CRLF and c becomes a''b' + char(13) + char(10) + 'c.
-                        val = val.Replace("'", "''");
-                        val = val.Replace("\r\n", "' + char(13) + char(10) + '");
-
                         // Fjerne tegn, som kan fremkalde SQL fejl
                         val = val.Replace("\0", "");
 
@@ -193,14 +187,20 @@ namespace DallaVel
                             sqlStatement = Const.SQL_INSERT_SYSTEM_SSRS_INFO;
                         }
 
-                        // SSRSBasic values are encrypted after the escaping above, so the
-                        // encrypted text holds the already escaped value.
+                        // SSRSBasic values are encrypted before the escaping below, so the
+                        // encrypted text holds the value as entered.
                         if (key.StartsWith("SSRSBasic"))
                             val = GARRORIOCrypt.EncryptString(val, "BASIC_SSRS_KEY_PLACEHOLDER");
 
                         // Sikre at der ikke opstår hybrider med både krypteret og den faktiske password gemt flere steder
                         if (key.StartsWith("StoredEncrypted") && !val.ToLower().StartsWith("encrypted:"))
                             val = "Encrypted:" + GARRORIOCrypt.EncryptString(val, "STORED_ACCOUNT_KEY_PLACEHOLDER");
+
+                        // Quotes are doubled and CRLF is split into char(13) + char(10) pieces
+                        // because the value is pasted into SQL text. For example, a'b followed by
+                        // CRLF and c becomes a''b' + char(13) + char(10) + 'c.
+                        val = val.Replace("'", "''");
+                        val = val.Replace("\r\n", "' + char(13) + char(10) + '");
 
                         sqlStatement = Functions.AddSQLParameter(sqlStatement, "#Noegle#", key);
                         sqlStatement = Functions.AddSQLParameter(sqlStatement, "#Vaerdi#", val);

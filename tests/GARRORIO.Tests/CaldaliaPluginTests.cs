@@ -287,6 +287,11 @@ namespace GARRORIO.Tests
             ((ILDVDialog)page).PreEndDisplay(GARRORIODialogDirection.Forward);
             ((ILDVDialog)page).EndDisplay(GARRORIODialogDirection.Forward);
 
+            // En gemt adgangskode med anførselstegn og linjeskift.
+            IChosenPluginInfos chosen = stateController.ChosenPluginInfos;
+            ((GARRORIOPluginInfo)chosen.GetSpecificPluginInfo(plugin.PluginInfo.IdentityName))["StoredEncryptedtbxReportServiceUserPassword"] = "hem'me\r\nlig";
+            stateController.ChosenPluginInfos = chosen;
+
             plugin.SQLServer = server;
             // Logoet gemmes over kodens egen SqlConnection, som ikke har nogen server her: kun det trin fejler, og det meldes.
             GARRORIOPluginPostProcessResult result = plugin.PostProcess();
@@ -295,6 +300,8 @@ namespace GARRORIO.Tests
             DataRow frontEnd = server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT FrontEndServer, FrontEndFolder FROM dbo.System_FrontEnd WHERE FrontEnd = 'SSRS'").Tables[0].Rows.Cast<DataRow>().Single();
             Assert.Equal(url + "|/Rapporter/DM1", frontEnd[0] + "|" + frontEnd[1]);
             Assert.Equal("/Rapporter/DM1", server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT Vaerdi FROM dbo.System_SSRSInfo WHERE Noegle = 'FrontEndFolder'").Tables[0].Rows[0][0]);
+            string password = (string)server.DatabaseDM.ExecuteWithResultsAsDataSet("SELECT Vaerdi FROM dbo.System_SSRSInfo WHERE Noegle = 'StoredEncryptedtbxReportServiceUserPassword'").Tables[0].Rows[0][0];
+            Assert.Equal("hem'me\r\nlig", GARRORIOCrypt.DecryptString(password.Substring("Encrypted:".Length), "STORED_ACCOUNT_KEY_PLACEHOLDER"));
             bool inherits;
             Assert.Contains(admin.ReadSystemPolicies().Single(p => p.GroupUserName == serviceUser).Roles, r => r.Name == "System Administrator");
             Assert.Contains(admin.ReadPolicies("/Rapporter", out inherits).Single(p => p.GroupUserName == serviceUser).Roles, r => r.Name == "Content Manager");
