@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Text.RegularExpressions;
 using FenroRen;
 
 namespace MineVo
@@ -117,11 +118,19 @@ namespace MineVo
                             {
                                 try
                                 {
+                                    // Only entries whose name matches FileFilter are extracted;
+                                    // with GuidPrefix each file name gets a new GUID in front.
+                                    if (!Regex.IsMatch(entry.Name, "^" + Regex.Escape(FileFilter).Replace(@"\*", ".*").Replace(@"\?", ".") + "$", RegexOptions.IgnoreCase))
+                                    {
+                                        continue;
+                                    }
+                                    string entryName = GuidPrefix ? Path.Combine(Path.GetDirectoryName(entry.FullName), Guid.NewGuid().ToString() + "_" + entry.Name) : entry.FullName;
+
                                     // The root gets exactly one trailing separator so that a
                                     // sibling folder sharing the name as a prefix does not pass
                                     // the check.
                                     string targetRoot = Path.GetFullPath(TargetDirectory).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-                                    string targetPath = Path.GetFullPath(Path.Combine(TargetDirectory, entry.FullName));
+                                    string targetPath = Path.GetFullPath(Path.Combine(TargetDirectory, entryName));
                                     // Entries whose full path resolves outside the target folder,
                                     // e.g. through "..", are skipped.
                                     if (!targetPath.StartsWith(targetRoot, StringComparison.OrdinalIgnoreCase))
@@ -129,7 +138,7 @@ namespace MineVo
                                         continue;
                                     }
 
-                                    FileInfo newFile = new FileInfo(Path.Combine(TargetDirectory, entry.FullName));
+                                    FileInfo newFile = new FileInfo(Path.Combine(TargetDirectory, entryName));
                                     // Entries in subfolders need their folders created before
                                     // extraction.
                                     if (!newFile.Directory.Exists)
@@ -139,7 +148,7 @@ namespace MineVo
 
                                     // Existing files are overwritten, and folder entries or
                                     // failing entries fall to the catch and are skipped.
-                                    entry.ExtractToFile(Path.Combine(TargetDirectory, entry.FullName), true);
+                                    entry.ExtractToFile(Path.Combine(TargetDirectory, entryName), true);
                                 }
                                 catch (Exception ex)
                                 {
@@ -188,7 +197,7 @@ namespace MineVo
 
             if (retVal && (ProgramMode.ToLower().Equals("zip")))
             {
-                // The filter is required for both modes even though extraction does not use it.
+                // The filter is required for both modes.
                 if (String.IsNullOrEmpty(ZipFileName) || 
                     String.IsNullOrEmpty(SourceDirectory) ||
                     String.IsNullOrEmpty(FileFilter))

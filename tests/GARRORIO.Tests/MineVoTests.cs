@@ -47,6 +47,13 @@ namespace GARRORIO.Tests
             Assert.Equal("første fil", File.ReadAllText(Path.Combine(root, "ud", "data", "a.txt")));
             Assert.Equal("SELECT 1", File.ReadAllText(Path.Combine(root, "ud", "data", "under", "dybere", "b.sql")));
 
+            // Med /filter:*.txt og /guidprefix udpakkes kun a.txt, med et nyt GUID foran navnet.
+            Directory.CreateDirectory(Path.Combine(root, "ud2"));
+            File.Copy(Path.Combine(root, "ud", "pakke.zip"), Path.Combine(root, "ud2", "pakke.zip"));
+            Assert.Equal(0, Run(root, out output, "/mode:unzip", "/zipfile:pakke.zip", "/targetdir:ud2", "/filter:*.txt", "/guidprefix"));
+            string unzipped = Assert.Single(Directory.GetFiles(Path.Combine(root, "ud2", "data"), "*", SearchOption.AllDirectories));
+            Assert.Matches("^[0-9a-f-]{36}_a\\.txt$", Path.GetFileName(unzipped));
+
             // Uden /recurse pakkes kun mappens egne filer, der passer til filteret.
             Assert.Equal(0, Run(root, out output, "/mode:zip", "/zipfile:txt.zip", "/sourcedir:data", "/filter:*.txt"));
             using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(root, "txt.zip")))
