@@ -350,7 +350,8 @@ namespace PriteTec
                         retval = retval + (retval != null ? "," : "") + line;
                     }
                 }
-                retval = retval.Replace("#~#", ",");
+                // With no replacements and every piece marked, no piece is left.
+                retval = (retval ?? "").Replace("#~#", ",");
             }
             else
             {

@@ -101,6 +101,15 @@ namespace GARRORIO.Tests
             Assert.True(Task.Run(() => helper.DynamicReplace(new ArrayList { "Standard" }, "Salg2008", "Salg2008", "1.0.0", "/GARRORIO")).Wait(20000));
             Assert.DoesNotContain("DynDim", commandText.InnerText);
             Assert.Equal(3, Regex.Matches(commandText.InnerText, "SELECT").Count);
+
+            // Uden dynamiske dimensioner falder en GROUP BY, der kun holder dimensionen, bort.
+            commandText.InnerText = "SELECT a.Navn, a.DynDim FROM dbo.A a GROUP BY a.DynDim";
+            helper = rdlHelper.GetHelper(doc, new Hashtable(), new Hashtable(), "", "\r\n[mainBlock]\r\n", "", "");
+            helper.ReportProgressEvent += delegate (decimal procent) { };
+            helper.ReportProgressMessageEvent += delegate (decimal procent, string besked) { };
+            Assert.True(Task.Run(() => helper.DynamicReplace(new ArrayList { "Standard" }, "Salg2008", "Salg2008", "1.0.0", "/GARRORIO")).Wait(20000));
+            Assert.DoesNotContain("DynDim", commandText.InnerText);
+            Assert.DoesNotContain("GROUP BY", commandText.InnerText);
         }
 
         [Fact]
