@@ -34,7 +34,8 @@ namespace GARRORIO.Tests
             standard.IdentityName = "Standard";
             standard.ChosenDataSetSourcesInfos = new ChosenDataSetSourcesInfos();
             DataSourceSetInfo dataSet = new DataSourceSetInfo();
-            dataSet.SQLServerInfo = server.SQLServerInfo;
+            // Kilden læses med et SQL-login.
+            dataSet.SQLServerInfo = new SQLServerInfo(server.SQLServerInfo.ServerName, "kilde", "hem'melig");
             dataSet.DatabaseName = "Kilde";
             dataSet.DataSetSourceName = "Regnskab";
             dataSet.DataSetSourceVersion = "1.0";
@@ -50,9 +51,14 @@ namespace GARRORIO.Tests
             update.DataWarehouseInfo = ProjectSqlTests.ChosenDataWarehouse(server, false);
             update.ChosenPluginInfos = new ChosenPluginInfos();
             PluginManager pluginManager = new PluginManager();
-            pluginManager.Plugins.Add(new TestPlugin(new GARRORIOPluginInfo { IdentityName = "Standard" }, null));
+            GARRORIOPluginInfo loaded = new GARRORIOPluginInfo { IdentityName = "Standard" };
+            pluginManager.Plugins.Add(new TestPlugin(loaded, null));
             ServiceLocator.DataWarehouseInternalPluginConfigLogic().LoadConfiguration(pluginManager, update, null);
             ServiceLocator.DataWarehouseInternalPluginConfigLogic().SaveConfiguration(null, update);
+
+            // Loginets password står krypteret i datamarten og læses tilbage, som det blev skrevet.
+            Assert.NotEqual("hem'melig", ((Hashtable)server.DatabaseDM.ExecuteWithResults("SELECT WizardPassword FROM dbo.System_Servere WHERE WizardLogin = N'kilde'")[0])["WizardPassword"]);
+            Assert.Equal("hem'melig", ((IDataSourceSetInfo)loaded.ChosenDataSetSourcesInfos.DataSetSources[0]).SQLServerInfo.LoginPassword);
 
             foreach (ISQLDatabase database in new[] { server.DatabaseEDV, server.DatabaseDM })
             {
@@ -74,7 +80,9 @@ namespace GARRORIO.Tests
             // Den første slutter (Annuller); så kan den næste begynde, og flaget står på 0.
             updates.RollbackUpdateTransaction(first);
             ISQLServer next = updates.BeginUpdateTransaction(null, ProjectSqlTests.ChosenDataWarehouse(server, false));
-            updates.RollbackUpdateTransaction(next);
+            // Den næste gennemfører sin opdatering (ApplyChanges); så kan endnu en begynde med det samme.
+            updates.CommitUpdateTransaction(next, ProjectSqlTests.ChosenDataWarehouse(server, false));
+            updates.RollbackUpdateTransaction(updates.BeginUpdateTransaction(null, ProjectSqlTests.ChosenDataWarehouse(server, false)));
             Assert.Equal("0", ((Hashtable)server.DatabaseEDV.ExecuteWithResults(Const.SQL_HENT_FLAG.Replace("#Flag#", "opdatering_igang"))[0])["FlagVarcharVaerdi"]);
         }
 

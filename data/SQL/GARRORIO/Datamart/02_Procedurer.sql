@@ -91,7 +91,7 @@ CREATE PROCEDURE dbo.System_GemPluginDatasaet
     @DatasaetVersion nvarchar(50),
     @ErWizardWindowsLogin bit,
     @WizardLogin nvarchar(128),
-    @WizardPassword nvarchar(128)
+    @WizardPassword nvarchar(max)
 AS
 BEGIN
     SET NOCOUNT ON
@@ -172,7 +172,7 @@ IF OBJECT_ID('dbo.System_OpretInterntPlugin') IS NOT NULL DROP PROCEDURE dbo.Sys
 GO
 CREATE PROCEDURE dbo.System_OpretInterntPlugin
     @WizardLogin nvarchar(128),
-    @WizardPassword nvarchar(128),
+    @WizardPassword nvarchar(max),
     @ErWizardWindowsLogin bit
 AS
 BEGIN

@@ -91,7 +91,7 @@ CREATE TABLE dbo.System_Servere (
     ServerID int IDENTITY(1,1) PRIMARY KEY,
     ServerNavn nvarchar(256) NOT NULL,
     WizardLogin nvarchar(128) NOT NULL DEFAULT '',
-    WizardPassword nvarchar(128) NOT NULL DEFAULT '',
+    WizardPassword nvarchar(max) NOT NULL DEFAULT '',
     ErWizardWindowsLogin bit NOT NULL DEFAULT 1
 )
 GO

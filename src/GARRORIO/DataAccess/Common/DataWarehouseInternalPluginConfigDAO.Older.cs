@@ -679,7 +679,7 @@ namespace GARRORIO.DataAccess.Common
 						strSql = AddSQLParameter(strSql, "#DatasetVersion#", dsInfo.DataSetSourceVersion);
 						strSql = AddSQLParameter(strSql, "#IsWizWindowsLogin#", dsInfo.SQLServerInfo.IntegratedSecurity ? "1" : "0");
 						strSql = AddSQLParameter(strSql, "#WizLogin#", dsInfo.SQLServerInfo.LoginName);
-						strSql = AddSQLParameter(strSql, "#WizPassword#", dsInfo.SQLServerInfo.LoginPassword);
+						strSql = AddSQLParameter(strSql, "#WizPassword#", "Encrypted:" + GARRORIOCrypt.EncryptString(dsInfo.SQLServerInfo.LoginPassword, "STORED_ACCOUNT_KEY_PLACEHOLDER"));
 						sqlServer.DatabaseDM.ExecuteImmediate(strSql);
 					}
 				}

@@ -683,6 +683,8 @@ namespace GARRORIO.DataAccess.Common
                     bool boolIsWizWindowsLogin = Functions.GetHashTableValueAsBool(dataSetSourcesRow, "ErWizardWindowsLogin");
                     string strWizLogin = Functions.GetHashTableValueAsString(dataSetSourcesRow, "WizardLogin");
                     string strWizPassword = Functions.GetHashTableValueAsString(dataSetSourcesRow, "WizardPassword");
+                    if (strWizPassword.ToLower().StartsWith("encrypted:"))
+                        strWizPassword = GARRORIOCrypt.DecryptString(strWizPassword.Substring("Encrypted:".Length), "STORED_ACCOUNT_KEY_PLACEHOLDER");
 
                     // When no wizard login is stored and Windows login is off, the source borrows
                     // the wizard server's own login. This happens only if the server has a login
@@ -773,7 +775,7 @@ namespace GARRORIO.DataAccess.Common
                         foreach (IDataSourceSetInfo dataSetInfo in chosenDataSetSourceInfos.DataSetSources)
                         {
                             // Each chosen source writes one row, including its wizard login and
-                            // password. A null list or null DataSetSources writes nothing.
+                            // encrypted password. A null list or null DataSetSources writes nothing.
                             string sql = Const.SQL_DM_GEM_PLUGIN_DATASAET_KONFIG;
                             sql = AddSQLParameter(sql, "#PluginIdentityName#", pluginIdentityName);
                             sql = AddSQLParameter(sql, "#ServerName#", dataSetInfo.SQLServerInfo.ServerName);
@@ -782,7 +784,7 @@ namespace GARRORIO.DataAccess.Common
                             sql = AddSQLParameter(sql, "#DatasetVersion#", dataSetInfo.DataSetSourceVersion);
                             sql = AddSQLParameter(sql, "#IsWizWindowsLogin#", dataSetInfo.SQLServerInfo.IntegratedSecurity ? "1" : "0");
                             sql = AddSQLParameter(sql, "#WizLogin#", dataSetInfo.SQLServerInfo.LoginName);
-                            sql = AddSQLParameter(sql, "#WizPassword#", dataSetInfo.SQLServerInfo.LoginPassword);
+                            sql = AddSQLParameter(sql, "#WizPassword#", "Encrypted:" + GARRORIOCrypt.EncryptString(dataSetInfo.SQLServerInfo.LoginPassword, "STORED_ACCOUNT_KEY_PLACEHOLDER"));
                             sqlServer.DatabaseDM.ExecuteImmediate(sql);
                         }
                     }

@@ -75,8 +75,12 @@ namespace GARRORIO.DataAccess.Common
 			} 
 			catch (Exception ex) 
 			{
-				// Rethrowing with "throw ex" resets the stack trace. The lock timeouts are not
-				// restored on this path.
+				// The transaction begun here is rolled back and the lock timeouts restored before
+				// the error is rethrown. Rethrowing with "throw ex" resets the stack trace.
+				sqlServer.RollbackTransaction("ONGOING_UPDATE");
+				sqlServer.DatabaseEDV.ExecuteImmediate(Const.SQL_SET_LOCK_TIMEOUT.Replace("#TimeOut#", backupLockTimeoutEDV.ToString()));
+				sqlServer.DatabaseDM.ExecuteImmediate(Const.SQL_SET_LOCK_TIMEOUT.Replace("#TimeOut#", backupLockTimeoutDM.ToString()));
+				sqlServer.Disconnect();
 				throw ex;
 			}
 
@@ -88,7 +92,7 @@ namespace GARRORIO.DataAccess.Common
 		}
 
 		/// <summary>
-		/// Starts a second transaction with the same name, clears the flag and commits it. Throws
+		/// Starts a second transaction with the same name, clears the flag and commits both. Throws
 		/// PreconditionException when transactionServer is null.
 		/// </summary>
 		public void CommitUpdateTransaction(GARRORIO.Framework.Interface.ISQLServer transactionServer, GARRORIO.Framework.Interface.IDataWarehouseInfo transactionDataWarehouseInfo)
@@ -111,20 +115,21 @@ namespace GARRORIO.DataAccess.Common
 
 				try 
 				{
-					// The flag is cleared and committed only when it is still set; otherwise
-					// nothing is committed.
+					// The flag is cleared only when it is still set.
 					if (HasOnGoingUpdateProcess(transactionDataWarehouseInfo))
 					{
 						string strSql = Const.SQL_UPDATE_FLAG;
 						strSql = AddSQLParameter(strSql, "#Flag#", "opdatering_igang");
 						strSql = AddSQLParameter(strSql, "#Vaerdi#", "0");
 						transactionServer.DatabaseEDV.ExecuteImmediate(strSql);
-
-						// Committing "ONGOING_UPDATE" here is the only commit on this path.
-						transactionServer.CommitTransaction("ONGOING_UPDATE");
 					}
+
+					// Both "ONGOING_UPDATE" levels are committed: the one begun above and the one
+					// begun by BeginUpdateTransaction.
+					transactionServer.CommitTransaction("ONGOING_UPDATE");
+					transactionServer.CommitTransaction("ONGOING_UPDATE");
 				} 
-				catch (Exception) {}
+				catch (Exception) { throw; }
                 
                 // Revert to backed up lock timeouts
                 transactionServer.DatabaseEDV.ExecuteImmediate(Const.SQL_SET_LOCK_TIMEOUT.Replace("#TimeOut#", backupLockTimeoutEDV.ToString()));

@@ -528,13 +528,13 @@ namespace GARRORIO.InternalPlugins.InternalEndPlugin
 				}
 
 				// Only a new datamart gets the internal plugin row. It stores the wizard's own
-				// login, and a Status other than "0" counts as failure.
+				// login with its password encrypted, and a Status other than "0" counts as failure.
 				if (this._stateController.DataWarehouseInfo.CreateNewDatamart)
 				{
 					//Først sættes den interne plugin op
 					string sqlText = Const.SQL_CREATE_LDVINTERNT_PLUGIN;
 					sqlText = Functions.AddSQLParameter(sqlText, "#WizardLogin#", this.SQLServer.LoginName);
-					sqlText = Functions.AddSQLParameter(sqlText, "#WizardPassword#", this.SQLServer.LoginPassword);
+					sqlText = Functions.AddSQLParameter(sqlText, "#WizardPassword#", "Encrypted:" + GARRORIOCrypt.EncryptString(this.SQLServer.LoginPassword, "STORED_ACCOUNT_KEY_PLACEHOLDER"));
 					sqlText = Functions.AddSQLParameter(sqlText, "#ErWizardWindowsLogin#", this.SQLServer.IntegratedSecurity ? "1" : "0");
 					if ((this.SQLServer.DatabaseDM.ExecuteWithResults(sqlText)[0] as System.Collections.Hashtable)["Status"].ToString() != "0")
 					{
