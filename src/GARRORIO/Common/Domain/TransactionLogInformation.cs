@@ -49,8 +49,8 @@ namespace GARRORIO.Common.Domain
         }
 
         /// <summary>
-        /// UserId and CompanyId are not set by any constructor and stay null and Guid.Empty until
-        /// assigned through their properties.
+        /// UserId is the current principal's name. CompanyId is not set by any constructor and stays
+        /// Guid.Empty until assigned through its property.
         /// </summary>
         public TransactionLogInformation(string transactionText,
                                          TransactionLogMessage transactionTextID,
@@ -70,8 +70,7 @@ namespace GARRORIO.Common.Domain
             this._transactionTextP2 = p2;
             this._businessFunction = businessFunction;
 
-            // The return value is discarded, so this call does not fill UserId.
-            Functions.CurrentPrincipal();
+            this._userId = Functions.CurrentPrincipal().Identity.Name;
 
             this._businessDocRefId = businessDocRefId;
 

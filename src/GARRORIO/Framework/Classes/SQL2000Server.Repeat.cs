@@ -963,10 +963,10 @@ namespace GARRORIO.Framework.Classes
 					closeWhenDone = true;
 				}
 
-				if(DatabaseMaster != null) {
+				if(ConvertRoleNameToFixedServerRolesEnum(roleName) != FixedServerRoles.None) {
 
-					// With master available, the role is checked as a fixed server role. An
-					// unknown name maps to FixedServerRoles.None.
+					// A fixed server role name is checked as a fixed server role; any other name
+					// as a database role on master.
 					isInRole = _smoServer.ConnectionContext.IsInFixedServerRole(ConvertRoleNameToFixedServerRolesEnum(roleName));
 
 				} else {
